@@ -1,0 +1,571 @@
+using System;
+using System.Collections.Generic;
+using System.Device.Location;
+using System.Runtime.Serialization.Json;
+using System.Windows;
+using System.IO;
+using BingMapData;
+using Newtonsoft.Json;
+using System.Text;
+using System.Globalization;
+using System.Net;
+using Microsoft.Phone.Net.NetworkInformation;
+using Newtonsoft.Json.Linq;
+
+namespace LocationManager.Utils
+{
+    public class RestHelper
+    {
+        /// <summary>
+        /// One static instance and one queue carry every request. At most one request is in flight,
+        /// and later ones wait at the back of the queue until the current one answers.
+        /// </summary>
+        public static string BingMapsKey = "YOUR_BING_MAPS_KEY";
+        public static string GoogleMapsKey = "YOUR_GOOGLE_MAPS_KEY";
+        public static string BASE_URL = "";
+        public static string MP_URL = "";
+        public static string LOCATION_URL = "http://dev.virtualearth.net/REST/v1/Locations/";
+        public static string AudienceUri = "";
+        
+        public static string ACT_BASE_URL = "";
+        public static string ACT_MP_URL = "";
+        public static bool error = false;
+
+        private const int STATUS_IDLE = 0;
+        private const int STATUS_BUSY = 1;
+        /// <summary>
+        /// Retries after a 404 or 503 response. With 3, a command is sent at most four times.
+        /// </summary>
+        private const int TRY_COUNTER = 3;
+
+        public enum CMD_TYPE
+        {
+            CMD_GET_LOCATIONS,
+            CMD_SEARCH,
+            CMD_SEARCH_TOWN,
+            CMD_FORECATS_TOWNID,
+            CMD_GET_HINT,
+            CMD_ERROR
+        };
+
+        /// <summary>
+        /// results[0] holds the parsed data. On CMD_ERROR it holds the status code, and results[1]
+        /// holds the details.
+        /// </summary>
+        public delegate void MicrosoftMulitplayerCommandResultParser(CMD_TYPE code, object[] results);
+
+        /// <summary>
+        /// One queued request: its response parser, the caller's callback and the number of retries
+        /// used so far.
+        /// </summary>
+        private class MPCommand
+        {
+            public CMD_TYPE cmdType;
+            public object[] cmdParams;
+            public MicrosoftMulitplayerCommandResultParser cmdCallBack;
+            public AsyncCallback cmdPrepareData;
+            public delegate void CommandResultParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd);
+            public CommandResultParser cmdParcer;
+            public RESTRequest request;
+            public int tryCounter;
+
+            
+            public MPCommand(CommandResultParser _cmdParcer) {
+                this.cmdParcer = _cmdParcer;
+                this.tryCounter = 0;
+            }
+        }
+
+        private static RestHelper instance = new RestHelper();
+
+        private static string GOOGLE_TYPES = "airport|bank|bar|cafe|doctor|department_store|embassy|finance|food|restaurant|museum|subway_station|lodging";
+        /// <summary>
+        /// Fixed en-US culture so coordinates use a dot, e.g. 52.5 rather than "52,5", which would
+        /// break the "lat,lng" pair in the URLs.
+        /// </summary>
+        private static CultureInfo cultureForDouble = new CultureInfo("en-US");
+
+        public static string getBingKeyParam()
+        {
+            return "key=" + RestHelper.BingMapsKey;
+        }
+
+        public static string getKeyParam()
+        {
+            return "key=" + RestHelper.GoogleMapsKey;
+        }
+
+        public static void getLocation(GeoCoordinate point, MicrosoftMulitplayerCommandResultParser result)
+        {
+            // cmdType keeps its default, CMD_GET_LOCATIONS, which is also the code
+            // getLocationParser reports.
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(getLocationParser));
+            string url = LOCATION_URL + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "?inclnb=1&maxResult=20&" + getBingKeyParam();
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void searchLocation(GeoCoordinate point, int radius, MicrosoftMulitplayerCommandResultParser result)
+        {
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
+            cmd.cmdType = CMD_TYPE.CMD_GET_LOCATIONS;
+            string url = "https://maps.googleapis.com/maps/api/place/nearbysearch/json?location="
+                + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void searchTownByName(string term, MicrosoftMulitplayerCommandResultParser result)
+        {
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchTownParser));
+            cmd.cmdType = CMD_TYPE.CMD_SEARCH_TOWN;
+            // Spaces become plus signs in the query string, e.g. "New York" becomes "New+York".
+            term = term.Replace(" ", "+");
+            string url = "http://api.openweathermap.org/data/2.5/find?q=" + term + "&units=metric&mode=json&type=like";
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void forecastByTownName(string name, MicrosoftMulitplayerCommandResultParser result)
+        {
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(forecastParser));
+            cmd.cmdType = CMD_TYPE.CMD_FORECATS_TOWNID;
+            // cnt=7 asks for seven daily entries, and units=metric gives temperatures in Celsius.
+            string url = "http://api.openweathermap.org/data/2.5/forecast/daily?q=" + name + "&mode=json&units=metric&cnt=7";
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void forecastByTownId(string id, MicrosoftMulitplayerCommandResultParser result)
+        {
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(forecastParser));
+            cmd.cmdType = CMD_TYPE.CMD_FORECATS_TOWNID;
+            string url = "http://api.openweathermap.org/data/2.5/forecast/daily?id=" + id + "&mode=json&units=metric&cnt=7";
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void searchLocationByTerm(GeoCoordinate point, int radius, string term, MicrosoftMulitplayerCommandResultParser result)
+        {
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
+            cmd.cmdType = CMD_TYPE.CMD_SEARCH;
+            term = term.Replace(" ", "+");
+            string url = "https://maps.googleapis.com/maps/api/place/textsearch/json?query= " + term + "&location="
+                + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static void getSearchHint(GeoCoordinate point, int radius, string term, MicrosoftMulitplayerCommandResultParser result)
+        {
+            // cmdType keeps its default; getSearchHintParser reports CMD_GET_HINT itself.
+            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(getSearchHintParser));
+            term = term.Replace(" ", "+");
+            string url = "https://maps.googleapis.com/maps/api/place/autocomplete/json?input=" + term + "&location="
+                + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
+            cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
+            cmd.cmdCallBack = result;
+            instance.sendCmd(cmd);
+        }
+
+        public static string floatToStr(double d)
+        {
+            return d.ToString(cultureForDouble);
+        }   
+
+        static private void getLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        {
+
+            object[] results = new object[1];
+            // Reads BaseStream directly. This works because processCmd wraps the body in a new
+            // MemoryStream whose reader has not read ahead yet.
+            results[0] = deseriallizeThis<BingMapData.Response>(reader);
+            cmd.cmdCallBack(CMD_TYPE.CMD_GET_LOCATIONS, results);
+        }
+
+        static private void getSearchHintParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        {
+            object[] results = new object[1];
+            List<string> list = new List<string>();
+            string jsonResult = reader.ReadToEnd();
+            // The cast assumes a JSON object. A body without "predictions" throws, processCmd's
+            // catch absorbs it, and the callback is not called.
+            JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
+            var results1 = jObject["predictions"].Children();
+            foreach (var r in results1)
+            {
+                // An entry without a readable description is skipped, and the rest are still
+                // returned.
+                try
+                {
+                    string description = r.Value<string>("description");
+                    list.Add(description);
+                }
+                catch (Exception e)
+                { }
+            }
+            results[0] = list;
+            cmd.cmdCallBack(CMD_TYPE.CMD_GET_HINT, results);
+        }
+
+        static private void forecastParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd) {
+            object[] results = new object[1];
+            List<WeatherGeneral> list = new List<WeatherGeneral>();
+            string jsonResult = reader.ReadToEnd();
+            JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
+            // Without a "list" key the callback still runs, with an empty list.
+            if (jObject["list"] != null) {
+                var results1 = jObject["list"].Children();
+                foreach (var r in results1)
+                {
+                    // An entry missing any field, such as an empty weather array, throws and is
+                    // dropped while the other days are kept.
+                    try
+                    {
+                        WeatherGeneral lg = new WeatherGeneral();
+                        JToken jtemp = r;
+                        lg.date = jtemp.Value<string>("dt");
+                        lg.tempDay = jtemp.Value<JToken>("temp").Value<string>("day");
+                        lg.tempNight = jtemp.Value<JToken>("temp").Value<string>("night");
+                        lg.tempEvening = jtemp.Value<JToken>("temp").Value<string>("eve");
+                        lg.tempMorning = jtemp.Value<JToken>("temp").Value<string>("morn");
+                        lg.tempMin = jtemp.Value<JToken>("temp").Value<string>("min");
+                        lg.tempMax = jtemp.Value<JToken>("temp").Value<string>("max");
+                        lg.pressure = jtemp.Value<string>("pressure");
+                        lg.humidity = jtemp.Value<string>("humidity");
+                        lg.weatherDescr = jtemp.Value<JToken>("weather")[0].Value<string>("description");
+                        lg.weatherIcon = jtemp.Value<JToken>("weather")[0].Value<string>("icon");
+                        lg.speed = jtemp.Value<string>("speed");
+                        // dt is Unix seconds, e.g. 86400 gives 2 January 1970 00:00. The value is
+                        // UTC and is not converted to local time.
+                        DateTime updated = new DateTime(1970, 1, 1) + TimeSpan.FromSeconds(long.Parse(lg.date));
+                        lg.date = updated.ToString("f") != null ? updated.ToString("f") : "";
+                        // Turns the icon code into an app path, e.g. "x" becomes
+                        // "/Images/Weather/x.png".
+                        lg.weatherIcon = "/Images/Weather/" + lg.weatherIcon + ".png";
+                        list.Add(lg);
+                    }
+                    catch (Exception e) {
+                    }
+                }
+            }
+
+            results[0] = list;
+            cmd.cmdCallBack(cmd.cmdType, results);
+        }
+
+        static private void searchTownParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        {
+            object[] results = new object[1];
+            List<TownGeneral> list = new List<TownGeneral>();
+            string jsonResult = reader.ReadToEnd();
+            JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
+            if (jObject["list"] != null)
+            {
+                var results1 = jObject["list"].Children();
+                foreach (var r in results1)
+                {
+                    try
+                    {
+                        TownGeneral lg = new TownGeneral();
+                        JToken jtemp = r;
+                        lg.Name = jtemp.Value<string>("name");
+                        lg.Id = jtemp.Value<string>("id");
+                        // A town without a "sys" object throws here and is left out.
+                        lg.Country = jtemp.Value<JToken>("sys").Value<string>("country");
+                        list.Add(lg);
+                    }
+                    catch (Exception e)
+                    { }
+                }
+            }
+          
+            results[0] = list;
+            cmd.cmdCallBack(cmd.cmdType, results);
+        }
+
+        private static void searchLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        {
+            object[] results = new object[1];
+            List<LocationGeneral> list = new List<LocationGeneral>();
+            string jsonResult = reader.ReadToEnd();
+            // Unlike the town and forecast parsers, a body without "results" throws here, and the
+            // callback is not called.
+            JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
+            var geom = jObject["results"].Children()["geometry"];
+            var results1 = jObject["results"].Children();
+            foreach (var r in results1)
+            {
+                try
+                {
+                    LocationGeneral lg = new LocationGeneral();
+                    JToken jtemp = r;
+                    lg.Name = jtemp.Value<string>("name");
+                    string address = jtemp.Value<string>("vicinity");
+                    // Nearby search results carry "vicinity". Text search results carry
+                    // "formatted_address", so that is the fallback.
+                    if (address == null)
+                        address = jtemp.Value<string>("formatted_address");
+                    lg.Address = address;
+                    lg.Icon = jtemp.Value<string>("icon");
+                    lg.Type = jtemp["types"] != null ? jtemp.Value<JToken>("types").ToString() : "";
+                    JToken jsonGeometry = jtemp.Value<JToken>("geometry");
+                    JToken loc = jsonGeometry.Value<JToken>("location");
+                    lg.Location = new GeoCoordinate(loc.Value<double>("lat"), loc.Value<double>("lng"));
+                    list.Add(lg);
+                }
+                catch (Exception e)
+                { 
+                }
+            }
+            results[0] = list;
+            cmd.cmdCallBack(cmd.cmdType, results);
+        }
+
+        public static string encodeTo64(byte[] buf)
+        {
+            string returnValue = System.Convert.ToBase64String(buf);
+            return returnValue;
+        }
+
+        /// <summary>
+        /// The cast keeps the bit pattern, e.g. -1 becomes 255, so the output matches encoding the
+        /// same bytes unsigned.
+        /// </summary>
+        public static string encodeTo64(sbyte[] _buf)
+        {
+            byte[] buf = new byte[_buf.Length];
+            for (int i = 0; i < buf.Length; i++)
+            {
+                buf[i] = (byte)_buf[i];
+            }
+            string returnValue = System.Convert.ToBase64String(buf);
+            return returnValue;
+        }
+
+        public static string encodeTo64(string toEncode)
+        {
+            byte[] toEncodeAsBytes = new UTF8Encoding().GetBytes(toEncode);
+            string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
+            return returnValue;
+        }
+
+        /// <summary>
+        /// Inverse of the sbyte encoder: each byte is reinterpreted, e.g. 255 becomes -1.
+        /// </summary>
+        public static sbyte[] decodeFrom64SBytes(string encodedData)
+        {
+            byte[] buf = System.Convert.FromBase64String(encodedData);
+            sbyte[] buf2 = new sbyte[buf.Length];
+            for (int i = 0; i < buf2.Length; i++)
+            {
+                buf2[i] = (sbyte)buf[i];
+            }
+            return buf2;
+        }
+
+        public static byte[] decodeFrom64Bytes(string encodedData)
+        {
+            byte[] buf = System.Convert.FromBase64String(encodedData);
+            return buf;
+        }
+
+        
+    public static T deseriallizeThis<T>(StreamReader reader)  
+        {
+            DataContractJsonSerializer m_serializer = new DataContractJsonSerializer(typeof(T));
+            T result1 = (T)m_serializer.ReadObject(reader.BaseStream);
+            return result1;
+        }
+
+        public static void cancelAll()
+        {
+            // Drops every queued request and marks the helper idle, so the next sendCmd starts at
+            // once.
+            lock (instance.cmdQueue)
+            {
+                instance.cmdQueue.Clear();
+                instance.cmdStatus = STATUS_IDLE;
+            }
+        }
+
+        private MicrosoftMulitplayerCommandResultParser toCancelResult;
+
+        /// <summary>
+        /// Removes only the requests using this callback and keeps the rest in order. It also
+        /// remembers the callback so processCmd can drop a response meant for it.
+        /// </summary>
+        public static void cancelAll(MicrosoftMulitplayerCommandResultParser result)
+        {
+            lock (instance.cmdQueue)
+            {
+                Queue<MPCommand> newCmdQueue = new Queue<MPCommand>();
+
+                while (instance.cmdQueue.Count > 0)
+                {
+                    MPCommand cmd = instance.cmdQueue.Dequeue();
+                    if (cmd.cmdCallBack != result)
+                        newCmdQueue.Enqueue(cmd);
+                }
+
+                instance.cmdQueue = newCmdQueue;
+                instance.cmdStatus = STATUS_IDLE;
+                instance.toCancelResult = result;
+            }
+        }
+
+        Queue<MPCommand> cmdQueue = new Queue<MPCommand>();
+        int cmdStatus = 0;
+        public static AsyncCallback cmdErrorParser = null;
+
+        void sendCmd(MPCommand cmd)
+        {
+            lock (cmdQueue)
+            {
+                cmdQueue.Enqueue(cmd);
+                // Starts at once only when idle. Otherwise the request runs after processCmd
+                // finishes the current one.
+                if (cmdStatus == STATUS_IDLE)
+                {
+                    runCmd();
+                }
+            }
+        }
+
+        void runCmd()
+        {
+            lock (cmdQueue)
+            {
+                try
+                {
+                    // some command is running --> just return
+                    if (cmdStatus == STATUS_BUSY)
+                        return;
+
+                    // if no command left, just return
+                    if (cmdQueue.Count == 0)
+                        return;
+
+                   
+                    // otherwise, run the first command
+                    MPCommand cmd = cmdQueue.Peek();
+
+                    // first, call presending hook, if one is installed
+                    // (e.g., to encrypt the request)
+                    if (cmd.cmdPrepareData != null)
+                        cmd.cmdPrepareData((IAsyncResult)null);
+
+
+                    // Busy stays set until processCmd handles the response, which keeps requests
+                    // one at a time. The command stays at the head so processCmd knows which one
+                    // answered.
+                    cmdStatus = STATUS_BUSY;
+
+                    cmd.request.setParser(new RESTRequest.RestResultParser(processCmd));
+                    cmd.request.start(true);
+                }
+                catch (Exception e)
+                {
+                    
+                }
+            }
+        }
+
+        void processCmd(StreamReader reader, HttpStatusCode resultCode, string resultDetails, HttpWebResponse response)
+        {
+            lock (cmdQueue)
+            {
+                try
+                {
+                    // Happens after cancelAll emptied the queue. The status stays as cancelAll set
+                    // it.
+                    if (instance.cmdQueue.Count == 0)
+                        return;
+
+                    MPCommand cmd = cmdQueue.Peek();
+                    // The head uses the callback passed to cancelAll(result), so its response is
+                    // discarded. toCancelResult is cleared after any one response.
+                    if (toCancelResult != null && cmd.cmdCallBack == toCancelResult)
+                    {
+                        
+                    }
+                    else
+                    {
+                        try
+                        {
+                            if (reader != null)
+                            {
+                                // The body is read fully and rewrapped as UTF-8, so the parser
+                                // gets a new reader at position 0, whether it uses ReadToEnd or
+                                // BaseStream.
+                                string result = reader.ReadToEnd();
+                                reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(result)));
+                            }
+                            if (resultCode == HttpStatusCode.OK || resultCode == HttpStatusCode.Accepted)
+                            {
+                                // Dequeued before parsing. A parser that sends a new request
+                                // re-enters the lock, sees the busy status and only queues it;
+                                // runCmd below starts it.
+                                cmdQueue.Dequeue();
+                                cmd.cmdParcer(reader, resultCode, resultDetails, cmd);
+                            }
+                            else if ((resultCode == HttpStatusCode.NotFound || resultCode == HttpStatusCode.ServiceUnavailable)
+                                && cmd.tryCounter < RestHelper.TRY_COUNTER)
+                            {
+                                // The command stays at the head and runCmd below sends it again.
+                                // With TRY_COUNTER at 3, the fourth 404 or 503 takes the error
+                                // path.
+                                cmd.tryCounter++;
+                            }
+                            else
+                            {
+                                cmdQueue.Dequeue();
+                                processCmdError(reader, resultCode, resultDetails, cmd);
+                            }
+                        }
+                        catch (Exception e)
+                        {
+                        }
+                    }
+                    // Runs even when the parser or the error handler threw, so the queue keeps
+                    // moving.
+                    toCancelResult = null;
+                    cmdStatus = STATUS_IDLE;
+                    runCmd();
+                }
+                catch (Exception e)
+                {
+                   
+                }
+            }
+        }
+
+        void processCmdError(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        {
+            object[] results = new object[2];
+            results[0] = resultCode;
+            results[1] = resultDetails;
+
+            if (cmd.cmdCallBack != null)
+            {
+                cmd.cmdCallBack(CMD_TYPE.CMD_ERROR, results);
+                return;
+            }
+
+            // A command without a callback passes the error on. Queued commands are dequeued until
+            // one with a callback is found, and that one receives CMD_ERROR.
+            while (cmd != null && cmd.cmdCallBack == null)
+            {
+                cmd = cmdQueue.Dequeue();
+            }
+            if (cmd != null && cmd.cmdCallBack != null)
+                cmd.cmdCallBack(CMD_TYPE.CMD_ERROR, results);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using Microsoft.Phone.Controls;
+
+namespace MyUnits.Pages {
+    public partial class AddItemToCatalogPage : PhoneApplicationPage {
+        public AddItemToCatalogPage() {
+            InitializeComponent();
+            this.Loaded += AddItemToCatalogPage_Loaded;
+        }
+
+        private void AddItemToCatalogPage_Loaded(object sender, RoutedEventArgs e) {
+            CategoryList.ItemsSource = GlobalVars.curDB.itemTypes;
+            DataContext = GlobalVars.curItem;
+        }
+        private void AddCatalogu_Click(object sender, EventArgs e) {
+            // Sorting on category, then spaces, then name keeps each category's entries together,
+            // with names in order inside it. Grouped lists rely on this order.
+            GlobalVars.curDB.librarry.Add(GlobalVars.curItem);
+            var content = GlobalVars.curDB.librarry.OrderBy((i) => i.category + "    " + i.name);
+            GlobalVars.curDB.librarry = content.ToList();
+            GlobalVars.curDB.save();
+            NavigationService.GoBack();
+        }
+        private void Cancel_Click(object sender, EventArgs e) {
+            // Clearing the draft item means nothing was added to the library. The page that opened
+            // this one starts over with no current item.
+            GlobalVars.curItem = null;
+            NavigationService.GoBack();
+        }
+    }
+}
