@@ -42,7 +42,7 @@ namespace MyUnits.CurrencyConverter
     /// <summary>
     /// Sorts by fromUnitShort followed by toUnitShort, and puts nulls after non-null items.
     /// </summary>
-    public class _C : IComparer<CurrencyConverter>
+    public class CurrencyConverterComparer : IComparer<CurrencyConverter>
     {
         public int Compare(CurrencyConverter x, CurrencyConverter y)
         {
