@@ -9,6 +9,7 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using MyUnits.DataModel;
+using MyUnits.Utils;
 
 
 namespace MyUnits.Expenses
