@@ -1,0 +1,15 @@
+// Stand-in for Microsoft.Phone.Marketplace.LicenseInformation: the app is unpaid (trial); only a test may say otherwise.
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("MyUnits.Tests")]
+
+namespace Microsoft.Phone.Marketplace
+{
+    public sealed partial class LicenseInformation
+    {
+        // Set only by a test's own call.
+        internal static bool Trial = true;
+
+        public bool IsTrial() { return Trial; }
+    }
+}
