@@ -48,7 +48,7 @@ namespace Polenter.Serialization
                 {
                     string text = value is DateTime ? ((DateTime)value).ToString("o") : value is IFormattable
                         ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : value.ToString();
-                    return new XElement("V", new XAttribute("t", t.AssemblyQualifiedName), text);
+                    return new XElement("V", new XAttribute("t", Name(t)), text);
                 }
                 int id;
                 if (!t.IsValueType)
@@ -57,7 +57,7 @@ namespace Polenter.Serialization
                     written[value] = id = written.Count;
                 }
                 else id = -1;
-                XElement e = new XElement(value is IList ? "L" : "O", new XAttribute("t", t.AssemblyQualifiedName));
+                XElement e = new XElement(value is IList ? "L" : "O", new XAttribute("t", Name(t)));
                 if (id >= 0) e.Add(new XAttribute("id", id));
                 if (value is IList)
                     foreach (object item in (IList)value) e.Add(Write(item));
@@ -103,6 +103,14 @@ namespace Polenter.Serialization
                 if (t == typeof(TimeSpan)) return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
                 if (t == typeof(Guid)) return Guid.Parse(s);
                 return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+            }
+
+            // The full name, with the simple assembly name of each type outside the core library.
+            static string Name(Type t)
+            {
+                string n = !t.IsGenericType ? t.FullName : t.GetGenericTypeDefinition().FullName
+                    + "[" + string.Join(",", t.GetGenericArguments().Select(a => "[" + Name(a) + "]")) + "]";
+                return t.Assembly == typeof(object).Assembly ? n : n + ", " + t.Assembly.GetName().Name;
             }
 
             // Finds types by assembly simple name among the loaded assemblies, whatever their version.
