@@ -11,7 +11,7 @@ namespace Microsoft.Phone.Tasks
 
     public class TaskEventArgs : EventArgs
     {
-        public TaskResult TaskResult { get; set; }
+        public TaskResult TaskResult { get; internal set; }
     }
 
     public partial class PhotoResult : TaskEventArgs
