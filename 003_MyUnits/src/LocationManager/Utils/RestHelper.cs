@@ -25,6 +25,7 @@ namespace LocationManager.Utils
         public static string BASE_URL = "";
         public static string MP_URL = "";
         public static string LOCATION_URL = "http://dev.virtualearth.net/REST/v1/Locations/";
+        public static string PLACES_URL = "https://maps.googleapis.com/maps/api/place/";
         public static string AudienceUri = "";
         
         public static string ACT_BASE_URL = "";
@@ -110,7 +111,7 @@ namespace LocationManager.Utils
         {
             MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
             cmd.cmdType = CMD_TYPE.CMD_GET_LOCATIONS;
-            string url = "https://maps.googleapis.com/maps/api/place/nearbysearch/json?location="
+            string url = PLACES_URL + "nearbysearch/json?location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
             cmd.cmdCallBack = result;
@@ -155,7 +156,7 @@ namespace LocationManager.Utils
             MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
             cmd.cmdType = CMD_TYPE.CMD_SEARCH;
             term = term.Replace(" ", "+");
-            string url = "https://maps.googleapis.com/maps/api/place/textsearch/json?query= " + term + "&location="
+            string url = PLACES_URL + "textsearch/json?query= " + term + "&location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
             cmd.cmdCallBack = result;
@@ -167,7 +168,7 @@ namespace LocationManager.Utils
             // cmdType keeps its default; getSearchHintParser reports CMD_GET_HINT itself.
             MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(getSearchHintParser));
             term = term.Replace(" ", "+");
-            string url = "https://maps.googleapis.com/maps/api/place/autocomplete/json?input=" + term + "&location="
+            string url = PLACES_URL + "autocomplete/json?input=" + term + "&location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
             cmd.cmdCallBack = result;
