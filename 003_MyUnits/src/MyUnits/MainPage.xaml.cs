@@ -131,7 +131,7 @@ namespace MyUnits
             // stays -1.
             int flag = -1;
             PivotItem item = ((Pivot)sender).SelectedItem as PivotItem;
-            if (item.Name == "mainPivot")
+            if (item.Name == "infoPivot")
             {
                 flag = 0;
             }
