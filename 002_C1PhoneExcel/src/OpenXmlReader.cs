@@ -149,11 +149,12 @@ namespace C1.Phone.Excel
                 {
                     fmt = XLStyle._builtInFormats[numFmt];
                 }
+                bool general = string.IsNullOrEmpty(fmt) || fmt == "General";
                 XLStyle style = null;
-                if (numFmt != 0 || back != null)
+                if (!general || back != null)
                 {
                     style = new XLStyle(_book);
-                    if (numFmt != 0) style.Format = fmt;
+                    if (!general) style.Format = fmt;
                     if (back != null) style.BackColor = back.Value;
                 }
                 _styles.Add(style);

@@ -168,7 +168,11 @@ namespace C1.Phone.Excel
             if (sheet.PaneIndex != XLSheet.PaneIndexEnum.NoSplit)
             {
                 int fr = sheet.Rows.Frozen, fc = sheet.Columns.Frozen;
-                pane = fr > 0 ? (fc > 0 ? "bottomRight" : "bottomLeft") : "topRight";
+                // the active pane is the one holding the selection
+                XLSheet.PaneEnum active = sheet.SelectedCells.Count > 0 ? sheet.GetPane(sheet.SelectedCells[0])
+                    : fr > 0 ? (fc > 0 ? XLSheet.PaneEnum.BottomRight : XLSheet.PaneEnum.BottomLeft) : XLSheet.PaneEnum.TopRight;
+                pane = active.ToString();
+                pane = char.ToLowerInvariant(pane[0]) + pane.Substring(1);
                 view.Add(new XElement(NS + "pane", fc > 0 ? new XAttribute("xSplit", fc) : null, fr > 0 ? new XAttribute("ySplit", fr) : null,
                     new XAttribute("topLeftCell", XLCellRange.CellName(fr, fc)), new XAttribute("activePane", pane), new XAttribute("state", "frozen")));
             }

@@ -53,10 +53,10 @@ namespace C1.Phone.Excel
         {
             get { return _list.Count; }
         }
-        /// <summary>Gets the column at an index.</summary>
+        /// <summary>Gets the column at an index, or null past the last column.</summary>
         public XLColumn this[int index]
         {
-            get { return _list[index]; }
+            get { return index < _list.Count ? _list[index] : null; }
         }
         /// <summary>Gets or sets the number of columns frozen at the left.</summary>
         public int Frozen

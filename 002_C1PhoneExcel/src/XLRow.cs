@@ -59,10 +59,10 @@ namespace C1.Phone.Excel
         {
             get { return _list.Count; }
         }
-        /// <summary>Gets the row at an index.</summary>
+        /// <summary>Gets the row at an index, or null past the last row.</summary>
         public XLRow this[int index]
         {
-            get { return _list[index]; }
+            get { return index < _list.Count ? _list[index] : null; }
         }
         /// <summary>Gets or sets the number of rows frozen at the top.</summary>
         public int Frozen

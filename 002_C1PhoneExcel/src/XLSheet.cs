@@ -108,15 +108,15 @@ namespace C1.Phone.Excel
         }
         internal XLSheet Clone(C1XLBook book)
         {
-            // MemberwiseClone copies every field, including the same _selected, _sharedFormulas
-            // and _tableFormulas instances. Only rows, columns, merged ranges and print settings
-            // are replaced below, so the selection and formula collections stay shared with the
-            // source sheet.
+            // MemberwiseClone copies every field, including the same _sharedFormulas and
+            // _tableFormulas instances. Rows, columns, merged and selected ranges and print settings
+            // are replaced below; the formula collections stay shared with the source sheet.
             XLSheet sheet = (XLSheet)MemberwiseClone();
             sheet._book = book;
             sheet._rows = Rows.Clone(sheet);
             sheet._cols = Columns.Clone(sheet);
             sheet._merged = MergedCells.Clone(sheet);
+            sheet._selected = SelectedCells.Clone(sheet);
             // The PrintSettings getter creates settings on demand. Because of that, this check
             // always passes, and the source sheet gets print settings as a side effect of being
             // cloned.
@@ -460,7 +460,7 @@ namespace C1.Phone.Excel
         {
             get
             {
-                if (_tabColor != Color.FromArgb(0, 0, 0, 0))
+                if (_tabColor.A != 0)
                 {
                     return _tabColor;
                 }
@@ -753,7 +753,9 @@ namespace C1.Phone.Excel
                                 quote_open = !quote_open;
                             if (!quote_open)
                             {
-                                if ((ch != '"') && (ch != '\'') && (Char.IsPunctuation(ch)))
+                                // only the usual separators count: '.', '-', '/' and ':' also
+                                // stand inside numbers, dates and times
+                                if (ch == ',' || ch == ';' || ch == '\t' || ch == '|')
                                 {
                                     if (!ht.ContainsKey(ch))
                                         ht.Add(ch, 1);
@@ -776,8 +778,9 @@ namespace C1.Phone.Excel
                     for (int i = 0; i < line.Length; i++)
                     {
                         char ch = line[i];
-                        // The first quote in a field opens quoting and is not stored.
-                        if (ch == '"' && !quoted)
+                        // A quote at the start of a field opens quoting and is not stored; one
+                        // inside an unquoted field is kept as text.
+                        if (ch == '"' && !quoted && value.Length == 0)
                         {
                             quoted = true;
                         }
@@ -1201,9 +1204,9 @@ namespace C1.Phone.Excel
                 {
                     if (row < fr)
                     {
-                        return col < fc ? PaneEnum.TopLeft : PaneEnum.BottomLeft;
+                        return col < fc ? PaneEnum.TopLeft : PaneEnum.TopRight;
                     }
-                    return col < fc ? PaneEnum.TopRight : PaneEnum.BottomRight;
+                    return col < fc ? PaneEnum.BottomLeft : PaneEnum.BottomRight;
                 }
                 return row < fr ? PaneEnum.TopLeft : PaneEnum.BottomLeft;
             }
