@@ -124,6 +124,7 @@ namespace MyUnits.Tests
                     "<row r='1'><c r='A1' t='s'><v>0</v></c><c r='B1' t='inlineStr'><is><t>inline</t></is></c><c r='C1'><v>42</v></c>" +
                     "<c r='D1' t='b'><v>1</v></c><c r='E1' t='e'><v>#N/A</v></c></row>" +
                     "<row r='3'><c r='A3' s='1'><v>41035</v></c><c r='B3' s='2'><v>0.125</v></c><c r='C3' s='3' t='s'><v>1</v></c><c r='G3' s='3'/></row>" +
+                    "<row r='5'><c r='A5'><f t='shared' ref='A5:B5' si='0'>C1*2</f><v>84</v></c><c r='B5'><f t='shared' si='0'/></c></row>" +
                     "</sheetData></worksheet>",
                 "worksheets/sheet2.xml", "<worksheet><sheetData/></worksheet>",
                 "styles.xml", "<styleSheet xmlns='" + NS.NamespaceName + "'><numFmts count='1'><numFmt numFmtId='164' formatCode='yyyy\\-mm\\-dd'/></numFmts>" +
@@ -148,6 +149,8 @@ namespace MyUnits.Tests
             Assert.Equal(Color.FromArgb(255, 0, 255, 0), sheet.GetCell(2, 2).Style.BackColor);
             Assert.Equal(7, sheet.Columns.Count);
             Assert.Equal("", sheet.GetCell(2, 6).Text);
+            Assert.Equal("84", sheet.GetCell(4, 0).Text);
+            Assert.Equal("D1*2", sheet.GetCell(4, 1).Formula);
         }
 
         // job 24

@@ -166,7 +166,7 @@ namespace C1.Phone.Excel
         {
             if (sheet.Book != null || Contains(sheet.Name))
             {
-                throw new ArgumentException(C1XLBook.GetString("This sheet name is already in use."));
+                throw new ArgumentException(C1XLBook.GetString("The sheet belongs to a book or its name is already in use."));
             }
             sheet._book = _book;
             _list.Add(sheet);
