@@ -729,8 +729,8 @@ namespace C1.Phone.Excel
             using (StreamReader rdr = new StreamReader(stream))
             {
                 int lineNo = 0;
-                // The culture's list separator is used only if the first line has no punctuation
-                // to detect a separator from.
+                // The culture's list separator is used only if the first line has no usual separator
+                // (, ; | or tab) to detect.
                 string separator = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
                 while (rdr.Peek() >= 0)
