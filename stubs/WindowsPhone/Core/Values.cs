@@ -1,0 +1,142 @@
+// Stand-in for Silverlight's value types and layout enums (Thickness, GridLength, Size, Point, Rect, Duration, ...).
+using System;
+using System.Globalization;
+
+namespace System.Windows
+{
+    public enum Visibility { Visible, Collapsed }
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+    public enum TextAlignment { Center, Left, Right, Justify }
+    public enum TextWrapping { NoWrap = 1, Wrap }
+    public enum GridUnitType { Auto, Pixel, Star }
+    public enum DurationType { Automatic, TimeSpan, Forever }
+    public enum FontStretch { Normal }
+
+    public struct Thickness
+    {
+        public Thickness(double uniform) : this(uniform, uniform, uniform, uniform) { }
+        public Thickness(double left, double top, double right, double bottom) : this() { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Left, Top, Right, Bottom); }
+    }
+
+    public struct CornerRadius
+    {
+        public CornerRadius(double uniform) : this(uniform, uniform, uniform, uniform) { }
+        public CornerRadius(double topLeft, double topRight, double bottomRight, double bottomLeft) : this() { TopLeft = topLeft; TopRight = topRight; BottomRight = bottomRight; BottomLeft = bottomLeft; }
+        public double TopLeft { get; set; }
+        public double TopRight { get; set; }
+        public double BottomRight { get; set; }
+        public double BottomLeft { get; set; }
+    }
+
+    public struct GridLength
+    {
+        readonly double value; readonly GridUnitType type;
+        public GridLength(double pixels) : this(pixels, GridUnitType.Pixel) { }
+        public GridLength(double value, GridUnitType type) { this.value = value; this.type = type; }
+        public static GridLength Auto { get { return new GridLength(1, GridUnitType.Auto); } }
+        public double Value { get { return value; } }
+        public GridUnitType GridUnitType { get { return type; } }
+        public bool IsAuto { get { return type == GridUnitType.Auto; } }
+        public bool IsStar { get { return type == GridUnitType.Star; } }
+        public bool IsAbsolute { get { return type == GridUnitType.Pixel; } }
+        public override string ToString() { return type == GridUnitType.Auto ? "Auto" : type == GridUnitType.Star ? value + "*" : value.ToString(CultureInfo.InvariantCulture); }
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height) : this() { Width = width; Height = height; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public static Size Empty { get { return new Size { Width = double.NegativeInfinity, Height = double.NegativeInfinity }; } }
+        public bool IsEmpty { get { return Width < 0; } }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", Width, Height); }
+    }
+
+    public struct Point
+    {
+        public Point(double x, double y) : this() { X = x; Y = y; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y); }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height) : this() { X = x; Y = y; Width = width; Height = height; }
+        public Rect(Point location, Size size) : this(location.X, location.Y, size.Width, size.Height) { }
+        public Rect(Point a, Point b) : this(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Abs(a.X - b.X), Math.Abs(a.Y - b.Y)) { }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double Left { get { return X; } }
+        public double Top { get { return Y; } }
+        public double Right { get { return X + Width; } }
+        public double Bottom { get { return Y + Height; } }
+        public static Rect Empty { get { return new Rect { X = double.PositiveInfinity, Y = double.PositiveInfinity, Width = double.NegativeInfinity, Height = double.NegativeInfinity }; } }
+        public bool IsEmpty { get { return Width < 0; } }
+        public bool Contains(Point p) { return !IsEmpty && p.X >= X && p.X <= X + Width && p.Y >= Y && p.Y <= Y + Height; }
+        public void Intersect(Rect r)
+        {
+            double l = Math.Max(X, r.X), t = Math.Max(Y, r.Y), rr = Math.Min(Right, r.Right), b = Math.Min(Bottom, r.Bottom);
+            this = rr < l || b < t ? Empty : new Rect(l, t, rr - l, b - t);
+        }
+    }
+
+    public struct Duration
+    {
+        readonly TimeSpan ts; readonly DurationType type;
+        public Duration(TimeSpan timeSpan) { ts = timeSpan; type = DurationType.TimeSpan; }
+        Duration(DurationType t) { ts = TimeSpan.Zero; type = t; }
+        public static Duration Automatic { get { return new Duration(DurationType.Automatic); } }
+        public static Duration Forever { get { return new Duration(DurationType.Forever); } }
+        public bool HasTimeSpan { get { return type == DurationType.TimeSpan; } }
+        public TimeSpan TimeSpan { get { return ts; } }
+        public static implicit operator Duration(TimeSpan t) { return new Duration(t); }
+    }
+
+    public struct FontWeight
+    {
+        internal int Weight;
+        public override string ToString() { return Weight.ToString(); }
+    }
+
+    public static class FontWeights
+    {
+        static FontWeight W(int w) { return new FontWeight { Weight = w }; }
+        public static FontWeight Thin { get { return W(100); } }
+        public static FontWeight Light { get { return W(300); } }
+        public static FontWeight Normal { get { return W(400); } }
+        public static FontWeight SemiBold { get { return W(600); } }
+        public static FontWeight Bold { get { return W(700); } }
+        public static FontWeight Black { get { return W(900); } }
+    }
+
+    public struct FontStyle { }
+}
+
+namespace System.Windows.Media
+{
+    public class FontFamily
+    {
+        public FontFamily(string familyName) { Source = familyName; }
+        public string Source { get; private set; }
+        public override string ToString() { return Source; }
+    }
+
+    public enum Stretch { None, Fill, Uniform, UniformToFill }
+}
+
+namespace System.Windows.Controls
+{
+    public enum Orientation { Vertical, Horizontal }
+    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+    public enum ClickMode { Release, Press, Hover }
+    public enum SelectionMode { Single, Multiple, Extended }
+}
