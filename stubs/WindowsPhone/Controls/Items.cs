@@ -75,6 +75,8 @@ namespace System.Windows.Controls
             return p != null && p.VisualParent is ItemsPresenter ? ((ItemsPresenter)p.VisualParent).Owner : null;
         }
 
+        protected virtual void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue) { }
+
         void SourceChanged(IEnumerable old, IEnumerable now)
         {
             var o = old as INotifyCollectionChanged; if (o != null) o.CollectionChanged -= SourceCollectionChanged;
@@ -82,6 +84,7 @@ namespace System.Windows.Controls
             items.ReadOnly = false;
             if (now == null) items.Clear(); else items.Fill(now);
             items.ReadOnly = now != null;
+            OnItemsSourceChanged(old, now);
         }
 
         void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) { items.ReadOnly = false; items.Fill(ItemsSource); items.ReadOnly = true; }
@@ -117,8 +120,13 @@ namespace System.Windows.Controls
             foreach (var e in TemplateElements())
             {
                 var ip = e as ItemsPresenter;
-                if (ip != null && ip.TemplatedParent == this) { Presenter = ip; ip.Owner = this; break; }
+                if (ip != null && ip.TemplatedParent == this) { Attach(ip); break; }
             }
+        }
+
+        internal void Attach(ItemsPresenter ip)
+        {
+            Presenter = ip; ip.Owner = this;
             NewPanel();
         }
 
@@ -147,7 +155,7 @@ namespace System.Windows.Controls
 
         internal void Regenerate()
         {
-            if (Host == null) return;
+            if (Host == null || Host is VirtualizingPanel) return;
             ClearContainers();
             foreach (var item in items)
             {
@@ -163,9 +171,22 @@ namespace System.Windows.Controls
         internal virtual void OnContainersRegenerated() { }
     }
 
+    // A panel that makes its own containers through the owner's container overrides; ItemsControl leaves it alone.
+    public abstract class VirtualizingPanel : Panel
+    {
+        protected VirtualizingPanel() { }
+    }
+
     public sealed partial class ItemsPresenter : FrameworkElement
     {
         internal ItemsControl Owner;
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            var ic = TemplatedParent as ItemsControl;
+            if (Owner == null && ic != null && ic.Presenter == null) ic.Attach(this);
+            return base.MeasureOverride(availableSize);
+        }
     }
 
     public sealed class SelectionChangedEventArgs : RoutedEventArgs

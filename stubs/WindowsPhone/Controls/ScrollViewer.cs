@@ -1,5 +1,7 @@
 // Stand-in for Silverlight's ScrollViewer: content measured unbounded, offsets, extent and viewport, no scroll bars drawn.
 using System;
+using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace System.Windows.Controls
 {
@@ -33,9 +35,48 @@ namespace System.Windows.Controls
         public static void SetVerticalScrollBarVisibility(DependencyObject e, ScrollBarVisibility v) { e.SetValue(VerticalScrollBarVisibilityProperty, v); }
 
         bool measured;
+        DispatcherTimer settle;
 
-        public void ScrollToHorizontalOffset(double offset) { SetLocal(HorizontalOffsetProperty, Clamp(offset, ScrollableWidth)); InvalidateArrange(); }
-        public void ScrollToVerticalOffset(double offset) { SetLocal(VerticalOffsetProperty, Clamp(offset, ScrollableHeight)); InvalidateArrange(); }
+        public void ScrollToHorizontalOffset(double offset) { Scroll(HorizontalOffsetProperty, Clamp(offset, ScrollableWidth)); }
+        public void ScrollToVerticalOffset(double offset) { Scroll(VerticalOffsetProperty, Clamp(offset, ScrollableHeight)); }
+
+        // A change of offset passes through the "Scrolling" state; 300 ms later on the phone's clock it settles to "NotScrolling".
+        void Scroll(DependencyProperty dp, double v)
+        {
+            if ((double)GetValue(dp) == v) return;
+            VisualStateManager.GoToState(this, "Scrolling", true);
+            SetLocal(dp, v);
+            InvalidateArrange();
+            if (settle == null)
+            {
+                settle = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(300) };
+                settle.Tick += (s, e) => { settle.Stop(); VisualStateManager.GoToState(this, "NotScrolling", true); };
+            }
+            settle.Stop(); settle.Start();
+        }
+
+        internal override UIElement DefaultTemplate()
+        {
+            var root = (FrameworkElement)base.DefaultTemplate();
+            var g = new VisualStateGroup { Name = "ScrollStates" };
+            g.States.Add(new VisualState { Name = "Scrolling" });
+            g.States.Add(new VisualState { Name = "NotScrolling" });
+            VisualStateManager.GetVisualStateGroups(root).Add(g);
+            return root;
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            VisualStateManager.GoToState(this, "NotScrolling", false);
+        }
+
+        protected override void OnManipulationDelta(ManipulationDeltaEventArgs e)
+        {
+            if (e.DeltaManipulation == null) return;
+            ScrollToHorizontalOffset(HorizontalOffset - e.DeltaManipulation.Translation.X);
+            ScrollToVerticalOffset(VerticalOffset - e.DeltaManipulation.Translation.Y);
+        }
         double Clamp(double v, double max) { return double.IsNaN(v) ? 0 : Math.Max(0, measured ? Math.Min(v, max) : v); }
 
         protected override Size MeasureOverride(Size availableSize)

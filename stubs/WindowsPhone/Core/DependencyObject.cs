@@ -79,6 +79,14 @@ namespace System.Windows
             return null;
         }
 
+        internal static DependencyProperty FindByOwnerName(string owner, string name)
+        {
+            lock (registry)
+                foreach (var kv in registry)
+                    if (kv.Key.Name == owner && kv.Value.ContainsKey(name)) return kv.Value[name];
+            return null;
+        }
+
         public override string ToString() { return OwnerType.Name + "." + Name; }
     }
 

@@ -91,3 +91,17 @@ namespace System.Windows
         }
     }
 }
+
+namespace WindowsPhone.Host
+{
+    using System.Windows;
+
+    // The host's (device's or test's) handle on the screen: shown roots get layout and Loaded when the queue is pumped.
+    public static class Screen
+    {
+        public static void Show(UIElement root) { LayoutManager.Show(root); }
+        public static void Hide(UIElement root) { LayoutManager.Hide(root); }
+        public static IList<UIElement> Roots { get { return LayoutManager.Roots.AsReadOnly(); } }
+        public static Size Size { get { return LayoutManager.Screen; } set { LayoutManager.Screen = value; LayoutManager.Invalidate(); } }
+    }
+}

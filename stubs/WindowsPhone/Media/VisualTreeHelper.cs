@@ -20,6 +20,7 @@ namespace System.Windows.Media
         {
             var list = new List<UIElement>();
             if (subtree != null) Hit(subtree, intersectingRect, list);
+            else for (int i = LayoutManager.Roots.Count - 1; i >= 0; i--) Hit(LayoutManager.Roots[i], intersectingRect, list);
             return list;
         }
 

@@ -1,0 +1,103 @@
+// Stand-in for Silverlight's VisualStateManager, VisualStateGroup and VisualState; also the template part attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+
+namespace System.Windows
+{
+    public class VisualStateChangedEventArgs : EventArgs
+    {
+        public VisualState OldState { get; internal set; }
+        public VisualState NewState { get; internal set; }
+        public Control Control { get; internal set; }
+    }
+
+    [ContentProperty("Storyboard")]
+    public sealed class VisualState : DependencyObject
+    {
+        public string Name { get; set; }
+        public Storyboard Storyboard { get; set; }
+    }
+
+    public class VisualTransition : DependencyObject
+    {
+        public string From { get; set; }
+        public string To { get; set; }
+        public Duration GeneratedDuration { get; set; }
+        public Storyboard Storyboard { get; set; }
+    }
+
+    [ContentProperty("States")]
+    public sealed class VisualStateGroup : DependencyObject
+    {
+        readonly List<VisualState> states = new List<VisualState>();
+        readonly List<VisualTransition> transitions = new List<VisualTransition>();
+        public string Name { get; set; }
+        public IList States { get { return states; } }
+        public IList Transitions { get { return transitions; } }
+        public VisualState CurrentState { get; internal set; }
+        public event EventHandler<VisualStateChangedEventArgs> CurrentStateChanging, CurrentStateChanged;
+
+        internal VisualState Find(string name) { foreach (var s in states) if (s.Name == name) return s; return null; }
+
+        internal void GoTo(Control c, FrameworkElement root, VisualState s)
+        {
+            var args = new VisualStateChangedEventArgs { OldState = CurrentState, NewState = s, Control = c };
+            if (CurrentStateChanging != null) CurrentStateChanging(this, args);
+            if (CurrentState != null && CurrentState.Storyboard != null) CurrentState.Storyboard.Stop();
+            CurrentState = s;
+            if (s.Storyboard != null) { if (s.Storyboard.Scope == null) s.Storyboard.Scope = root; s.Storyboard.Begin(); }
+            if (CurrentStateChanged != null) CurrentStateChanged(this, args);
+        }
+    }
+
+    public class VisualStateManager : DependencyObject
+    {
+        public static readonly DependencyProperty VisualStateGroupsProperty = DependencyProperty.RegisterAttached("VisualStateGroups", typeof(IList), typeof(VisualStateManager), null);
+
+        public static IList GetVisualStateGroups(FrameworkElement obj)
+        {
+            var l = (IList)obj.GetValue(VisualStateGroupsProperty);
+            if (l == null) obj.SetValue(VisualStateGroupsProperty, l = new List<VisualStateGroup>());
+            return l;
+        }
+
+        public static bool GoToState(Control control, string stateName, bool useTransitions)
+        {
+            var root = control.TemplateRoot as FrameworkElement;
+            if (root == null) return false;
+            foreach (VisualStateGroup g in GetVisualStateGroups(root))
+            {
+                var s = g.Find(stateName);
+                if (s == null) continue;
+                if (g.CurrentState != s) g.GoTo(control, root, s);
+                return true;
+            }
+            return false;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class TemplatePartAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public Type Type { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class TemplateVisualStateAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string GroupName { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class StyleTypedPropertyAttribute : Attribute
+    {
+        public string Property { get; set; }
+        public Type StyleTargetType { get; set; }
+    }
+}
