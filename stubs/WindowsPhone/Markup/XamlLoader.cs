@@ -376,6 +376,7 @@ namespace System.Windows.Markup
             if (t == typeof(Duration)) return s == "Automatic" ? Duration.Automatic : s == "Forever" ? Duration.Forever : new Duration(TimeSpan.Parse(s, inv));
             if (t == typeof(Media.Color)) return Color(s);
             if (t.IsAssignableFrom(typeof(Media.SolidColorBrush))) return new Media.SolidColorBrush(Color(s));
+            if (t.IsAssignableFrom(typeof(Media.PathGeometry))) return new Media.PathGeometry { Figures = s };
             Type image = typeof(XamlLoader).Assembly.GetType("System.Windows.Media.Imaging.BitmapImage");
             if (image != null && t.IsAssignableFrom(image)) return Activator.CreateInstance(image, new Uri(s, UriKind.RelativeOrAbsolute));
             if (t.FullName == "System.Windows.Input.InputScope")
@@ -394,7 +395,12 @@ namespace System.Windows.Markup
 
         static Media.Color Color(string s)
         {
-            if (!s.StartsWith("#")) return (Media.Color)typeof(Media.Colors).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);
+            if (!s.StartsWith("#"))
+            {
+                PropertyInfo p = typeof(Media.Colors).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+                if (p == null) throw new XamlParseException("unknown colour " + s);
+                return (Media.Color)p.GetValue(null);
+            }
             uint v = uint.Parse(s.Substring(1), System.Globalization.NumberStyles.HexNumber);
             if (s.Length == 7) v |= 0xFF000000;
             return Media.Color.FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
