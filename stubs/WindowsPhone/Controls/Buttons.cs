@@ -8,40 +8,27 @@ namespace System.Windows.Controls.Primitives
 {
     public abstract partial class ButtonBase : ContentControl
     {
-        public static readonly DependencyProperty ClickModeProperty = DependencyProperty.Register("ClickMode", typeof(ClickMode), typeof(ButtonBase), null);
-        public ClickMode ClickMode { get { return (ClickMode)GetValue(ClickModeProperty); } set { SetValue(ClickModeProperty, value); } }
-        public bool IsPressed { get; private set; }
         public event RoutedEventHandler Click;
 
         protected virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
-
-        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
-        {
-            if (!IsEnabled) return;
-            e.Handled = true; IsPressed = true;
-            if (ClickMode == ClickMode.Press) OnClick();
-        }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             if (!IsEnabled) return;
             e.Handled = true;
-            bool was = IsPressed; IsPressed = false;
-            if (ClickMode == ClickMode.Release && was) OnClick();
+            OnClick();
         }
     }
 
     public partial class ToggleButton : ButtonBase
     {
         public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false, (d, e) => ((ToggleButton)d).CheckedChanged((bool?)e.NewValue)));
-        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(ToggleButton), null);
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
-        public bool IsThreeState { get { return (bool)GetValue(IsThreeStateProperty); } set { SetValue(IsThreeStateProperty, value); } }
-        public event RoutedEventHandler Checked, Unchecked, Indeterminate;
+        public event RoutedEventHandler Checked, Unchecked;
 
         void CheckedChanged(bool? v)
         {
-            var h = v == true ? Checked : v == false ? Unchecked : Indeterminate;
+            var h = v == true ? Checked : Unchecked;
             if (h != null) h(this, new RoutedEventArgs { OriginalSource = this });
         }
 
@@ -54,7 +41,7 @@ namespace System.Windows.Controls.Primitives
         protected internal virtual void OnToggle()
         {
             bool? v = IsChecked;
-            IsChecked = v == true ? (IsThreeState ? (bool?)null : false) : v == false;
+            IsChecked = v != true;
         }
     }
 }
@@ -74,35 +61,15 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata("", (d, e) => ((TextBox)d).TextUpdated()));
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(TextBox), null);
         public static readonly DependencyProperty InputScopeProperty = DependencyProperty.Register("InputScope", typeof(InputScope), typeof(TextBox), null);
-        public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register("MaxLength", typeof(int), typeof(TextBox), null);
-        public static readonly DependencyProperty AcceptsReturnProperty = DependencyProperty.Register("AcceptsReturn", typeof(bool), typeof(TextBox), null);
-        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(TextBox), new PropertyMetadata(TextWrapping.NoWrap));
-        public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment), typeof(TextBox), new PropertyMetadata(TextAlignment.Left));
-        public static readonly DependencyProperty SelectionForegroundProperty = DependencyProperty.Register("SelectionForeground", typeof(Brush), typeof(TextBox), null);
-        public static readonly DependencyProperty SelectionBackgroundProperty = DependencyProperty.Register("SelectionBackground", typeof(Brush), typeof(TextBox), null);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
         public InputScope InputScope { get { return (InputScope)GetValue(InputScopeProperty); } set { SetValue(InputScopeProperty, value); } }
-        public int MaxLength { get { return (int)GetValue(MaxLengthProperty); } set { SetValue(MaxLengthProperty, value); } }
-        public bool AcceptsReturn { get { return (bool)GetValue(AcceptsReturnProperty); } set { SetValue(AcceptsReturnProperty, value); } }
-        public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
-        public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
-        public Brush SelectionForeground { get { return (Brush)GetValue(SelectionForegroundProperty); } set { SetValue(SelectionForegroundProperty, value); } }
-        public Brush SelectionBackground { get { return (Brush)GetValue(SelectionBackgroundProperty); } set { SetValue(SelectionBackgroundProperty, value); } }
         public int SelectionStart { get; set; }
         public int SelectionLength { get; set; }
-        public string SelectedText { get { return Text.Substring(Math.Min(SelectionStart, Text.Length), Math.Min(SelectionLength, Math.Max(0, Text.Length - SelectionStart))); } }
         public event TextChangedEventHandler TextChanged;
-        public event RoutedEventHandler SelectionChanged;
 
-        public void SelectAll() { Select(0, Text.Length); }
-
-        public void Select(int start, int length)
-        {
-            SelectionStart = Math.Min(start, Text.Length); SelectionLength = Math.Min(length, Text.Length - SelectionStart);
-            if (SelectionChanged != null) SelectionChanged(this, new RoutedEventArgs { OriginalSource = this });
-        }
+        public void SelectAll() { SelectionStart = 0; SelectionLength = Text.Length; }
 
         void TextUpdated()
         {
@@ -114,7 +81,7 @@ namespace System.Windows.Controls
         internal bool Type(string text)
         {
             if (IsReadOnly || !IsEnabled) return false;
-            Text = MaxLength > 0 && text.Length > MaxLength ? text.Substring(0, MaxLength) : text;
+            Text = text;
             SelectionStart = Text.Length; SelectionLength = 0;
             return true;
         }
@@ -133,7 +100,7 @@ namespace System.Windows.Controls
             var s = base.MeasureOverride(availableSize);
             if (TemplateRoot != null) return s;
             var p = Padding; var b = BorderThickness;
-            return TextBlock.Estimate(Text.Length == 0 ? " " : Text, FontSize, TextWrapping == TextWrapping.Wrap, availableSize, new Thickness(p.Left + b.Left + 12, p.Top + b.Top + 6, p.Right + b.Right + 12, p.Bottom + b.Bottom + 6));
+            return TextBlock.Estimate(Text.Length == 0 ? " " : Text, FontSize, false, availableSize, new Thickness(p.Left + b.Left + 12, p.Top + b.Top + 6, p.Right + b.Right + 12, p.Bottom + b.Bottom + 6));
         }
     }
 }

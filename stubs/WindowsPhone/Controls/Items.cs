@@ -33,7 +33,6 @@ namespace System.Windows.Controls
         public DependencyObject ContainerFromIndex(int index) { return index >= 0 && index < owner.Containers.Count ? owner.Containers[index] : null; }
         public DependencyObject ContainerFromItem(object item) { int i = owner.Items.IndexOf(item); return ContainerFromIndex(i); }
         public int IndexFromContainer(DependencyObject container) { return owner.Containers.IndexOf(container); }
-        public object ItemFromContainer(DependencyObject container) { int i = IndexFromContainer(container); return i >= 0 ? owner.Items[i] : DependencyProperty.UnsetValue; }
     }
 
     [ContentProperty("Items")]
@@ -43,7 +42,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register("ItemTemplate", typeof(DataTemplate), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).Regenerate()));
         public static readonly DependencyProperty ItemsPanelProperty = DependencyProperty.Register("ItemsPanel", typeof(ItemsPanelTemplate), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).NewPanel()));
         public static readonly DependencyProperty ItemContainerStyleProperty = DependencyProperty.Register("ItemContainerStyle", typeof(Style), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).Regenerate()));
-        public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.Register("DisplayMemberPath", typeof(string), typeof(ItemsControl), null);
 
         readonly ItemCollection items = new ItemCollection();
         internal readonly List<DependencyObject> Containers = new List<DependencyObject>();
@@ -58,7 +56,6 @@ namespace System.Windows.Controls
         public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
         public ItemsPanelTemplate ItemsPanel { get { return (ItemsPanelTemplate)GetValue(ItemsPanelProperty); } set { SetValue(ItemsPanelProperty, value); } }
         public Style ItemContainerStyle { get { return (Style)GetValue(ItemContainerStyleProperty); } set { SetValue(ItemContainerStyleProperty, value); } }
-        public string DisplayMemberPath { get { return (string)GetValue(DisplayMemberPathProperty); } set { SetValue(DisplayMemberPathProperty, value); } }
         public ItemContainerGenerator ItemContainerGenerator { get { return generator ?? (generator = new ItemContainerGenerator(this)); } }
 
         public static ItemsControl ItemsControlFromItemContainer(DependencyObject container)
@@ -200,8 +197,6 @@ namespace System.Windows.Controls
 
     public partial class ListBox : Selector
     {
-        public static readonly DependencyProperty SelectionModeProperty = DependencyProperty.Register("SelectionMode", typeof(SelectionMode), typeof(ListBox), null);
-        public SelectionMode SelectionMode { get { return (SelectionMode)GetValue(SelectionModeProperty); } set { SetValue(SelectionModeProperty, value); } }
 
         protected override DependencyObject GetContainerForItemOverride() { return new ListBoxItem(); }
         protected override bool IsItemItsOwnContainerOverride(object item) { return item is ListBoxItem; }
@@ -211,18 +206,6 @@ namespace System.Windows.Controls
             var sv = new ScrollViewer { TemplatedParent = this };
             sv.Content = new ItemsPresenter { TemplatedParent = this };
             return sv;
-        }
-
-        public void ScrollIntoView(object item)
-        {
-            var c = ItemContainerGenerator.ContainerFromItem(item) as UIElement;
-            ScrollViewer sv = null;
-            for (var e = c; e != null && e != this; e = e.VisualParent) if (e is ScrollViewer) { sv = (ScrollViewer)e; break; }
-            if (c == null || sv == null) return;
-            UpdateLayout();
-            var y = c.ScreenOffset().Y - sv.ScreenOffset().Y + sv.VerticalOffset;
-            if (y < sv.VerticalOffset) sv.ScrollToVerticalOffset(y);
-            else if (y + c.RenderSize.Height > sv.VerticalOffset + sv.ViewportHeight) sv.ScrollToVerticalOffset(y + c.RenderSize.Height - sv.ViewportHeight);
         }
     }
 

@@ -71,31 +71,6 @@ namespace System.Windows.Controls
         }
     }
 
-    public partial class Canvas : Panel
-    {
-        public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), null);
-        public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), null);
-        public static readonly DependencyProperty ZIndexProperty = DependencyProperty.RegisterAttached("ZIndex", typeof(int), typeof(Canvas), null);
-        public static double GetLeft(UIElement e) { return (double)e.GetValue(LeftProperty); }
-        public static void SetLeft(UIElement e, double v) { e.SetValue(LeftProperty, v); }
-        public static double GetTop(UIElement e) { return (double)e.GetValue(TopProperty); }
-        public static void SetTop(UIElement e, double v) { e.SetValue(TopProperty, v); }
-        public static int GetZIndex(UIElement e) { return (int)e.GetValue(ZIndexProperty); }
-        public static void SetZIndex(UIElement e, int v) { e.SetValue(ZIndexProperty, v); }
-
-        protected override Size MeasureOverride(Size availableSize)
-        {
-            foreach (var e in Children) e.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            return new Size();
-        }
-
-        protected override Size ArrangeOverride(Size finalSize)
-        {
-            foreach (var e in Children) e.Arrange(new Rect(GetLeft(e), GetTop(e), e.DesiredSize.Width, e.DesiredSize.Height));
-            return finalSize;
-        }
-    }
-
     public abstract class DefinitionBase : DependencyObject
     {
         internal double Size, Offset;
@@ -298,7 +273,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBlock), new PropertyMetadata(""));
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(TextBlock), new PropertyMetadata(20.0));
         public static readonly DependencyProperty FontFamilyProperty = DependencyProperty.Register("FontFamily", typeof(FontFamily), typeof(TextBlock), null);
-        public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Register("FontWeight", typeof(FontWeight), typeof(TextBlock), new PropertyMetadata(FontWeights.Normal));
         public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(Brush), typeof(TextBlock), null);
         public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment), typeof(TextBlock), new PropertyMetadata(TextAlignment.Left));
         public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(TextBlock), new PropertyMetadata(TextWrapping.NoWrap));
@@ -306,7 +280,6 @@ namespace System.Windows.Controls
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
         public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
         public FontFamily FontFamily { get { return (FontFamily)GetValue(FontFamilyProperty); } set { SetValue(FontFamilyProperty, value); } }
-        public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
         public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
@@ -335,13 +308,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty StretchProperty = DependencyProperty.Register("Stretch", typeof(Stretch), typeof(Image), new PropertyMetadata(Stretch.Uniform));
         public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
-        public event EventHandler<RoutedEventArgs> ImageOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
         protected override Size MeasureOverride(Size availableSize) { return new Size(); }
     }
-}
-
-namespace System.Windows
-{
-    public class ExceptionRoutedEventArgs : RoutedEventArgs { public Exception ErrorException { get; internal set; } }
 }

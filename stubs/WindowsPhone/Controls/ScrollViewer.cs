@@ -46,7 +46,7 @@ namespace System.Windows.Controls
             if ((double)GetValue(dp) == v) return;
             VisualStateManager.GoToState(this, "Scrolling", true);
             SetLocal(dp, v);
-            InvalidateArrange();
+            InvalidateMeasure();
             if (settle == null)
             {
                 settle = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(300) };

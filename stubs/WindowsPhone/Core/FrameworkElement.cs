@@ -68,7 +68,6 @@ namespace System.Windows
 
         public event RoutedEventHandler Loaded, Unloaded;
         public event SizeChangedEventHandler SizeChanged;
-        public event EventHandler LayoutUpdated;
 
         internal void RaiseLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this }); }
         internal void RaiseUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this }); }
@@ -78,7 +77,6 @@ namespace System.Windows
             SetLocal(ActualHeightProperty, RenderSize.Height);
             if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs(old, RenderSize) { OriginalSource = this });
         }
-        internal void RaiseLayoutUpdated() { if (LayoutUpdated != null) LayoutUpdated(this, EventArgs.Empty); }
 
         // Logical parent: set by the content, child and children properties that take this element.
         internal void SetLogicalParent(FrameworkElement p)

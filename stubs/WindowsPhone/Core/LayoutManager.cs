@@ -63,7 +63,6 @@ namespace System.Windows
                     foreach (var fe in loaded) fe.RaiseLoaded();
                     if (changed.Length == 0 && loaded.Count == 0) break;
                 }
-                foreach (var r in Roots.ToArray()) { var fe = r as FrameworkElement; if (fe != null) fe.RaiseLayoutUpdated(); }
             }
             finally { running = false; }
         }

@@ -22,15 +22,11 @@ namespace System.Windows
 
         public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), null);
         public static readonly DependencyProperty IsHitTestVisibleProperty = DependencyProperty.Register("IsHitTestVisible", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
-        public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
         public static readonly DependencyProperty CacheModeProperty = DependencyProperty.Register("CacheMode", typeof(CacheMode), typeof(UIElement), null);
-        public static readonly DependencyProperty RenderTransformProperty = DependencyProperty.Register("RenderTransform", typeof(Transform), typeof(UIElement), null);
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
         public bool IsHitTestVisible { get { return (bool)GetValue(IsHitTestVisibleProperty); } set { SetValue(IsHitTestVisibleProperty, value); } }
-        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public CacheMode CacheMode { get { return (CacheMode)GetValue(CacheModeProperty); } set { SetValue(CacheModeProperty, value); } }
-        public Transform RenderTransform { get { return (Transform)GetValue(RenderTransformProperty); } set { SetValue(RenderTransformProperty, value); } }
 
         internal void AddVisualChild(UIElement child) { InsertVisualChild(VisualChildren == null ? 0 : VisualChildren.Count, child); }
 
@@ -121,7 +117,6 @@ namespace System.Windows
         }
 
         public void InvalidateMeasure() { MeasureDirty = true; LayoutManager.Invalidate(); }
-        public void InvalidateArrange() { LayoutManager.Invalidate(); }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 
         internal override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -140,15 +135,8 @@ namespace System.Windows
 
         internal Rect ScreenBounds() { var p = ScreenOffset(); return new Rect(p.X, p.Y, RenderSize.Width, RenderSize.Height); }
 
-        public GeneralTransform TransformToVisual(UIElement visual)
-        {
-            var a = ScreenOffset(); var b = visual != null ? visual.ScreenOffset() : new Point();
-            return new TranslateTransform { X = a.X - b.X, Y = a.Y - b.Y };
-        }
-
         // ---- input ----
         public event MouseButtonEventHandler MouseLeftButtonDown, MouseLeftButtonUp;
-        public event MouseEventHandler MouseMove, MouseEnter, MouseLeave;
         public event EventHandler<GestureEventArgs> Tap, DoubleTap, Hold;
         public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
@@ -178,7 +166,6 @@ namespace System.Windows
             {
                 case InputKind.MouseLeftButtonDown: if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, (MouseButtonEventArgs)e); break;
                 case InputKind.MouseLeftButtonUp: if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, (MouseButtonEventArgs)e); break;
-                case InputKind.MouseMove: if (MouseMove != null) MouseMove(this, (MouseEventArgs)e); break;
                 case InputKind.Tap: if (Tap != null) Tap(this, (GestureEventArgs)e); break;
                 case InputKind.DoubleTap: if (DoubleTap != null) DoubleTap(this, (GestureEventArgs)e); break;
                 case InputKind.Hold: if (Hold != null) Hold(this, (GestureEventArgs)e); break;
@@ -193,7 +180,7 @@ namespace System.Windows
         }
     }
 
-    internal enum InputKind { MouseLeftButtonDown, MouseLeftButtonUp, MouseMove, Tap, DoubleTap, Hold, ManipulationStarted, ManipulationDelta, ManipulationCompleted, KeyDown, KeyUp, GotFocus, LostFocus }
+    internal enum InputKind { MouseLeftButtonDown, MouseLeftButtonUp, Tap, DoubleTap, Hold, ManipulationStarted, ManipulationDelta, ManipulationCompleted, KeyDown, KeyUp, GotFocus, LostFocus }
 
     internal interface IHandled { bool Handled { get; } }
 }

@@ -11,7 +11,6 @@ namespace System.Windows
     public enum TextWrapping { NoWrap = 1, Wrap }
     public enum GridUnitType { Auto, Pixel, Star }
     public enum DurationType { Automatic, TimeSpan, Forever }
-    public enum FontStretch { Normal }
 
     public struct Thickness
     {
@@ -70,7 +69,6 @@ namespace System.Windows
     {
         public Rect(double x, double y, double width, double height) : this() { X = x; Y = y; Width = width; Height = height; }
         public Rect(Point location, Size size) : this(location.X, location.Y, size.Width, size.Height) { }
-        public Rect(Point a, Point b) : this(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Abs(a.X - b.X), Math.Abs(a.Y - b.Y)) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Width { get; set; }
@@ -82,11 +80,6 @@ namespace System.Windows
         public static Rect Empty { get { return new Rect { X = double.PositiveInfinity, Y = double.PositiveInfinity, Width = double.NegativeInfinity, Height = double.NegativeInfinity }; } }
         public bool IsEmpty { get { return Width < 0; } }
         public bool Contains(Point p) { return !IsEmpty && p.X >= X && p.X <= X + Width && p.Y >= Y && p.Y <= Y + Height; }
-        public void Intersect(Rect r)
-        {
-            double l = Math.Max(X, r.X), t = Math.Max(Y, r.Y), rr = Math.Min(Right, r.Right), b = Math.Min(Bottom, r.Bottom);
-            this = rr < l || b < t ? Empty : new Rect(l, t, rr - l, b - t);
-        }
     }
 
     public struct Duration
@@ -100,25 +93,6 @@ namespace System.Windows
         public TimeSpan TimeSpan { get { return ts; } }
         public static implicit operator Duration(TimeSpan t) { return new Duration(t); }
     }
-
-    public struct FontWeight
-    {
-        internal int Weight;
-        public override string ToString() { return Weight.ToString(); }
-    }
-
-    public static class FontWeights
-    {
-        static FontWeight W(int w) { return new FontWeight { Weight = w }; }
-        public static FontWeight Thin { get { return W(100); } }
-        public static FontWeight Light { get { return W(300); } }
-        public static FontWeight Normal { get { return W(400); } }
-        public static FontWeight SemiBold { get { return W(600); } }
-        public static FontWeight Bold { get { return W(700); } }
-        public static FontWeight Black { get { return W(900); } }
-    }
-
-    public struct FontStyle { }
 }
 
 namespace System.Windows.Media

@@ -20,7 +20,6 @@ namespace System.Windows
 namespace System.Windows.Data
 {
     public enum BindingMode { OneWay = 1, OneTime = 2, TwoWay = 3 }
-    public enum UpdateSourceTrigger { Default, PropertyChanged, Explicit = 3 }
 
     public interface IValueConverter
     {
@@ -39,14 +38,9 @@ namespace System.Windows.Data
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
         public object ConverterParameter { get; set; }
-        public CultureInfo ConverterCulture { get; set; }
         public object Source { get; set; }
         public string ElementName { get; set; }
         public RelativeSource RelativeSource { get; set; }
-        public UpdateSourceTrigger UpdateSourceTrigger { get; set; }
-        public object FallbackValue { get; set; }
-        public object TargetNullValue { get; set; }
-        public string StringFormat { get; set; }
     }
 
     public class BindingExpressionBase { }
@@ -78,20 +72,14 @@ namespace System.Windows.Data
         void OnTargetChanged(DependencyObject d, DependencyProperty p)
         {
             if (p == FrameworkElement.DataContextProperty && UsesDataContext && dp != FrameworkElement.DataContextProperty) Refresh();
-            else if (p == dp && !Updating && ParentBinding.Mode == BindingMode.TwoWay && Trigger == UpdateSourceTrigger.PropertyChanged) UpdateSource();
+            else if (p == dp && !Updating && ParentBinding.Mode == BindingMode.TwoWay && OnChange) UpdateSource();
         }
 
-        UpdateSourceTrigger Trigger
-        {
-            get
-            {
-                var t = ParentBinding.UpdateSourceTrigger;
-                return t == UpdateSourceTrigger.Default ? (dp == Controls.TextBox.TextProperty ? UpdateSourceTrigger.Explicit : UpdateSourceTrigger.PropertyChanged) : t;
-            }
-        }
+        // A TextBox's Text goes back to the source when the box loses focus (or on UpdateSource), others at once.
+        bool OnChange { get { return dp != Controls.TextBox.TextProperty; } }
 
-        internal void TargetChanged() { if (Trigger == UpdateSourceTrigger.PropertyChanged) UpdateSource(); }
-        internal void LostFocus() { if (ParentBinding.Mode == BindingMode.TwoWay && ParentBinding.UpdateSourceTrigger == UpdateSourceTrigger.Default) UpdateSource(); }
+        internal void TargetChanged() { if (OnChange) UpdateSource(); }
+        internal void LostFocus() { UpdateSource(); }
 
         object Root()
         {
@@ -157,12 +145,10 @@ namespace System.Windows.Data
             if (Updating) return;
             object v;
             var b = ParentBinding;
-            if (!Resolve(out v)) v = b.FallbackValue ?? DependencyProperty.UnsetValue;
+            if (!Resolve(out v)) v = DependencyProperty.UnsetValue;
             else
             {
-                if (v == null && b.TargetNullValue != null) v = b.TargetNullValue;
-                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, b.ConverterParameter, b.ConverterCulture ?? CultureInfo.CurrentCulture);
-                else if (b.StringFormat != null) v = string.Format(b.StringFormat.Contains("{") ? b.StringFormat : "{0:" + b.StringFormat + "}", v);
+                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, b.ConverterParameter, CultureInfo.CurrentCulture);
                 v = ConvertTo(v, dp.PropertyType);
             }
             if (b.Mode == BindingMode.OneTime) Unhook();
@@ -197,7 +183,7 @@ namespace System.Windows.Data
             var p = d != null ? DependencyProperty.Find(leaf.GetType(), leafName) : null;
             var pi = p == null ? leaf.GetType().GetProperty(leafName) : null;
             Type t = p != null ? p.PropertyType : pi != null ? pi.PropertyType : typeof(object);
-            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, b.ConverterParameter, b.ConverterCulture ?? CultureInfo.CurrentCulture);
+            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, b.ConverterParameter, CultureInfo.CurrentCulture);
             v = ConvertTo(v, t);
             if (v == DependencyProperty.UnsetValue) return;
             Updating = true;

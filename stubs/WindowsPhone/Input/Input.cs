@@ -43,12 +43,6 @@ namespace System.Windows.Input
         public Point Translation { get; internal set; }
     }
 
-    public sealed class ManipulationVelocities
-    {
-        public Point LinearVelocity { get; internal set; }
-        public Point ExpansionVelocity { get; internal set; }
-    }
-
     public sealed class ManipulationStartedEventArgs : RoutedEventArgs, IHandled
     {
         public bool Handled { get; set; }
@@ -64,8 +58,6 @@ namespace System.Windows.Input
         public Point ManipulationOrigin { get; internal set; }
         public ManipulationDelta DeltaManipulation { get; internal set; }
         public ManipulationDelta CumulativeManipulation { get; internal set; }
-        public ManipulationVelocities Velocities { get; internal set; }
-        public bool IsInertial { get; internal set; }
         public void Complete() { }
     }
 
@@ -75,8 +67,6 @@ namespace System.Windows.Input
         public UIElement ManipulationContainer { get; internal set; }
         public Point ManipulationOrigin { get; internal set; }
         public ManipulationDelta TotalManipulation { get; internal set; }
-        public ManipulationVelocities FinalVelocities { get; internal set; }
-        public bool IsInertial { get; internal set; }
     }
 
     public enum Key
@@ -92,7 +82,6 @@ namespace System.Windows.Input
     {
         public bool Handled { get; set; }
         public Key Key { get; internal set; }
-        public int PlatformKeyCode { get; internal set; }
     }
 
     public static class FocusManager
@@ -155,8 +144,8 @@ namespace System.Windows.Input
             var p = at ?? Center(e);
             Raise(e, InputKind.ManipulationStarted, new ManipulationStartedEventArgs { ManipulationContainer = e, ManipulationOrigin = p });
             var d = new ManipulationDelta { Scale = new Point(scale, scale), Translation = translation };
-            Raise(e, InputKind.ManipulationDelta, new ManipulationDeltaEventArgs { ManipulationContainer = e, ManipulationOrigin = p, DeltaManipulation = d, CumulativeManipulation = d, Velocities = new ManipulationVelocities() });
-            Raise(e, InputKind.ManipulationCompleted, new ManipulationCompletedEventArgs { ManipulationContainer = e, ManipulationOrigin = p, TotalManipulation = d, FinalVelocities = new ManipulationVelocities() });
+            Raise(e, InputKind.ManipulationDelta, new ManipulationDeltaEventArgs { ManipulationContainer = e, ManipulationOrigin = p, DeltaManipulation = d, CumulativeManipulation = d });
+            Raise(e, InputKind.ManipulationCompleted, new ManipulationCompletedEventArgs { ManipulationContainer = e, ManipulationOrigin = p, TotalManipulation = d });
         }
 
         public static bool Type(TextBox box, string text) { return box.Type(text); }

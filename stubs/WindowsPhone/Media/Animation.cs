@@ -11,7 +11,6 @@ using System.Windows.Threading;
 namespace System.Windows.Media.Animation
 {
     public enum ClockState { Active, Filling, Stopped }
-    public enum FillBehavior { HoldEnd, Stop }
     public enum EasingMode { EaseOut, EaseIn, EaseInOut }
 
     public interface IEasingFunction { double Ease(double normalizedTime); }
@@ -40,10 +39,6 @@ namespace System.Windows.Media.Animation
         public static readonly DependencyProperty TargetPropertyProperty = DependencyProperty.RegisterAttached("TargetProperty", typeof(PropertyPath), typeof(Timeline), null);
         internal FrameworkElement Scope;   // the element whose name scope TargetName is looked up in
         public Duration Duration { get; set; } = Duration.Automatic;
-        public TimeSpan? BeginTime { get; set; } = TimeSpan.Zero;
-        public bool AutoReverse { get; set; }
-        public FillBehavior FillBehavior { get; set; }
-        public double SpeedRatio { get; set; } = 1.0;
         public event EventHandler Completed;
         internal void RaiseCompleted() { if (Completed != null) Completed(this, EventArgs.Empty); }
         internal virtual void Apply(DependencyObject target, string targetName, PropertyPath path, FrameworkElement scope, List<Action> undo) { }
@@ -81,8 +76,7 @@ namespace System.Windows.Media.Animation
             Dispatcher.Main.Post(() =>
             {
                 if (me != run || state != ClockState.Active) return;
-                state = FillBehavior == FillBehavior.Stop ? ClockState.Stopped : ClockState.Filling;
-                if (FillBehavior == FillBehavior.Stop) Revert();
+                state = ClockState.Filling;
                 foreach (var c in children) c.RaiseCompleted();
                 RaiseCompleted();
             });
@@ -95,10 +89,6 @@ namespace System.Windows.Media.Animation
         }
 
         public void Stop() { run++; state = ClockState.Stopped; Revert(); }
-        public void Pause() { }
-        public void Resume() { }
-        public void SkipToFill() { }
-        public void Seek(TimeSpan offset) { }
 
         void Revert() { for (int i = undo.Count - 1; i >= 0; i--) undo[i](); undo.Clear(); }
     }

@@ -27,35 +27,6 @@ namespace System.Windows.Media
         public double RenderAtScale { get; set; } = 1.0;
     }
 
-    public abstract class GeneralTransform : DependencyObject
-    {
-        public Point Transform(Point point) { Point p; TryTransform(point, out p); return p; }
-        public virtual bool TryTransform(Point inPoint, out Point outPoint) { outPoint = inPoint; return true; }
-        public virtual Rect TransformBounds(Rect rect)
-        {
-            var a = Transform(new Point(rect.Left, rect.Top)); var b = Transform(new Point(rect.Right, rect.Bottom));
-            return new Rect(a, b);
-        }
-    }
-
-    public abstract class Transform : GeneralTransform { }
-
-    public sealed class TranslateTransform : Transform
-    {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public override bool TryTransform(Point p, out Point o) { o = new Point(p.X + X, p.Y + Y); return true; }
-    }
-
-    public sealed class ScaleTransform : Transform
-    {
-        public double ScaleX { get; set; } = 1.0;
-        public double ScaleY { get; set; } = 1.0;
-        public double CenterX { get; set; }
-        public double CenterY { get; set; }
-        public override bool TryTransform(Point p, out Point o) { o = new Point(CenterX + (p.X - CenterX) * ScaleX, CenterY + (p.Y - CenterY) * ScaleY); return true; }
-    }
-
     public abstract class Geometry : DependencyObject { }
 
     // Path data kept as its mini-language text; nothing is drawn.
@@ -67,13 +38,9 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Imaging
 {
-    public enum BitmapCreateOptions { None = 0, DelayCreation = 2, IgnoreImageCache = 8, BackgroundCreation = 16 }
 
     public abstract class BitmapSource : ImageSource
     {
-        public int PixelWidth { get; protected set; }
-        public int PixelHeight { get; protected set; }
-        public virtual void SetSource(System.IO.Stream streamSource) { }
     }
 
     public sealed class BitmapImage : BitmapSource
@@ -81,9 +48,6 @@ namespace System.Windows.Media.Imaging
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
         public Uri UriSource { get; set; }
-        public BitmapCreateOptions CreateOptions { get; set; }
-        public event EventHandler<RoutedEventArgs> ImageOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
     }
 }
 
@@ -94,12 +58,8 @@ namespace System.Windows.Shapes
     public abstract class Shape : FrameworkElement
     {
         public static readonly DependencyProperty FillProperty = DependencyProperty.Register("Fill", typeof(Brush), typeof(Shape), null);
-        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(Shape), null);
-        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(Shape), new PropertyMetadata(1.0));
         public static readonly DependencyProperty StretchProperty = DependencyProperty.Register("Stretch", typeof(Stretch), typeof(Shape), null);
         public Brush Fill { get { return (Brush)GetValue(FillProperty); } set { SetValue(FillProperty, value); } }
-        public Brush Stroke { get { return (Brush)GetValue(StrokeProperty); } set { SetValue(StrokeProperty, value); } }
-        public double StrokeThickness { get { return (double)GetValue(StrokeThicknessProperty); } set { SetValue(StrokeThicknessProperty, value); } }
         public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
         protected override Size MeasureOverride(Size availableSize) { return new Size(); }
     }
@@ -110,6 +70,4 @@ namespace System.Windows.Shapes
         public Geometry Data { get { return (Geometry)GetValue(DataProperty); } set { SetValue(DataProperty, value); } }
     }
 
-    public sealed class Rectangle : Shape { }
-    public sealed class Ellipse : Shape { }
 }

@@ -22,22 +22,12 @@ namespace System.Windows
         public Storyboard Storyboard { get; set; }
     }
 
-    public class VisualTransition : DependencyObject
-    {
-        public string From { get; set; }
-        public string To { get; set; }
-        public Duration GeneratedDuration { get; set; }
-        public Storyboard Storyboard { get; set; }
-    }
-
     [ContentProperty("States")]
     public sealed class VisualStateGroup : DependencyObject
     {
         readonly List<VisualState> states = new List<VisualState>();
-        readonly List<VisualTransition> transitions = new List<VisualTransition>();
         public string Name { get; set; }
         public IList States { get { return states; } }
-        public IList Transitions { get { return transitions; } }
         public VisualState CurrentState { get; internal set; }
         public event EventHandler<VisualStateChangedEventArgs> CurrentStateChanging, CurrentStateChanged;
 
