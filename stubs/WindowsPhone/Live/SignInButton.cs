@@ -1,0 +1,48 @@
+// Stand-in for the Live SDK's Microsoft.Live.Controls.SignInButton: a tap signs in at once with a Connected session.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Microsoft.Live.Controls
+{
+    public enum BrandingType { Windows, Hotmail, Messenger, Skydrive }
+
+    // Once loaded it reports that no one is signed in; a tap then signs in.
+    public partial class SignInButton : Control
+    {
+        public static readonly DependencyProperty ClientIdProperty = DependencyProperty.Register("ClientId", typeof(string), typeof(SignInButton), null);
+        public static readonly DependencyProperty ScopesProperty = DependencyProperty.Register("Scopes", typeof(string), typeof(SignInButton), null);
+        public static readonly DependencyProperty BrandingProperty = DependencyProperty.Register("Branding", typeof(BrandingType), typeof(SignInButton), null);
+        bool started;
+        TextBlock label;
+
+        public SignInButton()
+        {
+            Loaded += (s, e) =>
+            {
+                if (started) return;
+                started = true;
+                Raise(LiveConnectSessionStatus.Unknown, null);
+            };
+        }
+
+        public string ClientId { get { return (string)GetValue(ClientIdProperty); } set { SetValue(ClientIdProperty, value); } }
+        public string Scopes { get { return (string)GetValue(ScopesProperty); } set { SetValue(ScopesProperty, value); } }
+        public BrandingType Branding { get { return (BrandingType)GetValue(BrandingProperty); } set { SetValue(BrandingProperty, value); } }
+        public event EventHandler<LiveConnectSessionChangedEventArgs> SessionChanged;
+
+        internal override UIElement DefaultTemplate() { return label = new TextBlock { Text = "Sign in" }; }
+
+        protected override void OnTap(GestureEventArgs e)
+        {
+            if (label != null) label.Text = "Sign out";
+            Raise(LiveConnectSessionStatus.Connected, new LiveConnectSession());
+        }
+
+        void Raise(LiveConnectSessionStatus status, LiveConnectSession session)
+        {
+            if (SessionChanged != null) SessionChanged(this, new LiveConnectSessionChangedEventArgs(status, session));
+        }
+    }
+}
