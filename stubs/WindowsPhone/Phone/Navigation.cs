@@ -65,7 +65,6 @@ namespace System.Windows.Navigation
         public bool CanGoBack { get { return frame.CanGoBack; } }
         public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
         public JournalEntry RemoveBackEntry() { return frame.RemoveBackEntry(); }
-        public Uri CurrentSource { get { return frame.CurrentSource; } }
     }
 }
 
@@ -75,7 +74,6 @@ namespace System.Windows.Controls
     {
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
-        public string Title { get; set; }
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
         protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
@@ -114,7 +112,6 @@ namespace Microsoft.Phone.Controls
         public event NavigationFailedEventHandler NavigationFailed;
 
         public Uri CurrentSource { get; private set; }
-        public Uri Source { get { return CurrentSource; } set { Navigate(value); } }
         public bool CanGoBack { get { return journal.Count > 0; } }
         public IEnumerable<JournalEntry> BackStack { get { return journal.ToList(); } }
 
