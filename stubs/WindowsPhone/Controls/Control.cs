@@ -162,6 +162,7 @@ namespace System.Windows.Controls
         protected virtual void OnContentTemplateChanged(DataTemplate oldContentTemplate, DataTemplate newContentTemplate) { }
 
         internal override UIElement DefaultTemplate() { return new ContentPresenter { TemplatedParent = this }; }
+        internal override UIElement LogicalOnlyChild { get { return Content as UIElement; } }
 
         internal override void OnTemplateInstantiated()
         {

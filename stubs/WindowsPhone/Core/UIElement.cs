@@ -73,9 +73,13 @@ namespace System.Windows
 
         internal override void OnInheritedChanged(DependencyProperty dp, object old)
         {
-            if (VisualChildren == null) return;
-            foreach (var c in VisualChildren.ToArray()) if (c.Inheriting(dp)) c.Changed(dp, old);
+            if (VisualChildren != null) foreach (var c in VisualChildren.ToArray()) if (c.Inheriting(dp)) c.Changed(dp, old);
+            var l = LogicalOnlyChild;
+            if (l != null && l.VisualParent == null && l.Inheriting(dp)) l.Changed(dp, old);
         }
+
+        // A logical child not yet in the visual tree (a ContentControl's content before its template is applied).
+        internal virtual UIElement LogicalOnlyChild { get { return null; } }
 
         // ---- layout ----
         public Size DesiredSize { get; private set; }
