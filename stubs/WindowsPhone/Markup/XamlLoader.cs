@@ -197,6 +197,7 @@ namespace System.Windows.Markup
                 if (kids.Count == 0) { Attached(obj, owner, n, pe.Value.Trim(), pe); return; }
                 MethodInfo set = owner.GetMethod("Set" + n, BindingFlags.Public | BindingFlags.Static);
                 MethodInfo get = owner.GetMethod("Get" + n, BindingFlags.Public | BindingFlags.Static);
+                if (set == null && get == null) throw new XamlParseException(Where(pe) + t.Name + " has no property " + ln);
                 object coll = get != null ? get.Invoke(null, new[] { obj }) : null;
                 foreach (var k in kids)
                 {
@@ -283,9 +284,14 @@ namespace System.Windows.Markup
                     while (s[i] == ' ') i++;
                 }
                 object val;
-                if (s[i] == '{') { i++; val = Extension(s, ref i, e); }
-                else if (s[i] == '\'') { st = ++i; i = s.IndexOf('\'', i) + 1; val = s.Substring(st, i - st - 1); }
-                else { st = i; while (s[i] != ',' && s[i] != '}') i++; val = s.Substring(st, i - st).Trim(); }
+                if (s[i] == '{' && s[i + 1] != '}') { i++; val = Extension(s, ref i, e); }
+                else if (s[i] == '\'') { st = ++i; i = s.IndexOf('\'', i) + 1; val = Value(s.Substring(st, i - st - 1), e); }
+                else
+                {
+                    st = i;
+                    for (int depth = 0; depth > 0 || (s[i] != ',' && s[i] != '}'); i++) depth += s[i] == '{' ? 1 : s[i] == '}' ? -1 : 0;
+                    val = Value(s.Substring(st, i - st).Trim(), e);
+                }
                 args.Add(new KeyValuePair<string, object>(key, val));
             }
             object first = args.Count > 0 && args[0].Key == null ? args[0].Value : null;
