@@ -63,7 +63,6 @@ namespace System.Windows
                     foreach (var fe in loaded) fe.RaiseLoaded();
                     if (changed.Length == 0 && loaded.Count == 0) break;
                 }
-                foreach (var r in Roots.ToArray()) { var fe = r as FrameworkElement; if (fe != null) fe.RaiseLayoutUpdated(); }
             }
             finally { running = false; }
         }
@@ -89,5 +88,19 @@ namespace System.Windows
             var fe = e as FrameworkElement; if (fe != null) list.Add(fe);
             if (e.VisualChildren != null) foreach (var c in e.VisualChildren.ToArray()) Collect(c, list);
         }
+    }
+}
+
+namespace WindowsPhone.Host
+{
+    using System.Windows;
+
+    // The host's (device's or test's) handle on the screen: shown roots get layout and Loaded when the queue is pumped.
+    public static class Screen
+    {
+        public static void Show(UIElement root) { LayoutManager.Show(root); }
+        public static void Hide(UIElement root) { LayoutManager.Hide(root); }
+        public static IList<UIElement> Roots { get { return LayoutManager.Roots.AsReadOnly(); } }
+        public static Size Size { get { return LayoutManager.Screen; } set { LayoutManager.Screen = value; LayoutManager.Invalidate(); } }
     }
 }
