@@ -40,16 +40,6 @@ namespace System.Windows.Navigation
 
     public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
 
-    public sealed class NavigationFailedEventArgs : EventArgs
-    {
-        internal NavigationFailedEventArgs(Uri uri, Exception ex) { Uri = uri; Exception = ex; }
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
-    }
-
-    public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
-
     public sealed class NavigationContext
     {
         internal NavigationContext(IDictionary<string, string> query) { QueryString = query; }
@@ -109,7 +99,6 @@ namespace Microsoft.Phone.Controls
 
         public event NavigatingCancelEventHandler Navigating;
         public event NavigatedEventHandler Navigated;
-        public event NavigationFailedEventHandler NavigationFailed;
 
         public Uri CurrentSource { get; private set; }
         public bool CanGoBack { get { return journal.Count > 0; } }
@@ -146,18 +135,7 @@ namespace Microsoft.Phone.Controls
             }
             Page page;
             if (back != null) { page = back.Page; journal.Remove(back); }
-            else
-            {
-                try { page = NewPage(uri); }
-                catch (Exception ex)
-                {
-                    var f = new NavigationFailedEventArgs(uri, ex);
-                    if (NavigationFailed != null) NavigationFailed(this, f);
-                    if (f.Handled) return;
-                    ExceptionDispatchInfo.Capture(ex).Throw();
-                    return;
-                }
-            }
+            else page = NewPage(uri);
             var old = Content as Page;
             if (old != null && back == null) journal.Insert(0, new JournalEntry { Source = CurrentSource, Page = old });
             page.NavigationService = service ?? (service = new NavigationService(this));
