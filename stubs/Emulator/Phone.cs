@@ -1,0 +1,222 @@
+// Stand-in for the phone's touch screen, keyboard and hardware keys: each command raises what the real input would.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Threading;
+using Microsoft.Phone.Controls;
+
+namespace Emulator
+{
+    class UsageException : Exception { public UsageException(string m) : base(m) { } }
+
+    class Phone
+    {
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        readonly Device device;
+        public PhoneApplicationFrame Frame;
+        public bool Ended;
+
+        public Phone(Device device) { this.device = device; }
+
+        DependencyObject Page { get { return Frame.Content as DependencyObject; } }
+
+        public void Run()
+        {
+            Pump();
+            Show();
+            while (!Ended)
+            {
+                string line = device.ReadLine("");
+                if (line == "" || line.StartsWith("#")) continue;
+                if (line == "quit") break;
+                try { Execute(line); }
+                catch (UsageException ex) { Console.WriteLine("! " + ex.Message); continue; }
+                catch (Exception ex)
+                {
+                    if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+                    Console.WriteLine("! " + ex.GetType().Name + ": " + ex.Message);
+                    Console.Error.WriteLine(ex);
+                }
+                Pump();
+                if (Ended) break;
+                Show();
+            }
+            Console.WriteLine("(app closed)");
+        }
+
+        // Runs the queued work and the layout until both are quiet.
+        void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                int n = Dispatcher.Main.ProcessQueue();
+                Frame.UpdateLayout();
+                if (n == 0 && Dispatcher.Main.ProcessQueue() == 0) break;
+            }
+        }
+
+        void Show()
+        {
+            Console.WriteLine("---- " + (Page == null ? "(no page)" : Frame.Source.OriginalString));
+            if (Page != null) Console.Write(Screen.Print(Page));
+            object bar = Screen.P(Page, "ApplicationBar");
+            if (bar != null && !false.Equals(Screen.P(bar, "IsVisible")))
+            {
+                string b = string.Join(" ", Bar(bar, "Buttons").Select(x => "[" + Screen.P(x, "Text") + "]"));
+                string m = string.Join(", ", Bar(bar, "MenuItems").Select(x => Screen.P(x, "Text")));
+                Console.WriteLine("appbar: " + b + (m == "" ? "" : "  menu: " + m));
+            }
+            Console.WriteLine("----");
+        }
+
+        static object[] Bar(object bar, string list) { var l = Screen.P(bar, list) as IEnumerable; return l == null ? new object[0] : l.Cast<object>().ToArray(); }
+
+        void Execute(string line)
+        {
+            string[] w = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string cmd = w[0], arg = w.Length > 1 ? w[1] : null, rest = w.Length > 2 ? w[2] : null;
+            switch (cmd)
+            {
+                case "show": return;
+                case "tap": case "check": Tap(El(arg)); return;
+                case "doubletap": { UIElement e = El(arg); Tap(e); InputHost.MouseLeftButtonDown(e); InputHost.MouseLeftButtonUp(e); InputHost.DoubleTap(e); return; }
+                case "hold": { UIElement e = El(arg); InputHost.MouseLeftButtonDown(e); InputHost.Hold(e); InputHost.MouseLeftButtonUp(e); return; }
+                case "type": TypeText(El(arg), rest ?? ""); return;
+                case "select": Select(El(arg), int.Parse(rest)); return;
+                case "focus": Focus(El(arg)); return;
+                case "blur": InputHost.Blur(); return;
+                case "scroll": Scroll(El(arg), double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return;
+                case "pinch": InputHost.Manipulate(El(arg), double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture), new Point()); return;
+                case "appbar": AppBar(line.Substring(6).Trim()); return;
+                case "menu": Menu(El(arg), rest); return;
+                case "back": Back(); return;
+                case "wait": Wait(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return;
+                default: throw new UsageException("commands: tap doubletap hold type select check appbar menu focus blur scroll pinch back wait show quit");
+            }
+        }
+
+        UIElement El(string address)
+        {
+            if (address == null) throw new UsageException("which element?");
+            var e = Screen.Find(Page, address) as UIElement;
+            if (e == null) throw new UsageException(address + " is not an element");
+            return e;
+        }
+
+        static void Tap(UIElement e) { InputHost.Touch(e); }
+
+        static void Focus(UIElement e)
+        {
+            var c = e as Control;
+            if (c == null || !InputHost.Focus(c)) throw new UsageException("cannot focus " + e.GetType().Name);
+        }
+
+        // A tap on the box focuses it; the typed text replaces its text. A trailing \n presses Enter.
+        static void TypeText(UIElement e, string text)
+        {
+            bool enter = text.EndsWith("\\n");
+            if (enter) text = text.Substring(0, text.Length - 2);
+            if (FocusManager.GetFocusedElement() != e) { Tap(e); if (FocusManager.GetFocusedElement() != e) Focus(e); }
+            if (!Screen.Has(e, "Text")) throw new UsageException(e.GetType().Name + " takes no text");
+            if (true.Equals(Screen.P(e, "IsReadOnly"))) throw new UsageException("read-only");
+            e.GetType().GetProperty("Text", typeof(string)).SetValue(e, text);
+            if (enter) { InputHost.KeyDown(e, Key.Enter); InputHost.KeyUp(e, Key.Enter); }
+        }
+
+        static void Select(UIElement e, int index)
+        {
+            object ds = Screen.P(e, "DataSource");
+            if (ds != null)
+            {
+                // A looping selector: the index-th of the data source's Items when it has them, else index steps on.
+                var items = Screen.P(ds, "Items") as IEnumerable;
+                object item = Screen.P(ds, "SelectedItem");
+                if (items != null) item = items.Cast<object>().ElementAt(index);
+                else for (int i = 0; i < index; i++) item = ds.GetType().GetMethod("GetNext").Invoke(ds, new[] { item });
+                ds.GetType().GetProperty("SelectedItem").SetValue(ds, item);
+                return;
+            }
+            PropertyInfo p = e.GetType().GetProperty("SelectedIndex");
+            if (p != null && p.CanWrite) { p.SetValue(e, index); return; }
+            IList list = Screen.Items(e);
+            e.GetType().GetProperty("SelectedItem").SetValue(e, list[index]);
+        }
+
+        static void Scroll(UIElement e, double offset)
+        {
+            object sv = e is ScrollViewer ? e : Descendant(e, x => x is ScrollViewer);
+            if (sv == null) throw new UsageException("nothing scrolls in " + e.GetType().Name);
+            ((ScrollViewer)sv).ScrollToVerticalOffset(offset);
+        }
+
+        static DependencyObject Descendant(DependencyObject o, Func<DependencyObject, bool> f)
+        {
+            foreach (DependencyObject c in Screen.Children(o)) { if (f(c)) return c; var d = Descendant(c, f); if (d != null) return d; }
+            return null;
+        }
+
+        void AppBar(string text)
+        {
+            object bar = Screen.P(Page, "ApplicationBar");
+            object b = bar == null ? null : Bar(bar, "Buttons").Concat(Bar(bar, "MenuItems"))
+                .FirstOrDefault(x => string.Equals((string)Screen.P(x, "Text"), text, StringComparison.OrdinalIgnoreCase));
+            if (b == null) throw new UsageException("no app bar button or menu item " + text);
+            if (false.Equals(Screen.P(b, "IsEnabled"))) throw new UsageException(text + " is disabled");
+            RaiseClick(b);
+        }
+
+        // The context menu of an element (or of one inside it) opens on Hold; the tap on an item clicks it.
+        void Menu(UIElement e, string header)
+        {
+            Type svc = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Microsoft.Phone.Controls.ContextMenuService")).FirstOrDefault(t => t != null);
+            if (svc == null) throw new UsageException("no context menus");
+            MethodInfo get = svc.GetMethod("GetContextMenu");
+            DependencyObject owner = e, menu = (DependencyObject)get.Invoke(null, new object[] { e });
+            if (menu == null) { owner = Descendant(e, x => get.Invoke(null, new object[] { x }) != null); menu = owner == null ? null : (DependencyObject)get.Invoke(null, new object[] { owner }); }
+            if (menu == null) throw new UsageException("no context menu on " + e.GetType().Name);
+            InputHost.MouseLeftButtonDown((UIElement)owner); InputHost.Hold((UIElement)owner); InputHost.MouseLeftButtonUp((UIElement)owner);
+            Pump();
+            object item = Screen.Items(menu).Cast<object>().FirstOrDefault(x => string.Equals(Screen.P(x, "Header") as string, header, StringComparison.OrdinalIgnoreCase));
+            if (item == null) throw new UsageException("menu items: " + string.Join(", ", Screen.Items(menu).Cast<object>().Select(x => Screen.P(x, "Header"))));
+            RaiseClick(item);
+        }
+
+        // Clicks a button-like object through its own OnClick when it has one, else raises its Click event.
+        static void RaiseClick(object o)
+        {
+            MethodInfo on = o.GetType().GetMethod("OnClick", All, null, Type.EmptyTypes, null);
+            if (on != null) { on.Invoke(o, null); return; }
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var d = t.GetField("Click", All | BindingFlags.DeclaredOnly)?.GetValue(o) as Delegate;
+                if (d == null) continue;
+                Type a = d.GetType().GetMethod("Invoke").GetParameters()[1].ParameterType;
+                d.DynamicInvoke(o, a == typeof(EventArgs) ? EventArgs.Empty : Activator.CreateInstance(a, true));
+                return;
+            }
+        }
+
+        // The hardware Back key: the page may cancel it; else the frame goes back, or the app is left.
+        void Back()
+        {
+            var page = Frame.Content as PhoneApplicationPage;
+            var args = new CancelEventArgs();
+            if (page != null) typeof(PhoneApplicationPage).GetMethod("OnBackKeyPress", All).Invoke(page, new object[] { args });
+            if (args.Cancel) return;
+            if (Frame.CanGoBack) Frame.GoBack();
+            else { Console.WriteLine("(back: left the app)"); Ended = true; }
+        }
+
+        void Wait(double seconds)
+        {
+            Dispatcher.Main.WaitAndProcess(TimeSpan.FromMilliseconds(Math.Min(seconds * 1000, 500)));
+            Dispatcher.Main.AdvanceTime(TimeSpan.FromSeconds(seconds));
+        }
+    }
+}
