@@ -1,4 +1,4 @@
-// Stand-in for the phone's screen dialogs and launchers: message boxes, prompts and the photo chooser ask on the console.
+// Stand-in for the phone's screen dialogs and launchers: message boxes, prompts and the photo chooser ask the user.
 using System;
 using System.IO;
 using System.Windows;
@@ -8,20 +8,9 @@ namespace Emulator
 {
     class Device : IPhoneDevice
     {
-        readonly TextReader input;
-        readonly bool echo;
+        readonly Phone phone;
 
-        public Device(TextReader input, bool echo) { this.input = input; this.echo = echo; }
-
-        // The next line of input; the end of input ends the run.
-        public string ReadLine(string prompt)
-        {
-            if (!echo) Console.Write(prompt + "> ");
-            string line = input.ReadLine();
-            if (line == null) { Console.WriteLine("(end of input)"); Console.Out.Flush(); Environment.Exit(0); }
-            if (echo) Console.WriteLine(prompt + "> " + line);
-            return line.Trim();
-        }
+        public Device(Phone phone) { this.phone = phone; }
 
         public MessageBoxResult ShowMessageBox(string caption, string text, MessageBoxButton button)
         {
@@ -31,7 +20,7 @@ namespace Emulator
             Console.WriteLine(cancel ? "  [ok] [cancel]" : "  [ok]");
             while (true)
             {
-                string a = ReadLine("ok/cancel").ToLowerInvariant();
+                string a = phone.Ask("ok/cancel").ToLowerInvariant();
                 if (a == "ok") return MessageBoxResult.OK;
                 if (a == "cancel" || a == "back") return cancel ? MessageBoxResult.Cancel : MessageBoxResult.None;
             }
@@ -40,7 +29,7 @@ namespace Emulator
         public string ShowInputPrompt(string title, string message)
         {
             Console.WriteLine("[input prompt] " + title + (string.IsNullOrEmpty(message) ? "" : ": " + message));
-            string a = ReadLine("text or cancel");
+            string a = phone.Ask("text or cancel");
             return a == "cancel" ? null : a;
         }
 
@@ -49,7 +38,7 @@ namespace Emulator
             Console.WriteLine("[photo chooser] the path of an image file, or cancel");
             while (true)
             {
-                string a = ReadLine("path or cancel");
+                string a = phone.Ask("path or cancel");
                 if (a == "cancel") return null;
                 if (File.Exists(a)) return Path.GetFullPath(a);
                 Console.WriteLine("  no such file: " + a);

@@ -1,6 +1,10 @@
 // Stand-in for the phone's touch screen, keyboard and hardware keys: each command raises what the real input would.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -9,46 +13,122 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
+using System.Xml.Linq;
 using Microsoft.Phone.Controls;
+using WindowsPhone.Host;
 
 namespace Emulator
 {
     class UsageException : Exception { public UsageException(string m) : base(m) { } }
 
-    class Phone
+    // The device: starts an app, runs commands on it and prints the screen after each. Console and library (tests) alike.
+    public class Phone
     {
         const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-        readonly Device device;
-        public PhoneApplicationFrame Frame;
-        public bool Ended;
+        readonly Queue<string> answers = new Queue<string>();
+        readonly StringBuilder printed = new StringBuilder();
+        TextReader input;
+        bool echo;
 
-        public Phone(Device device) { this.device = device; }
+        public PhoneApplicationFrame Frame { get; private set; }
+        public bool Exited { get; private set; }
+        // Everything the device and the app printed since the start.
+        public string Printed { get { return printed.ToString(); } }
 
-        DependencyObject Page { get { return Frame.Content as DependencyObject; } }
-
-        public void Run()
+        // Creates the app's App in the phone's culture, shows its frame on the manifest's start page and prints the screen.
+        // With input null (a test), dialogs take the queued answers and throw when there is none.
+        public static Phone Start(Assembly app, string culture = "en-US", bool reset = false, TextReader input = null)
         {
-            Pump();
-            Show();
-            while (!Ended)
+            var ci = new CultureInfo(culture);
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = ci;
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = ci;
+            var phone = new Phone { input = input, echo = input != null && Console.IsInputRedirected };
+            phone.Run(() =>
             {
-                string line = device.ReadLine("");
-                if (line == "" || line.StartsWith("#")) continue;
-                if (line == "quit") break;
-                try { Execute(line); }
-                catch (UsageException ex) { Console.WriteLine("! " + ex.Message); continue; }
+                PhoneHost.Device = new Device(phone);
+                if (reset) PhoneHost.ResetStore();
+                Type appType = app.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
+                    .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
+                if (appType == null) throw new UsageException("no Application class in " + app.GetName().Name);
+                Dispatcher.Main.Attach();
+                var a = (Application)Activator.CreateInstance(appType);
+                a.Exit += (s, e) => phone.Exited = true;
+                PropertyInfo rf = appType.GetProperty("RootFrame", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+                phone.Frame = (rf != null ? rf.GetValue(null) : null) as PhoneApplicationFrame ?? a.RootVisual as PhoneApplicationFrame;
+                if (phone.Frame == null) { phone.Frame = new PhoneApplicationFrame(); a.RootVisual = phone.Frame; }
+                phone.Frame.Navigate(new Uri("/" + StartPage(app), UriKind.Relative));
+            });
+            return phone;
+        }
+
+        // DefaultTask NavigationPage of Properties/WMAppManifest.xml, embedded or beside the project.
+        static string StartPage(Assembly asm)
+        {
+            string name = asm.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("WMAppManifest.xml", StringComparison.OrdinalIgnoreCase));
+            XDocument doc = null;
+            if (name != null) using (Stream s = asm.GetManifestResourceStream(name)) doc = XDocument.Load(s);
+            for (var dir = new FileInfo(asm.Location).Directory; doc == null && dir != null; dir = dir.Parent)
+            {
+                string f = Path.Combine(dir.FullName, "Properties", "WMAppManifest.xml");
+                if (File.Exists(f)) doc = XDocument.Load(f);
+            }
+            XElement task = doc == null ? null : doc.Descendants().FirstOrDefault(e => e.Name.LocalName == "DefaultTask");
+            string page = task == null ? null : (string)task.Attribute("NavigationPage");
+            return string.IsNullOrEmpty(page) ? "MainPage.xaml" : page.TrimStart('/');
+        }
+
+        // Queues the answer to a coming message box, prompt or photo chooser.
+        public void Answer(string answer) { answers.Enqueue(answer); }
+
+        // Runs one command and returns what it printed: the app's output, dialogs and the screen.
+        public string Do(string command)
+        {
+            return Run(() => Execute(command.Trim()));
+        }
+
+        public DependencyObject Find(string address) { return Screen.Find(Page, address); }
+
+        // The next answer: queued, else a line of input (its end ends the run).
+        internal string Ask(string prompt)
+        {
+            string line;
+            if (answers.Count > 0) { line = answers.Dequeue(); Console.WriteLine(prompt + "> " + line); return line.Trim(); }
+            if (input == null) throw new InvalidOperationException("the device asks (" + prompt + ") and no answer is queued");
+            if (!echo) Console.Write(prompt + "> ");
+            line = input.ReadLine();
+            if (line == null) { Console.WriteLine("(end of input)"); Console.Out.Flush(); Environment.Exit(0); }
+            if (echo) Console.WriteLine(prompt + "> " + line);
+            return line.Trim();
+        }
+
+        string Run(Action action)
+        {
+            TextWriter old = Console.Out;
+            var tee = new Tee(input != null ? old : null);
+            Console.SetOut(tee);
+            try
+            {
+                try { action(); }
+                catch (UsageException ex) { Console.WriteLine("! " + ex.Message); return tee.Text; }
                 catch (Exception ex)
                 {
                     if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
                     Console.WriteLine("! " + ex.GetType().Name + ": " + ex.Message);
                     Console.Error.WriteLine(ex);
                 }
-                Pump();
-                if (Ended) break;
-                Show();
+                if (!Exited) Pump();
+                if (Exited) Console.WriteLine("(app closed)");
+                else Show();
+                return tee.Text;
             }
-            Console.WriteLine("(app closed)");
+            finally
+            {
+                Console.SetOut(old);
+                printed.Append(tee.Text);
+            }
         }
+
+        DependencyObject Page { get { return Frame.Content as DependencyObject; } }
 
         // Runs the queued work and the layout until both are quiet.
         void Pump()
@@ -210,7 +290,7 @@ namespace Emulator
             if (page != null) typeof(PhoneApplicationPage).GetMethod("OnBackKeyPress", All).Invoke(page, new object[] { args });
             if (args.Cancel) return;
             if (Frame.CanGoBack) Frame.GoBack();
-            else { Console.WriteLine("(back: left the app)"); Ended = true; }
+            else { Console.WriteLine("(back: left the app)"); Exited = true; }
         }
 
         void Wait(double seconds)
@@ -218,5 +298,21 @@ namespace Emulator
             Dispatcher.Main.WaitAndProcess(TimeSpan.FromMilliseconds(Math.Min(seconds * 1000, 500)));
             Dispatcher.Main.AdvanceTime(TimeSpan.FromSeconds(seconds));
         }
+    }
+}
+
+namespace Emulator
+{
+    // Keeps what is written, and passes it on to the console when there is one.
+    class Tee : TextWriter
+    {
+        readonly StringBuilder sb = new StringBuilder();
+        readonly TextWriter echo;
+        public Tee(TextWriter echo) { this.echo = echo; }
+        public string Text { get { return sb.ToString(); } }
+        public override Encoding Encoding { get { return Encoding.UTF8; } }
+        public override void Write(char c) { sb.Append(c); if (echo != null) echo.Write(c); }
+        public override void Write(string s) { sb.Append(s); if (echo != null) echo.Write(s); }
+        public override void Flush() { if (echo != null) echo.Flush(); }
     }
 }

@@ -1,14 +1,7 @@
-// Stand-in for the phone itself: starts an app's App, shows its frame on the start page and runs the commands read from stdin.
+// Stand-in for the phone itself: the console program that starts an app on the text-mode device and feeds it stdin.
 using System;
-using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Windows;
-using System.Windows.Threading;
-using System.Xml.Linq;
-using Microsoft.Phone.Controls;
-using WindowsPhone.Host;
 
 namespace Emulator
 {
@@ -29,44 +22,14 @@ namespace Emulator
                 Console.Error.WriteLine("usage: Emulator APP.dll [--culture xx-XX] [--reset]");
                 return 2;
             }
-            var ci = new CultureInfo(culture);
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = ci;
-            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = ci;
-            var device = new Device(Console.In, Console.IsInputRedirected);
-            PhoneHost.Device = device;
-            if (reset) PhoneHost.ResetStore();
-
-            Assembly asm = Assembly.LoadFrom(Path.GetFullPath(path));
-            Type appType = asm.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
-                .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
-            if (appType == null) { Console.Error.WriteLine("no Application class in " + path); return 2; }
-            Dispatcher.Main.Attach();
-            var phone = new Phone(device);
-            Application app = (Application)Activator.CreateInstance(appType);
-            app.Exit += (s, e) => phone.Ended = true;
-            PropertyInfo rf = appType.GetProperty("RootFrame", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-            var frame = (rf != null ? rf.GetValue(null) : null) as PhoneApplicationFrame ?? app.RootVisual as PhoneApplicationFrame;
-            if (frame == null) { frame = new PhoneApplicationFrame(); app.RootVisual = frame; }
-            phone.Frame = frame;
-            frame.Navigate(new Uri("/" + StartPage(asm, path), UriKind.Relative));
-            phone.Run();
-            return 0;
-        }
-
-        // DefaultTask NavigationPage of Properties/WMAppManifest.xml, embedded or beside the project.
-        static string StartPage(Assembly asm, string path)
-        {
-            string name = asm.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("WMAppManifest.xml", StringComparison.OrdinalIgnoreCase));
-            XDocument doc = null;
-            if (name != null) using (Stream s = asm.GetManifestResourceStream(name)) doc = XDocument.Load(s);
-            for (var dir = new FileInfo(path).Directory; doc == null && dir != null; dir = dir.Parent)
+            Phone phone = Phone.Start(Assembly.LoadFrom(Path.GetFullPath(path)), culture, reset, Console.In);
+            while (!phone.Exited)
             {
-                string f = Path.Combine(dir.FullName, "Properties", "WMAppManifest.xml");
-                if (File.Exists(f)) doc = XDocument.Load(f);
+                string line = phone.Ask("");
+                if (line == "quit") break;
+                if (line != "" && !line.StartsWith("#")) phone.Do(line);
             }
-            XElement task = doc == null ? null : doc.Descendants().FirstOrDefault(e => e.Name.LocalName == "DefaultTask");
-            string page = task == null ? null : (string)task.Attribute("NavigationPage");
-            return string.IsNullOrEmpty(page) ? "MainPage.xaml" : page.TrimStart('/');
+            return 0;
         }
     }
 }
