@@ -108,15 +108,8 @@ namespace Emulator
             Console.SetOut(tee);
             try
             {
-                try { action(); }
-                catch (UsageException ex) { Console.WriteLine("! " + ex.Message); return tee.Text; }
-                catch (Exception ex)
-                {
-                    if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-                    Console.WriteLine("! " + ex.GetType().Name + ": " + ex.Message);
-                    Console.Error.WriteLine(ex);
-                }
-                if (!Exited) Pump();
+                if (Guard(action) && !Exited && Frame != null) Guard(Pump);
+                else if (!Exited) return tee.Text;
                 if (Exited) Console.WriteLine("(app closed)");
                 else Show();
                 return tee.Text;
@@ -128,7 +121,21 @@ namespace Emulator
             }
         }
 
-        DependencyObject Page { get { return Frame.Content as DependencyObject; } }
+        // Runs an action and prints its fault; false for a command the device cannot do (nothing changed).
+        static bool Guard(Action action)
+        {
+            try { action(); }
+            catch (UsageException ex) { Console.WriteLine("! " + ex.Message); return false; }
+            catch (Exception ex)
+            {
+                if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+                Console.WriteLine("! " + ex.GetType().Name + ": " + ex.Message);
+                Console.Error.WriteLine(ex);
+            }
+            return true;
+        }
+
+        DependencyObject Page { get { return Frame == null ? null : Frame.Content as DependencyObject; } }
 
         // Runs the queued work and the layout until both are quiet.
         void Pump()
@@ -143,7 +150,7 @@ namespace Emulator
 
         void Show()
         {
-            Console.WriteLine("---- " + (Page == null ? "(no page)" : Frame.Source.OriginalString));
+            Console.WriteLine("---- " + (Page == null ? "(no page)" : Frame.Source == null ? Page.GetType().Name : Frame.Source.OriginalString));
             if (Page != null) Console.Write(Screen.Print(Page));
             object bar = Screen.P(Page, "ApplicationBar");
             if (bar != null && !false.Equals(Screen.P(bar, "IsVisible")))
