@@ -64,7 +64,7 @@ namespace C1.Phone
                 throw new ArgumentNullException("value");
             }
 
-                return base.ConvertFrom(value);
+                return base.ConvertFrom(context, culture, value);
         }
 
         /// <summary>
