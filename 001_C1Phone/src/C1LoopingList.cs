@@ -39,7 +39,8 @@ namespace C1.Phone
     /// <summary>
     /// A list that loops: the item after the last is the first. It shows the selected item in the middle of its neighbours
     /// (a window of them when virtualizing, every item otherwise), and only the selected one while not expanded.
-    /// A tap on a collapsed list expands it (collapsing the other lists of its group), a tap on an item of an expanded list selects it.
+    /// A tap or a drag on a collapsed list expands it (collapsing the other lists of its group); a tap on an item of an expanded list
+    /// selects it, a drag moves the selection.
     /// </summary>
     [TemplatePart(Name = ItemsHostElementName, Type = typeof(Panel))]
     public class C1LoopingList : C1ItemsControl
@@ -56,6 +57,7 @@ namespace C1.Phone
         private readonly Dictionary<int, C1LoopingListItem> _realized = new Dictionary<int, C1LoopingListItem>();
         private Panel _host;
         private object _selectedItem;
+        private int _dragStart;
 
         public C1LoopingList()
         {
@@ -126,18 +128,39 @@ namespace C1.Phone
 
         internal void OnItemTap(C1LoopingListItem item)
         {
-            if (!IsExpanded)
+            if (IsExpanded) SelectedIndex = item.Index;
+            else Expand();
+        }
+
+        private void Expand()
+        {
+            IsExpanded = true;
+            if (GroupOwner != null)
             {
-                IsExpanded = true;
-                if (GroupOwner != null)
-                {
-                    foreach (var list in GroupOwner.Group) if (list != this) list.IsExpanded = false;
-                }
+                foreach (var list in GroupOwner.Group) if (list != this) list.IsExpanded = false;
             }
-            else
+        }
+
+        protected override void OnManipulationStarted(ManipulationStartedEventArgs e)
+        {
+            _dragStart = Math.Max(0, SelectedIndex);
+            Expand();
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// A drag moves the selection by one item per item height, looping; dragging up brings the next items.
+        /// </summary>
+        protected override void OnManipulationDelta(ManipulationDeltaEventArgs e)
+        {
+            var height = _realized.Values.Select(c => c.RenderSize.Height).FirstOrDefault(h => h > 0);
+            int count = Items.Count;
+            if (height > 0 && count > 0)
             {
-                SelectedIndex = item.Index;
+                var index = _dragStart - (int)Math.Round(e.CumulativeManipulation.Translation.Y / height);
+                SelectedIndex = (index % count + count) % count;
             }
+            e.Handled = true;
         }
 
         /// <summary>
