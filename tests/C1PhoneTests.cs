@@ -159,5 +159,156 @@ namespace MyUnits.Tests
             InputHost.Hold(list, new Point(100, 770));
             Assert.Equal(new object[] { "Item 51", "hold Item 59" }, tapped);
         }
+
+        [Fact]
+        public void ListBoxZooms()
+        {
+            var list = Show(ListBox(100));
+            bool zooming = false;
+            list.PropertyChanged += (s, e) => zooming |= e.PropertyName == "IsZooming" && list.IsZooming;
+            InputHost.Manipulate(list, 2, new Point(), new Point(240, 400));
+            Pump();
+            Assert.True(zooming);
+            Assert.False(list.IsZooming);
+            Assert.Equal(2, list.ActualZoom);
+            Assert.Equal(400, Part<ScrollViewer>(list, "ScrollViewer").VerticalOffset);
+            Assert.Equal(2, list.GetIndexAt(new Point(10, 0)));
+            Assert.Equal(3, list.GetIndexAt(new Point(10, 100)));
+            Assert.Equal(-1, list.GetIndexAt(new Point(10, -1000)));
+
+            InputHost.DoubleTap(list, new Point(240, 400));
+            Pump();
+            Assert.Equal(1, list.ActualZoom);
+            InputHost.DoubleTap(list, new Point(0, 0));
+            Pump();
+            Assert.Equal(2, list.ActualZoom);
+
+            int done = 0;
+            list.ZoomAnimation(0.5, new Point(), () => done++);
+            Pump();
+            Assert.Equal(0.5, list.ActualZoom);
+            list.BringIndexIntoView(50, Rect.Empty, () => done++);
+            Pump();
+            Assert.Equal(2, done);
+            Assert.Equal(0.5, list.ActualZoom);
+            Assert.Equal(50, list.GetIndexAt(new Point(100, 400)));
+        }
+
+        static C1TimeSelector TimeSelector(string culture, TimeSpan time)
+        {
+            return new C1TimeSelector { Language = XmlLanguage.GetLanguage(culture), SelectedTime = time };
+        }
+
+        [Fact]
+        public void TimeSelectorFollowsTheCulturesClock()
+        {
+            var us = Show(TimeSelector("en-US", new TimeSpan(13, 5, 0)));
+            var hours = Part<C1LoopingList>(us, "HoursList");
+            Assert.Equal(12, hours.Items.Count);
+            Assert.Equal("1 05 PM", Text(us));
+            Drag(hours, 2);
+            Pick(Part<C1LoopingList>(us, "AMPMList"), "AM");
+            Assert.Equal(new TimeSpan(3, 5, 0), us.SelectedTime);
+
+            var de = Show(TimeSelector("de-DE", new TimeSpan(13, 5, 0)));
+            Assert.Equal(24, Part<C1LoopingList>(de, "HoursList").Items.Count);
+            Assert.Equal("13 05", Text(de));
+            Drag(Part<C1LoopingList>(de, "MinutesList"), -10);
+            Assert.Equal(new TimeSpan(13, 55, 0), de.SelectedTime);
+        }
+
+        [Fact]
+        public void TwelveOClockShowsAsTwelve()
+        {
+            Assert.Equal("12 30 PM", Text(Show(TimeSelector("en-US", new TimeSpan(12, 30, 0)))));
+            Assert.Equal("12 00 AM", Text(Show(TimeSelector("en-US", new TimeSpan(0, 0, 0)))));
+        }
+
+        [Fact]
+        public void DateConvertersReadAndWriteInvariantDates()
+        {
+            var plain = new DateTimeTypeConverter();
+            Assert.Equal(new DateTime(2012, 3, 14), plain.ConvertFrom(null, CultureInfo.GetCultureInfo("de-DE"), "03/14/2012"));
+            Assert.Equal("03/14/2012", plain.ConvertTo(null, null, new DateTime(2012, 3, 14), typeof(string)));
+            Assert.Equal("", plain.ConvertTo(null, null, null, typeof(string)));
+            Assert.Null(plain.ConvertFrom(null, null, ""));
+
+            var nullable = new NullableDateTimeConverter();
+            Assert.Equal(new DateTime(2012, 3, 14), nullable.ConvertFrom(null, null, "03/14/2012"));
+            Assert.Null(nullable.ConvertFrom(null, null, ""));
+            Assert.Null(nullable.ConvertFrom(null, null, null));
+            Assert.Equal("03/14/2012", nullable.ConvertTo(null, null, new DateTime(2012, 3, 14), typeof(string)));
+            Assert.Throws<NotSupportedException>(() => nullable.ConvertFrom(null, null, 5));
+        }
+
+        [Fact]
+        public void DaysFollowTheMonthAndYear()
+        {
+            var selector = Show(DateSelector("en-US", new DateTime(2024, 2, 29)));
+            var days = Part<C1LoopingList>(selector, "DaysList");
+            Drag(Part<C1LoopingList>(selector, "YearsList"), -1);
+            Assert.Equal(new DateTime(2023, 2, 28), selector.SelectedDate);
+            Assert.Equal(28, days.Items.Count);
+            Drag(Part<C1LoopingList>(selector, "MonthsList"), 1);
+            Assert.Equal(new DateTime(2023, 3, 28), selector.SelectedDate);
+            Assert.Equal(31, days.Items.Count);
+
+            selector.SelectedDate = new DateTime(2024, 1, 31);
+            selector.SelectedDate = new DateTime(2024, 2, 15);
+            Assert.Equal(new DateTime(2024, 2, 15), selector.SelectedDate);
+            Assert.Equal(29, days.Items.Count);
+            Assert.Equal(14, days.SelectedIndex);
+        }
+
+        [Fact]
+        public void ListsFollowTheCulturesDateOrderAndNames()
+        {
+            Func<C1DateSelector, string> order = d => string.Join(",", new[] { "YearsList", "MonthsList", "DaysList" }.OrderBy(n => Grid.GetColumn(Part<C1LoopingList>(d, n))));
+            var de = Show(DateSelector("de-DE", new DateTime(2024, 2, 5)));
+            Assert.Equal("DaysList,MonthsList,YearsList", order(de));
+            Assert.Equal("2024 02 Februar 05 Montag", Text(de));
+            Assert.Equal("MonthsList,DaysList,YearsList", order(Show(DateSelector("en-US", new DateTime(2024, 2, 5)))));
+            Assert.Equal("YearsList,MonthsList,DaysList", order(Show(DateSelector("ja-JP", new DateTime(2024, 2, 5)))));
+        }
+
+        [Fact]
+        public void ZoomStaysWithinItsLimits()
+        {
+            var list = Show(ListBox(100));
+            InputHost.Manipulate(list, 10, new Point(), new Point(240, 400));
+            Pump();
+            Assert.Equal(3, list.ActualZoom);
+            InputHost.Manipulate(list, 0.01, new Point(), new Point(240, 400));
+            Pump();
+            Assert.Equal(0.3, list.ActualZoom);
+            list.Zoom = new C1ZoomUnit(5);
+            Assert.Equal(3, list.ActualZoom);
+            list.MaxZoom = double.NaN;
+            Assert.Equal(5, list.ActualZoom);
+
+            list.ZoomMode = ZoomMode.Disabled;
+            InputHost.Manipulate(list, 0.5, new Point(), new Point(240, 400));
+            InputHost.DoubleTap(list);
+            Pump();
+            Assert.Equal(5, list.ActualZoom);
+        }
+
+        [Fact]
+        public void ContainersAreReusedWhenTheItemsChange()
+        {
+            var list = Show(ListBox(100));
+            var containers = new HashSet<object>();
+            int unloading = 0;
+            list.ItemContainerLoaded += (s, e) => containers.Add(s);
+            list.ItemContainerUnloading += (s, e) => unloading++;
+            var before = new HashSet<C1ListBoxItem>(Tree(list).OfType<C1ListBoxItem>());
+            list.ItemsSource = Enumerable.Range(0, 10).Select(i => "New " + i).ToList();
+            Pump();
+            Assert.Equal(20, unloading);
+            Assert.Equal(10, containers.Count);
+            Assert.True(containers.All(c => before.Contains((C1ListBoxItem)c)));
+            Assert.Equal("New 0", Text(Tree(list).OfType<C1ListBoxItem>().First(i => (string)i.Content == "New 0")));
+            Assert.Equal(-1, list.GetIndexAt(new Point(10, 10 * 80 + 1)));
+        }
     }
 }

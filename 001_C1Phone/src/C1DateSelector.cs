@@ -428,9 +428,13 @@ namespace C1.Phone
 			else if (daysInMonth < _daysSource.Count)
 			{
                 // The selection is clamped before items are removed, so it never points past the
-                // shortened list. A day index of 30 becomes 27 for a 28-day month.
+                // shortened list. A day index of 30 becomes 27 for a 28-day month. The clamp is not a
+                // user's choice, so it does not write back into SelectedDate.
+                bool updating = _updatingSelection;
+                _updatingSelection = true;
                 if (_elementDaysList != null)
 				    _elementDaysList.SelectedIndex = Math.Min(_elementDaysList.SelectedIndex, daysInMonth - 1);
+                _updatingSelection = updating;
 				for (int i = _daysSource.Count; i > daysInMonth; i--)
 					_daysSource.RemoveAt(i - 1);
 			}

@@ -434,10 +434,9 @@ namespace C1.Phone
                 // "N0" prints the plain number.
                 string hourNumberFormat = this.Culture.DateTimeFormat.ShortTimePattern.ToUpperInvariant().Contains("HH") ? "D2" : "N0";
 
-                // Twelve items for 0-11 in 12-hour mode; item 0 matches the hour index set for 12
-                // o'clock.
+                // Twelve items in 12-hour mode; item 0, the hour index set for 12 o'clock, shows 12.
                 this._elementHoursList.ItemsSource = Enumerable.Range(0, this.UsesTwentyFourHourClock ? 24 : 12).Select(
-                    i => new HourItem(i, hourNumberFormat));
+                    i => new HourItem(i == 0 && !this.UsesTwentyFourHourClock ? 12 : i, hourNumberFormat));
             }
         }
 
