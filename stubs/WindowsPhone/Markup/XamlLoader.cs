@@ -197,6 +197,7 @@ namespace System.Windows.Markup
                 if (kids.Count == 0) { Attached(obj, owner, n, pe.Value.Trim(), pe); return; }
                 MethodInfo set = owner.GetMethod("Set" + n, BindingFlags.Public | BindingFlags.Static);
                 MethodInfo get = owner.GetMethod("Get" + n, BindingFlags.Public | BindingFlags.Static);
+                if (set == null && get == null) throw new XamlParseException(Where(pe) + t.Name + " has no property " + ln);
                 object coll = get != null ? get.Invoke(null, new[] { obj }) : null;
                 foreach (var k in kids)
                 {
@@ -283,9 +284,14 @@ namespace System.Windows.Markup
                     while (s[i] == ' ') i++;
                 }
                 object val;
-                if (s[i] == '{') { i++; val = Extension(s, ref i, e); }
-                else if (s[i] == '\'') { st = ++i; i = s.IndexOf('\'', i) + 1; val = s.Substring(st, i - st - 1); }
-                else { st = i; while (s[i] != ',' && s[i] != '}') i++; val = s.Substring(st, i - st).Trim(); }
+                if (s[i] == '{' && s[i + 1] != '}') { i++; val = Extension(s, ref i, e); }
+                else if (s[i] == '\'') { st = ++i; i = s.IndexOf('\'', i) + 1; val = Value(s.Substring(st, i - st - 1), e); }
+                else
+                {
+                    st = i;
+                    for (int depth = 0; depth > 0 || (s[i] != ',' && s[i] != '}'); i++) depth += s[i] == '{' ? 1 : s[i] == '}' ? -1 : 0;
+                    val = Value(s.Substring(st, i - st).Trim(), e);
+                }
                 args.Add(new KeyValuePair<string, object>(key, val));
             }
             object first = args.Count > 0 && args[0].Key == null ? args[0].Value : null;
@@ -376,6 +382,7 @@ namespace System.Windows.Markup
             if (t == typeof(Duration)) return s == "Automatic" ? Duration.Automatic : s == "Forever" ? Duration.Forever : new Duration(TimeSpan.Parse(s, inv));
             if (t == typeof(Media.Color)) return Color(s);
             if (t.IsAssignableFrom(typeof(Media.SolidColorBrush))) return new Media.SolidColorBrush(Color(s));
+            if (t.IsAssignableFrom(typeof(Media.PathGeometry))) return new Media.PathGeometry { Figures = s };
             Type image = typeof(XamlLoader).Assembly.GetType("System.Windows.Media.Imaging.BitmapImage");
             if (image != null && t.IsAssignableFrom(image)) return Activator.CreateInstance(image, new Uri(s, UriKind.RelativeOrAbsolute));
             if (t.FullName == "System.Windows.Input.InputScope")
@@ -394,7 +401,12 @@ namespace System.Windows.Markup
 
         static Media.Color Color(string s)
         {
-            if (!s.StartsWith("#")) return (Media.Color)typeof(Media.Colors).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);
+            if (!s.StartsWith("#"))
+            {
+                PropertyInfo p = typeof(Media.Colors).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+                if (p == null) throw new XamlParseException("unknown colour " + s);
+                return (Media.Color)p.GetValue(null);
+            }
             uint v = uint.Parse(s.Substring(1), System.Globalization.NumberStyles.HexNumber);
             if (s.Length == 7) v |= 0xFF000000;
             return Media.Color.FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
