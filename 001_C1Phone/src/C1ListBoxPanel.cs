@@ -219,8 +219,8 @@ namespace C1.Phone
             var o = Owner;
             var sv = o != null ? o.ScrollViewer : null;
             if (sv == null) return new Size();
-            var vw = sv.ViewportWidth > 0 ? sv.ViewportWidth : !double.IsInfinity(availableSize.Width) ? availableSize.Width : LayoutRoot(sv).Width;
-            var vh = sv.ViewportHeight > 0 ? sv.ViewportHeight : !double.IsInfinity(availableSize.Height) ? availableSize.Height : LayoutRoot(sv).Height;
+            var vw = sv.ViewportWidth > 0 ? sv.ViewportWidth : !double.IsInfinity(availableSize.Width) ? availableSize.Width : ActualSize(sv).Width;
+            var vh = sv.ViewportHeight > 0 ? sv.ViewportHeight : !double.IsInfinity(availableSize.Height) ? availableSize.Height : ActualSize(sv).Height;
             if (vw != _viewport.Width || vh != _viewport.Height)
             {
                 _viewport = new Size(vw, vh);
@@ -260,7 +260,7 @@ namespace C1.Phone
             return FlowsDown ? new Size(size.Width * zoom, count * size.Height * zoom) : new Size(count * size.Width * zoom, size.Height * zoom);
         }
 
-        private static Size LayoutRoot(FrameworkElement e)
+        private static Size ActualSize(FrameworkElement e)
         {
             return new Size(e.ActualWidth, e.ActualHeight);
         }
