@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -15,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Controls.Primitives;
 using WindowsPhone.Host;
 
 namespace Emulator
@@ -24,7 +24,6 @@ namespace Emulator
     // The device: starts an app, runs commands on it and prints the screen after each. Console and library (tests) alike.
     public class Phone
     {
-        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
         readonly Queue<string> answers = new Queue<string>();
         readonly StringBuilder printed = new StringBuilder();
         TextReader input;
@@ -36,29 +35,26 @@ namespace Emulator
         public string Printed { get { return printed.ToString(); } }
 
         // Creates the app's App in the phone's culture, shows its frame on the manifest's start page and prints the screen.
-        // With input null (a test), dialogs take the queued answers and throw when there is none.
-        public static Phone Start(Assembly app, string culture = "en-US", bool reset = false, TextReader input = null)
+        // Without input (a test), dialogs take the queued answers (Answer) and throw when there is none.
+        public Phone(TextReader input = null) { this.input = input; echo = input != null && Console.IsInputRedirected; }
+
+        public string Start(Assembly app, string culture = "en-US", bool reset = false)
         {
             var ci = new CultureInfo(culture);
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = ci;
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = ci;
-            var phone = new Phone { input = input, echo = input != null && Console.IsInputRedirected };
-            phone.Run(() =>
+            return Run(() =>
             {
-                PhoneHost.Device = new Device(phone);
+                PhoneHost.Device = new Device(this);
                 if (reset) PhoneHost.ResetStore();
                 Type appType = app.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                     .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
                 if (appType == null) throw new UsageException("no Application class in " + app.GetName().Name);
                 Dispatcher.Main.Attach();
                 var a = (Application)Activator.CreateInstance(appType);
-                a.Exit += (s, e) => phone.Exited = true;
-                PropertyInfo rf = appType.GetProperty("RootFrame", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-                phone.Frame = (rf != null ? rf.GetValue(null) : null) as PhoneApplicationFrame ?? a.RootVisual as PhoneApplicationFrame;
-                if (phone.Frame == null) { phone.Frame = new PhoneApplicationFrame(); a.RootVisual = phone.Frame; }
-                phone.Frame.Navigate(new Uri("/" + StartPage(app), UriKind.Relative));
+                a.Exit += (s, e) => Exited = true;
+                Frame = PhoneUI.Start(a, new Uri("/" + StartPage(app), UriKind.Relative));
             });
-            return phone;
         }
 
         // DefaultTask NavigationPage of Properties/WMAppManifest.xml, embedded or beside the project.
@@ -150,7 +146,7 @@ namespace Emulator
 
         void Show()
         {
-            Console.WriteLine("---- " + (Page == null ? "(no page)" : Frame.Source == null ? Page.GetType().Name : Frame.Source.OriginalString));
+            Console.WriteLine("---- " + (Page == null ? "(no page)" : Frame.CurrentSource == null ? Page.GetType().Name : Frame.CurrentSource.OriginalString));
             if (Page != null) Console.Write(Screen.Print(Page));
             object bar = Screen.P(Page, "ApplicationBar");
             if (bar != null && !false.Equals(Screen.P(bar, "IsVisible")))
@@ -210,9 +206,9 @@ namespace Emulator
             bool enter = text.EndsWith("\\n");
             if (enter) text = text.Substring(0, text.Length - 2);
             if (FocusManager.GetFocusedElement() != e) { Tap(e); if (FocusManager.GetFocusedElement() != e) Focus(e); }
-            if (!Screen.Has(e, "Text")) throw new UsageException(e.GetType().Name + " takes no text");
-            if (true.Equals(Screen.P(e, "IsReadOnly"))) throw new UsageException("read-only");
-            e.GetType().GetProperty("Text", typeof(string)).SetValue(e, text);
+            var box = e as TextBox;
+            if (box == null) throw new UsageException(e.GetType().Name + " takes no text");
+            if (!InputHost.Type(box, text)) throw new UsageException("read-only");
             if (enter) { InputHost.KeyDown(e, Key.Enter); InputHost.KeyUp(e, Key.Enter); }
         }
 
@@ -225,8 +221,8 @@ namespace Emulator
                 var items = Screen.P(ds, "Items") as IEnumerable;
                 object item = Screen.P(ds, "SelectedItem");
                 if (items != null) item = items.Cast<object>().ElementAt(index);
-                else for (int i = 0; i < index; i++) item = ds.GetType().GetMethod("GetNext").Invoke(ds, new[] { item });
-                ds.GetType().GetProperty("SelectedItem").SetValue(ds, item);
+                if (items == null) PhoneUI.Spin((LoopingSelector)e, index);
+                else ds.GetType().GetProperty("SelectedItem").SetValue(ds, item);
                 return;
             }
             PropertyInfo p = e.GetType().GetProperty("SelectedIndex");
@@ -248,56 +244,22 @@ namespace Emulator
             return null;
         }
 
-        void AppBar(string text)
+        static void AppBar(string text)
         {
-            object bar = Screen.P(Page, "ApplicationBar");
-            object b = bar == null ? null : Bar(bar, "Buttons").Concat(Bar(bar, "MenuItems"))
-                .FirstOrDefault(x => string.Equals((string)Screen.P(x, "Text"), text, StringComparison.OrdinalIgnoreCase));
-            if (b == null) throw new UsageException("no app bar button or menu item " + text);
-            if (false.Equals(Screen.P(b, "IsEnabled"))) throw new UsageException(text + " is disabled");
-            RaiseClick(b);
+            if (!PhoneUI.ClickAppBar(text)) throw new UsageException("no enabled app bar button or menu item " + text);
         }
 
         // The context menu of an element (or of one inside it) opens on Hold; the tap on an item clicks it.
-        void Menu(UIElement e, string header)
+        static void Menu(UIElement e, string header)
         {
-            Type svc = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Microsoft.Phone.Controls.ContextMenuService")).FirstOrDefault(t => t != null);
-            if (svc == null) throw new UsageException("no context menus");
-            MethodInfo get = svc.GetMethod("GetContextMenu");
-            DependencyObject owner = e, menu = (DependencyObject)get.Invoke(null, new object[] { e });
-            if (menu == null) { owner = Descendant(e, x => get.Invoke(null, new object[] { x }) != null); menu = owner == null ? null : (DependencyObject)get.Invoke(null, new object[] { owner }); }
-            if (menu == null) throw new UsageException("no context menu on " + e.GetType().Name);
-            InputHost.MouseLeftButtonDown((UIElement)owner); InputHost.Hold((UIElement)owner); InputHost.MouseLeftButtonUp((UIElement)owner);
-            Pump();
-            object item = Screen.Items(menu).Cast<object>().FirstOrDefault(x => string.Equals(Screen.P(x, "Header") as string, header, StringComparison.OrdinalIgnoreCase));
-            if (item == null) throw new UsageException("menu items: " + string.Join(", ", Screen.Items(menu).Cast<object>().Select(x => Screen.P(x, "Header"))));
-            RaiseClick(item);
-        }
-
-        // Clicks a button-like object through its own OnClick when it has one, else raises its Click event.
-        static void RaiseClick(object o)
-        {
-            MethodInfo on = o.GetType().GetMethod("OnClick", All, null, Type.EmptyTypes, null);
-            if (on != null) { on.Invoke(o, null); return; }
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var d = t.GetField("Click", All | BindingFlags.DeclaredOnly)?.GetValue(o) as Delegate;
-                if (d == null) continue;
-                Type a = d.GetType().GetMethod("Invoke").GetParameters()[1].ParameterType;
-                d.DynamicInvoke(o, a == typeof(EventArgs) ? EventArgs.Empty : Activator.CreateInstance(a, true));
-                return;
-            }
+            InputHost.MouseLeftButtonDown(e); InputHost.Hold(e); InputHost.MouseLeftButtonUp(e);
+            if (!PhoneUI.ClickMenuItem(e, header)) throw new UsageException("no context menu item " + header);
         }
 
         // The hardware Back key: the page may cancel it; else the frame goes back, or the app is left.
-        void Back()
+        static void Back()
         {
-            var page = Frame.Content as PhoneApplicationPage;
-            var args = new CancelEventArgs();
-            if (page != null) typeof(PhoneApplicationPage).GetMethod("OnBackKeyPress", All).Invoke(page, new object[] { args });
-            if (args.Cancel) return;
-            if (Frame.CanGoBack) Frame.GoBack();
-            else { Console.WriteLine("(back: left the app)"); Exited = true; }
+            if (!PhoneUI.Back()) Console.WriteLine("(back: left the app)");
         }
 
         void Wait(double seconds)

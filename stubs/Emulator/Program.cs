@@ -22,7 +22,8 @@ namespace Emulator
                 Console.Error.WriteLine("usage: Emulator APP.dll [--culture xx-XX] [--reset]");
                 return 2;
             }
-            Phone phone = Phone.Start(Assembly.LoadFrom(Path.GetFullPath(path)), culture, reset, Console.In);
+            var phone = new Phone(Console.In);
+            phone.Start(Assembly.LoadFrom(Path.GetFullPath(path)), culture, reset);
             while (!phone.Exited)
             {
                 string line = phone.Ask("");

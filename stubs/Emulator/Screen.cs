@@ -49,7 +49,7 @@ namespace Emulator
         // ---- lists ----
         public static bool IsList(object o)
         {
-            return (o is ItemsControl || Has(o, "ItemsSource")) && !Is(o, "Pivot") && !Is(o, "ListPicker") && !Is(o, "ContextMenu");
+            return o is ItemsControl && !Is(o, "Pivot") && !Is(o, "ListPicker") && !Is(o, "ContextMenu");
         }
 
         public static IList Items(object list)
@@ -61,15 +61,14 @@ namespace Emulator
         // The element that shows each item: the item itself, or the topmost element whose DataContext it is.
         public static List<DependencyObject> Containers(DependencyObject list, IList items)
         {
-            var ic = list as ItemsControl;
-            if (ic != null && ic.Items.Count == items.Count) return Enumerable.Range(0, items.Count).Select(i => ic.ItemContainerGenerator.ContainerFromIndex(i)).ToList();
+            var gen = ((ItemsControl)list).ItemContainerGenerator;
             var roots = new List<DependencyObject>();
             Collect(list, items, roots);
             var used = new HashSet<DependencyObject>();
             var result = new List<DependencyObject>();
             foreach (object item in items)
             {
-                DependencyObject c = roots.FirstOrDefault(r => !used.Contains(r) && (r == item || Equals(((FrameworkElement)r).DataContext, item)));
+                DependencyObject c = gen.ContainerFromIndex(result.Count) ?? roots.FirstOrDefault(r => !used.Contains(r) && (r == item || Equals(((FrameworkElement)r).DataContext, item)));
                 if (c != null) used.Add(c);
                 result.Add(c);
             }
@@ -99,6 +98,7 @@ namespace Emulator
                 if (e == null) throw new UsageException("no element named " + name);
                 if (index >= 0)
                 {
+                    if (!IsList(e)) throw new UsageException(name + " is not a list");
                     IList items = Items(e);
                     if (index >= items.Count) throw new UsageException(name + " has " + items.Count + " items");
                     e = Containers(e, items)[index] ?? items[index] as DependencyObject;
@@ -136,7 +136,7 @@ namespace Emulator
             if (!Visible(o)) return;
             string text = Describe(o);
             string name = Name(o);
-            bool show = name != "" || text != null || depth == 0;
+            bool show = name != "" || text != null && text != "\"\"" || depth == 0;
             if (show) sb.Append(' ', depth * 2).Append((name + " " + o.GetType().Name).TrimStart()).Append(text == null ? "" : " " + text).AppendLine();
             int d = show ? depth + 1 : depth;
             if (Is(o, "Pivot"))
@@ -177,7 +177,7 @@ namespace Emulator
             if (!Visible(o)) return;
             string text = Describe(o), name = Name(o);
             if (name != "" && (text != null || o is Control)) parts.Add(name + (text == null ? "" : "=" + text));
-            else if (text != null) parts.Add(text);
+            else if (text != null && text != "\"\"") parts.Add(text);
             if (IsList(o) && !top)
             {
                 IList items = Items(o);
