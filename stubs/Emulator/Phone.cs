@@ -253,7 +253,9 @@ namespace Emulator
         static void Menu(UIElement e, string header)
         {
             InputHost.MouseLeftButtonDown(e); InputHost.Hold(e); InputHost.MouseLeftButtonUp(e);
-            if (!PhoneUI.ClickMenuItem(e, header)) throw new UsageException("no context menu item " + header);
+            ContextMenu m = PhoneUI.OpenContextMenu(e);
+            if (m == null) throw new UsageException("no context menu on " + e.GetType().Name);
+            if (!PhoneUI.ClickMenuItem(e, header)) throw new UsageException("menu items: " + string.Join(", ", m.Items.OfType<MenuItem>().Select(i => i.Header)));
         }
 
         // The hardware Back key: the page may cancel it; else the frame goes back, or the app is left.

@@ -209,10 +209,9 @@ namespace Emulator
             if (o is Image) parts.Add("<" + Text(P(P(o, "Source"), "UriSource") ?? P(o, "Source")) + ">");
             if (Is(o, "ListPicker")) parts.Add("<" + ItemText(o, P(o, "SelectedItem")) + ">");
             if (Has(o, "DataSource") && P(o, "DataSource") != null) parts.Add("<" + ItemText(o, P(P(o, "DataSource"), "SelectedItem")) + ">");
-            if (parts.Count == 0) return null;
             if (o is Control && !((Control)o).IsEnabled) parts.Add("(disabled)");
-            if (o != null && FocusManager.GetFocusedElement() == o) parts.Add("(focus)");
-            return string.Join(" ", parts);
+            if (FocusManager.GetFocusedElement() == o) parts.Add("(focus)");
+            return parts.Count == 0 ? null : string.Join(" ", parts);
         }
 
         // An item as its owner's item template shows it, else its text.
