@@ -22,7 +22,7 @@ namespace WebServices
             {
                 case "/stats/eurofxref/eurofxref-daily.xml": return (200, "text/xml", Rates());
                 case "/data/2.5/find": return Json(Find(Arg(q, "q")));
-                case "/data/2.5/forecast/daily": return Json(Forecast(q));
+                case "/data/2.5/forecast/daily": { object f = Forecast(q); return f != null ? Json(f) : (404, "application/json", "{\"cod\":\"404\",\"message\":\"city not found\"}"); }
                 case "/nearbysearch/json": return Json(Places(q, false));
                 case "/textsearch/json": return Json(Places(q, true));
                 case "/autocomplete/json": return Json(Autocomplete(q));
@@ -92,7 +92,7 @@ namespace WebServices
             string id = Arg(q, "id"), cnt = Arg(q, "cnt");
             var town = id != "" ? Tables.Towns.Where(t => t.Id.ToString() == id) : Match(Arg(q, "q"), false);
             if (!town.Any())
-                return new { cod = "200", message = 0, cnt = 0, list = new object[0] };
+                return null;
             var c = town.First();
             int n = cnt == "" ? 7 : Math.Clamp(int.Parse(cnt), 1, 16);
             double lat = Math.Abs(c.Lat);
