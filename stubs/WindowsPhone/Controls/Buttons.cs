@@ -12,6 +12,9 @@ namespace System.Windows.Controls.Primitives
 
         protected virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
 
+        // A press takes the focus, so a TextBox being edited loses it first.
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) { if (IsEnabled) Focus(); }
+
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             if (!IsEnabled) return;

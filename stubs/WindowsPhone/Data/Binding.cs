@@ -134,7 +134,7 @@ namespace System.Windows.Data
                 PropertyChangedEventHandler h = (s, e) => { if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name) Refresh(); };
                 npc.PropertyChanged += h; unhook.Add(() => npc.PropertyChanged -= h);
             }
-            var pi = o.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            var pi = o.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
             if (pi == null || pi.GetIndexParameters().Length > 0) return false;
             value = pi.GetValue(o, null);
             return true;
