@@ -189,6 +189,8 @@ namespace Emulator
             if (address == null) throw new UsageException("which element?");
             var e = Screen.Find(Page, address) as UIElement;
             if (e == null) throw new UsageException(address + " is not an element");
+            for (var u = e; u != null; u = System.Windows.Media.VisualTreeHelper.GetParent(u) as UIElement)
+                if (!u.IsHitTestVisible) throw new UsageException(address + " does not take touch");
             return e;
         }
 
