@@ -46,6 +46,7 @@ namespace Emulator
             return Run(() =>
             {
                 PhoneHost.Device = new Device(this);
+                Dispatcher.Main.Reset();
                 if (reset) PhoneHost.ResetStore();
                 Type appType = app.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                     .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();

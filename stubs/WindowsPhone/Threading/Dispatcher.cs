@@ -72,6 +72,13 @@ namespace System.Windows.Threading
             Now = end;
         }
 
+        // A new start of the phone: the work and timers left by the app that ran before are dropped.
+        public void Reset()
+        {
+            lock (queue) queue.Clear();
+            timers.Clear();
+        }
+
         internal void AddTimer(DispatcherTimer t) { if (!timers.Contains(t)) timers.Add(t); t.due = Now + t.Interval; }
         internal void RemoveTimer(DispatcherTimer t) { timers.Remove(t); }
     }
