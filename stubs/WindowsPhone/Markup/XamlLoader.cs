@@ -130,7 +130,8 @@ namespace System.Windows.Markup
             {
                 if (n != "Name") return;
                 names[v] = obj;
-                if (obj is FrameworkElement) ((FrameworkElement)obj).Name = v;
+                var np = obj.GetType().GetProperty("Name");
+                if (np != null && np.CanWrite && np.PropertyType == typeof(string)) np.SetValue(obj, v);
                 return;
             }
             if (obj is Setter && n == "Property") { ((Setter)obj).Property = FindProperty(styleTarget, v, e); return; }
