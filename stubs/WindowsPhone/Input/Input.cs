@@ -141,7 +141,9 @@ namespace System.Windows.Input
         // A pinch (scale > 1 spreads) or a drag (translation) as started, one delta and completed.
         public static void Manipulate(UIElement e, double scale, Point translation, Point? at = null)
         {
+            var b = e.ScreenBounds();
             var p = at ?? Center(e);
+            p = new Point(p.X - b.X, p.Y - b.Y);   // the origin is relative to the container
             Raise(e, InputKind.ManipulationStarted, new ManipulationStartedEventArgs { ManipulationContainer = e, ManipulationOrigin = p });
             var d = new ManipulationDelta { Scale = new Point(scale, scale), Translation = translation };
             Raise(e, InputKind.ManipulationDelta, new ManipulationDeltaEventArgs { ManipulationContainer = e, ManipulationOrigin = p, DeltaManipulation = d, CumulativeManipulation = d });
