@@ -54,35 +54,39 @@ namespace Emulator
 
         public static IList Items(object list)
         {
-            var src = P(list, "ItemsSource") as IEnumerable ?? P(list, "Items") as IEnumerable;
+            var src = P(list, "Items") as IEnumerable ?? P(list, "ItemsSource") as IEnumerable;
             return src == null ? new object[0] : src.Cast<object>().ToList();
         }
 
-        // The element that shows each item: the item itself, or the topmost element whose DataContext it is.
-        public static List<DependencyObject> Containers(DependencyObject list, IList items)
+        // The visible realized containers of a list's items, in the order shown, by item index: the generator's, else the topmost
+        // element under the list that is an item, shows one as its Content or has one as its own DataContext.
+        public static List<KeyValuePair<int, DependencyObject>> Containers(DependencyObject list, IList items)
         {
-            var gen = ((ItemsControl)list).ItemContainerGenerator;
-            var roots = new List<DependencyObject>();
-            Collect(list, items, roots);
-            var used = new HashSet<DependencyObject>();
-            var result = new List<DependencyObject>();
-            foreach (object item in items)
-            {
-                DependencyObject c = gen.ContainerFromIndex(result.Count) ?? roots.FirstOrDefault(r => !used.Contains(r) && (r == item || Equals(((FrameworkElement)r).DataContext, item)));
-                if (c != null) used.Add(c);
-                result.Add(c);
-            }
+            var result = new List<KeyValuePair<int, DependencyObject>>();
+            Collect((ItemsControl)list, list, items, result);
             return result;
         }
 
-        static void Collect(DependencyObject o, IList items, List<DependencyObject> roots)
+        static void Collect(ItemsControl list, DependencyObject o, IList items, List<KeyValuePair<int, DependencyObject>> found)
         {
-            foreach (DependencyObject c in Children(o))
+            foreach (DependencyObject c in Children(o).Where(Visible))
             {
                 var fe = c as FrameworkElement;
-                if (fe != null && (items.Contains(fe) || fe.DataContext != null && fe.DataContext != ((FrameworkElement)o).DataContext && items.Contains(fe.DataContext))) roots.Add(fe);
-                else Collect(c, items, roots);
+                int i = list.ItemContainerGenerator.IndexFromContainer(c);
+                if (i < 0 && fe != null) i = IndexOf(items, fe, found);
+                if (i < 0 && fe != null && (c is ContentControl || c is ContentPresenter)) i = IndexOf(items, P(c, "Content"), found);
+                if (i < 0 && fe != null && fe.DataContext != null && !Equals(fe.DataContext, P(o, "DataContext"))) i = IndexOf(items, fe.DataContext, found);
+                if (i >= 0) found.Add(new KeyValuePair<int, DependencyObject>(i, c));
+                else Collect(list, c, items, found);
             }
+        }
+
+        // The first index of the item not yet taken by a container.
+        static int IndexOf(IList items, object item, List<KeyValuePair<int, DependencyObject>> found)
+        {
+            if (item == null) return -1;
+            for (int i = 0; i < items.Count; i++) if (Equals(items[i], item) && !found.Any(f => f.Key == i)) return i;
+            return -1;
         }
 
         // ---- addressing: name, name[i], name[i]/name ... ----
@@ -101,7 +105,7 @@ namespace Emulator
                     if (!IsList(e)) throw new UsageException(name + " is not a list");
                     IList items = Items(e);
                     if (index >= items.Count) throw new UsageException(name + " has " + items.Count + " items");
-                    e = Containers(e, items)[index] ?? items[index] as DependencyObject;
+                    e = Containers(e, items).Where(c => c.Key == index).Select(c => c.Value).FirstOrDefault();
                     if (e == null) throw new UsageException(name + "[" + index + "] is not shown");
                 }
                 scope = e;
@@ -151,17 +155,23 @@ namespace Emulator
             foreach (DependencyObject c in Children(o)) Walk(c, d, sb);
         }
 
+        // The items in view: the visible realized containers, as shown; the count when not all are.
         static void PrintItems(DependencyObject list, int depth, StringBuilder sb)
         {
             IList items = Items(list);
-            List<DependencyObject> containers = Containers(list, items);
+            var shown = Containers(list, items);
             object selected = P(list, "SelectedItem");
-            for (int i = 0; i < items.Count && i < MaxItems; i++)
+            for (int n = 0, k = 0; k < shown.Count && n < MaxItems; n++)
             {
-                string line = containers[i] != null ? Flat(containers[i]) : Text(items[i]);
-                sb.Append(' ', depth * 2).Append(selected != null && Equals(selected, items[i]) ? "*[" : "[").Append(i).Append("] ").AppendLine(line);
+                // A run of blank containers (placeholders) takes one line.
+                int first = shown[k].Key, j = k;
+                string line = Flat(shown[k].Value);
+                while (line == "" && j + 1 < shown.Count && shown[j + 1].Key == shown[j].Key + 1 && Flat(shown[j + 1].Value) == "") j++;
+                string mark = selected != null && Equals(selected, items[first]) ? "*[" : "[";
+                sb.Append(' ', depth * 2).Append(mark).Append(first).Append(j > k ? ".." + shown[j].Key : "").Append("] ").AppendLine(line);
+                k = j + 1;
             }
-            if (items.Count > MaxItems) sb.Append(' ', depth * 2).AppendLine("(" + (items.Count - MaxItems) + " more)");
+            if (shown.Count < items.Count) sb.Append(' ', depth * 2).AppendLine("(" + items.Count + " items)");
         }
 
         // One line for a list item: its named elements and its texts.
