@@ -58,13 +58,13 @@ namespace Emulator
             return src == null ? new object[0] : src.Cast<object>().ToList();
         }
 
-        // The visible realized containers of a list's items, in the order shown, by item index: the generator's, else the topmost
+        // The visible realized containers of a list's items, top to bottom, by item index: the generator's, else the topmost
         // element under the list that is an item, shows one as its Content or has one as its own DataContext.
         public static List<KeyValuePair<int, DependencyObject>> Containers(DependencyObject list, IList items)
         {
             var result = new List<KeyValuePair<int, DependencyObject>>();
             Collect((ItemsControl)list, list, items, result);
-            return result;
+            return result.OrderBy(c => At(c.Value).Y).ThenBy(c => At(c.Value).X).ToList();
         }
 
         static void Collect(ItemsControl list, DependencyObject o, IList items, List<KeyValuePair<int, DependencyObject>> found)
@@ -80,6 +80,8 @@ namespace Emulator
                 else Collect(list, c, items, found);
             }
         }
+
+        static Point At(DependencyObject o) { var u = o as UIElement; return u == null ? new Point() : u.TransformToVisual(null).Transform(new Point()); }
 
         // The first index of the item not yet taken by a container.
         static int IndexOf(IList items, object item, List<KeyValuePair<int, DependencyObject>> found)
@@ -161,15 +163,9 @@ namespace Emulator
             IList items = Items(list);
             var shown = Containers(list, items);
             object selected = P(list, "SelectedItem");
-            for (int n = 0, k = 0; k < shown.Count && n < MaxItems; n++)
+            foreach (var c in shown.Take(MaxItems))
             {
-                // A run of blank containers (placeholders) takes one line.
-                int first = shown[k].Key, j = k;
-                string line = Flat(shown[k].Value);
-                while (line == "" && j + 1 < shown.Count && shown[j + 1].Key == shown[j].Key + 1 && Flat(shown[j + 1].Value) == "") j++;
-                string mark = selected != null && Equals(selected, items[first]) ? "*[" : "[";
-                sb.Append(' ', depth * 2).Append(mark).Append(first).Append(j > k ? ".." + shown[j].Key : "").Append("] ").AppendLine(line);
-                k = j + 1;
+                sb.Append(' ', depth * 2).Append(selected != null && Equals(selected, items[c.Key]) ? "*[" : "[").Append(c.Key).Append("] ").AppendLine(Flat(c.Value));
             }
             if (shown.Count < items.Count) sb.Append(' ', depth * 2).AppendLine("(" + items.Count + " items)");
         }
