@@ -157,17 +157,33 @@ namespace Emulator
             foreach (DependencyObject c in Children(o)) Walk(c, d, sb);
         }
 
-        // The items in view: the visible realized containers, as shown; the count when not all are.
+        // The items shown: the visible realized containers (of a virtualizing list, those in its view); the count when not all print.
         static void PrintItems(DependencyObject list, int depth, StringBuilder sb)
         {
             IList items = Items(list);
             var shown = Containers(list, items);
+            bool all = shown.Count == items.Count;
+            if (!all) shown = shown.Where(c => InView(list, c.Value)).ToList();
             object selected = P(list, "SelectedItem");
             foreach (var c in shown.Take(MaxItems))
             {
                 sb.Append(' ', depth * 2).Append(selected != null && Equals(selected, items[c.Key]) ? "*[" : "[").Append(c.Key).Append("] ").AppendLine(Flat(c.Value));
             }
-            if (shown.Count < items.Count) sb.Append(' ', depth * 2).AppendLine("(" + items.Count + " items)");
+            if (!all || shown.Count > MaxItems) sb.Append(' ', depth * 2).AppendLine("(" + items.Count + " items)");
+        }
+
+        // A virtualizing list shows the containers in the view of its scroll viewer.
+        static bool InView(DependencyObject list, DependencyObject c)
+        {
+            for (DependencyObject p = VisualTreeHelper.GetParent(c); p != null && p != list; p = VisualTreeHelper.GetParent(p))
+            {
+                var sv = p as ScrollViewer;
+                if (sv == null) continue;
+                Point a = At(c), b = At(sv);
+                Size s = ((UIElement)c).RenderSize;
+                return a.Y - b.Y < sv.ActualHeight && a.Y - b.Y + s.Height > 0 && a.X - b.X < sv.ActualWidth && a.X - b.X + s.Width > 0;
+            }
+            return true;
         }
 
         // One line for a list item: its named elements and its texts.
