@@ -64,6 +64,7 @@ namespace MyUnits.Expenses
             CategoryList.ItemsSource = GlobalVars.expenses.categories;
 
             this.DataContext = GlobalVars.curExpItem;
+            if (GlobalVars.curExpItem.photoURL != "") photoImage.Source = Helpers.LoadImage(GlobalVars.curExpItem.photoURL);
 
             if (GlobalVars.curMode == GlobalVars.PageMode.PM_EDIT)
             {

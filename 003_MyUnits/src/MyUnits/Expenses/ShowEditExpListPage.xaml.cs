@@ -134,6 +134,7 @@ namespace MyUnits.Expenses
                     // Reassigning makes the grouped list rebuild, because it does not watch the
                     // collection for changes.
                     groupListViewer.ItemsSource = GlobalVars.curExpList.items;
+                    updateSum();
                 }
                 catch (Exception)
                 {
