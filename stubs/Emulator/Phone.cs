@@ -41,6 +41,7 @@ namespace Emulator
         public string Start(Assembly app, string culture = "en-US", bool reset = false)
         {
             var ci = new CultureInfo(culture);
+            ci.NumberFormat.NumberDecimalDigits = 2; // the phone's cultures (Windows data) give "F" two decimals; ICU gives three
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = ci;
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = ci;
             return Run(() =>
