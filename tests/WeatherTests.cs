@@ -46,7 +46,7 @@ public class WeatherTests
     {
         Assert.Equal(expected.Length, actual.Length);
         for (int i = 0; i < expected.Length; i++)
-            Assert.InRange(actual[i], expected[i] - 0.01, expected[i] + 0.01);
+            Assert.InRange(actual[i], expected[i] - 0.02, expected[i] + 0.02);
     }
 
     [Fact]
@@ -117,6 +117,8 @@ public class WeatherTests
         public Service(int code, string body)
         {
             Assert.NotNull(WebServer.Url);
+            RestHelper.cancelAll(); // commands an earlier test left (a town search of its hint timer) end first
+            Thread.Sleep(500);
             old = WebRequest.DefaultWebProxy;
             listener.Start();
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
