@@ -88,6 +88,16 @@ namespace Emulator
         // ---- addressing: name, name[i], name[i]/name ... ----
         public static DependencyObject Find(DependencyObject root, string address)
         {
+            if (address.StartsWith("\"") && address.LastIndexOf('"') > 0)
+            {
+                // "TEXT" or "TEXT"[i]: the first (i-th) shown unnamed button with that text.
+                int q = address.LastIndexOf('"');
+                string text = address.Substring(1, q - 1), rest = address.Substring(q + 1);
+                DependencyObject b = Shown(root).Where(o => o is System.Windows.Controls.Primitives.ButtonBase && Name(o) == "" && Equals(P(o, "Content"), text))
+                    .ElementAtOrDefault(rest.StartsWith("[") ? int.Parse(rest.Trim('[', ']')) : 0);
+                if (b == null) throw new UsageException("no button " + address);
+                return b;
+            }
             DependencyObject scope = root;
             foreach (string seg in address.Split('/'))
             {
@@ -107,6 +117,13 @@ namespace Emulator
                 scope = e;
             }
             return scope;
+        }
+
+        static IEnumerable<DependencyObject> Shown(DependencyObject o)
+        {
+            if (!Visible(o)) yield break;
+            yield return o;
+            foreach (DependencyObject c in Children(o)) foreach (DependencyObject d in Shown(c)) yield return d;
         }
 
         static DependencyObject ByName(DependencyObject scope, string name)
