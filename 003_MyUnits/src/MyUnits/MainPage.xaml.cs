@@ -370,7 +370,7 @@ namespace MyUnits
                 currencyConverter.Visibility = Visibility.Collapsed;
                 currencyCalculator.setFlags();
                 currencyCalculator.Visibility = Visibility.Visible;
-                button.Text = App.rm.GetString("ID54");
+                button.Text = App.rm.GetString("ID4");
 
                 ApplicationBar = Resources["AppBar5_1"] as ApplicationBar;
             }
@@ -378,7 +378,7 @@ namespace MyUnits
             {
                 currencyConverter.Visibility = Visibility.Visible;
                 currencyCalculator.Visibility = Visibility.Collapsed;
-                button.Text = App.rm.GetString("ID4");
+                button.Text = App.rm.GetString("ID54");
                 // The calculator's last result, if any, becomes the converter's input when
                 // switching back.
                 if (currencyCalculator.lastRes != null)

@@ -125,7 +125,7 @@ namespace MyUnits.UnitConverter
                     {
                         // Feet must be a whole number here; "5.5" fails to parse and nothing is
                         // written.
-                        int m1 = int.Parse(inputText.Text);
+                        int m1 = int.Parse(inputText.Text, System.Globalization.NumberStyles.Number);
                         double m2 = double.Parse(inputText2.Text);
                         // ConvertBack receives {int, double}, and Convert is expected to return
                         // the same shape, read below.
