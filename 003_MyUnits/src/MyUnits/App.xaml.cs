@@ -39,6 +39,8 @@ namespace MyUnits
             for (int i = 0; i < GlobalVars.visiblePivot.Length; i++)
                 GlobalVars.visiblePivot[i] = true;
             StorageHelper.loadAll();
+            // A run may point the Places look-ups at this machine (the web services stand-in).
+            LocationManager.Utils.RestHelper.PLACES_URL = System.Environment.GetEnvironmentVariable("PLACES_URL") ?? LocationManager.Utils.RestHelper.PLACES_URL;
         }
 
         // The frame becomes the root visual once the start page is in it.
