@@ -72,6 +72,9 @@ namespace MyUnits.CurrencyConverter
             var curDigits = splitDigits(curExpr);
             // A finished expression keeps its " =result" suffix until the next key.
             var isCalculated = curExpr.Contains("=");
+            // An operator, Tax or Tip after "=" goes on from the result.
+            if (isCalculated && (isOper || tag == "Tax" || tag == "Tip"))
+                curExpr = curExpr.Split('=')[1];
 
             if (tag == "exch")
             {
@@ -172,7 +175,7 @@ namespace MyUnits.CurrencyConverter
                         return;
                     }
                     // 2 dots; second
-                    if (curDigits.Length > 0 && curDigits[curDigits.Length - 1].Contains(dot))
+                    if (!isCalculated && curDigits.Length > 0 && curDigits[curDigits.Length - 1].Contains(dot))
                     {
                         error();
                         return;
