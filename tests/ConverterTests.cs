@@ -198,7 +198,7 @@ namespace MyUnits.Tests
             Keys(". 5 =");
             Assert.EndsWith("=" + F(0.5), Text("toText"));
             Keys("C 1 0 0 Tax Tip =");
-            Assert.Equal("107.5 +Tip 15% =" + F(123.625), Text("toText").Replace(F(107.5), "107.5"));
+            Assert.Equal(F(107.5) + " +Tip 15% =" + F(123.625), Text("toText"));
             Keys("C 5 +/- . 5 =");
             Assert.EndsWith("=" + F(-5.5), Text("toText"));
             Keys("C 1 Tax del");
