@@ -21,7 +21,12 @@ namespace MyUnits.Tests
         readonly List<UIElement> shown = new List<UIElement>();
 
         // The selectors ask the application's root visual for the phone's language, as on the phone.
-        public C1PhoneTests() { if (Application.Current == null) new Application(); }
+        // A selector's culture falls back to the thread's, which a device test may have set: the tests pin it.
+        public C1PhoneTests()
+        {
+            if (Application.Current == null) new Application();
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
+        }
 
         public void Dispose()
         {

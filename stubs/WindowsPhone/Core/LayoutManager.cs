@@ -29,9 +29,9 @@ namespace System.Windows
 
         internal static void Invalidate() { RequestPass(); }
 
-        internal static void RequestPass()
+        internal static void RequestPass(bool dropped = false)
         {
-            if (pending) return;
+            if (pending && !dropped) return;
             pending = true;
             Dispatcher.Main.Post(() => { pending = false; UpdateLayout(); });
         }

@@ -77,6 +77,7 @@ namespace System.Windows.Threading
         {
             lock (queue) queue.Clear();
             timers.Clear();
+            LayoutManager.RequestPass(true);
         }
 
         internal void AddTimer(DispatcherTimer t) { if (!timers.Contains(t)) timers.Add(t); t.due = Now + t.Interval; }
