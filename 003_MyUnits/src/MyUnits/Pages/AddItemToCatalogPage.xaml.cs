@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
@@ -18,6 +19,10 @@ namespace MyUnits.Pages {
             DataContext = GlobalVars.curItem;
         }
         private void AddCatalogu_Click(object sender, EventArgs e) {
+            // App bar buttons take no focus: the name being typed reaches the item first.
+            TextBox tBox = FocusManager.GetFocusedElement() as TextBox;
+            if (tBox != null)
+                tBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             // Sorting on category, then spaces, then name keeps each category's entries together,
             // with names in order inside it. Grouped lists rely on this order.
             GlobalVars.curDB.librarry.Add(GlobalVars.curItem);
