@@ -181,7 +181,7 @@ namespace MyUnits
         /// <summary>
         /// On first run, each store gets two starter lists. The first takes library items at
         /// positions 0, 3, 6…, the second 1, 4, 7…, and positions 2, 5, 8… go to neither. With 7
-        /// items, that is 3 and 2 items. The same Item instances are added, not clones.
+        /// items, that is 3 and 2 items. Each list gets clones of the library items.
         /// </summary>
         static public void loadAll() 
         {
@@ -199,7 +199,7 @@ namespace MyUnits
                 {
                     if (cnt % 3 == 0) 
                     {
-                        list.items.Add(i);
+                        list.items.Add(i.clone());
                     }
                     cnt++;
                 }
@@ -210,7 +210,7 @@ namespace MyUnits
                 {
                     if (cnt % 3 == 1)
                     {
-                        list.items.Add(i);
+                        list.items.Add(i.clone());
                     }
                     cnt++;
                 }
@@ -230,7 +230,7 @@ namespace MyUnits
                 {
                     if (cnt % 3 == 0)
                     {
-                        list.items.Add(i);
+                        list.items.Add(i.clone());
                     }
                     cnt++;
                 }
@@ -241,7 +241,7 @@ namespace MyUnits
                 {
                     if (cnt % 3 == 1)
                     {
-                        list.items.Add(i);
+                        list.items.Add(i.clone());
                     }
                     cnt++;
                 }
