@@ -42,7 +42,7 @@ public class ListTests
         phone.Do("check " + Items + "[1]/check");
         string edit = phone.Do("appbar save");
         Assert.Contains("PageTitle TextBlock \"edit list\"", edit);
-        Assert.Contains("check=[ ] \"Passport\"", edit);
+        Assert.Contains("check=[ ] itemName=\"Passport\"", edit);
         string main = phone.Do("back");
         Assert.Contains("\"Leisure (2)\"", main);
         Assert.Contains("[4] \"Ski trip (0/10)\"", main);
@@ -54,13 +54,14 @@ public class ListTests
         var phone = Start();
         phone.Do("select " + Lists + " 1");
         Assert.Contains("[0] \"Documents (1/2)\"", phone.Do("check " + Items + "[1]/check"));
-        Assert.Contains("\"Business trip (1/10)\"", phone.Do("appbar save"));
+        Assert.Contains("[0] \"Documents (2/2)\"", phone.Do("tap " + Items + "[2]/itemName"));
+        Assert.Contains("\"Business trip (2/10)\"", phone.Do("appbar save"));
         phone.Do("select " + Lists + " 3");
         phone.Do("check " + Items + "[1]/check");
         Assert.Contains("\"Holiday (0/10)\"", phone.Do("back"));
         phone = Start(reset: false);
-        Assert.Contains("\"Business trip (1/10)\"", phone.Do("show"));
-        Assert.Contains("[1] check=[x] \"Passport\"", phone.Do("select " + Lists + " 1"));
+        Assert.Contains("\"Business trip (2/10)\"", phone.Do("show"));
+        Assert.Contains("[1] check=[x] itemName=\"Passport\"", phone.Do("select " + Lists + " 1"));
     }
 
     [Fact]
@@ -77,8 +78,8 @@ public class ListTests
         phone.Do("appbar new");
         phone.Do("type nameBox Umbrella");
         phone.Do("select CategoryList 1");
-        Assert.Contains("check=[x] \"Umbrella\"", phone.Do("appbar ok"));
-        Assert.Contains("check=[ ] \"Umbrella\"", phone.Do("appbar save"));
+        Assert.Contains("check=[x] itemName=\"Umbrella\"", phone.Do("appbar ok"));
+        Assert.Contains("check=[ ] itemName=\"Umbrella\"", phone.Do("appbar save"));
         Assert.Contains("\"Business trip (0/11)\"", phone.Do("back"));
         Assert.Contains("Umbrella", Start(reset: false).Do("select " + Lists + " 1"));
     }
@@ -100,7 +101,7 @@ public class ListTests
     public void Seed_ReadsTheColumnOfThePhonesLanguage(string culture, string first)
     {
         var phone = Start(culture);
-        Assert.Contains("[1] check=[ ] \"" + first + "\"", phone.Do("select " + Lists + " 1"));
+        Assert.Contains("[1] check=[ ] itemName=\"" + first + "\"", phone.Do("select " + Lists + " 1"));
     }
 
     [Fact]

@@ -135,6 +135,7 @@ namespace MyUnits {
                 // A failed cast is logged.
                 Item item = (Item)((GroupedListBox.GroupedListItem)((sender as TextBlock).DataContext)).Item;
                 item.isChecked = !item.isChecked;
+                Dispatcher.BeginInvoke(() => groupListViewer.rebuildItemsSource());
             } catch (Exception excep) {
                 D.e(excep);
             }
