@@ -46,6 +46,7 @@ namespace Emulator
             return Run(() =>
             {
                 PhoneHost.Device = new Device(this);
+                Dispatcher.Main.Reset();
                 if (reset) PhoneHost.ResetStore();
                 Type appType = app.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                     .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
@@ -189,6 +190,8 @@ namespace Emulator
             if (address == null) throw new UsageException("which element?");
             var e = Screen.Find(Page, address) as UIElement;
             if (e == null) throw new UsageException(address + " is not an element");
+            for (var u = e; u != null; u = System.Windows.Media.VisualTreeHelper.GetParent(u) as UIElement)
+                if (!u.IsHitTestVisible) throw new UsageException(address + " does not take touch");
             return e;
         }
 

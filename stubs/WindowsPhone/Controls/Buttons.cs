@@ -12,6 +12,9 @@ namespace System.Windows.Controls.Primitives
 
         protected virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
 
+        // A press takes the focus, so a TextBox being edited loses it first.
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) { if (IsEnabled) Focus(); }
+
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             if (!IsEnabled) return;
@@ -62,7 +65,7 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(TextBox), null);
         public static readonly DependencyProperty InputScopeProperty = DependencyProperty.Register("InputScope", typeof(InputScope), typeof(TextBox), null);
 
-        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
+        public string Text { get { return (string)GetValue(TextProperty) ?? ""; } set { SetValue(TextProperty, value ?? ""); } }
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
         public InputScope InputScope { get { return (InputScope)GetValue(InputScopeProperty); } set { SetValue(InputScopeProperty, value); } }
         public int SelectionStart { get; set; }
