@@ -14,191 +14,194 @@ using LocationManager.Utils;
 using Xunit;
 using CMD = LocationManager.Utils.RestHelper.CMD_TYPE;
 
-public class WeatherTests
+namespace MyUnits.Tests
 {
-    static Phone Start(bool reset)
+    // Jobs 19 and 21: the weather forecast in the device, RestHelper's look-ups through the web stand-in.
+    public class WeatherTests
     {
-        Assert.NotNull(WebServer.Url);
-        var p = new Phone();
-        p.Answer("cancel");
-        p.Start(typeof(MyUnits.App).Assembly, "en-US", reset);
-        p.Do("select mainPivot 6");
-        return p;
-    }
-
-    // Web answers come on other threads: run the phone a second at a time until the screen shows what is awaited.
-    static string Until(Phone p, Func<string, bool> ok)
-    {
-        string s = p.Do("show");
-        for (int i = 0; i < 30 && !ok(s); i++)
-            s = p.Do("wait 1");
-        Assert.True(ok(s), s);
-        return s;
-    }
-
-    static double[] Temps(string screen)
-    {
-        return Regex.Matches(screen, @"\[\d\] ""(-?[\d.]+)"" ""(-?[\d.]+)"" ""(-?[\d.]+)"" ""(-?[\d.]+)""")
-            .SelectMany(m => m.Groups.Cast<Group>().Skip(1)).Select(g => double.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
-    }
-
-    static void Near(double[] expected, double[] actual)
-    {
-        Assert.Equal(expected.Length, actual.Length);
-        for (int i = 0; i < expected.Length; i++)
-            Assert.InRange(actual[i], expected[i] - 0.02, expected[i] + 0.02);
-    }
-
-    [Fact]
-    public void Job19_TownHintsForecastAndUnits()
-    {
-        Phone p = Start(true);
-        p.Do("type searchText Lon");
-        Assert.DoesNotContain("London (GB)", p.Do("wait 1"));
-        Assert.Contains("[1] \"London (CA)\"", Until(p, s => s.Contains("[0] \"London (GB)\"")));
-        Assert.Contains("searchText TextBox \"London (GB)\"", p.Do("select hintList 0"));
-        string screen = Until(p, s => Temps(s).Length == 28);
-        double[] f = Temps(screen);
-        Assert.Contains("appbar: [celsius]", screen);
-        screen = p.Do("appbar celsius");
-        Assert.Contains("appbar: [fahrenheit]", screen);
-        double[] c = Temps(screen);
-        Near(f, c.Select(x => 32 + 1.8 * x).ToArray());
-        Near(f, Temps(p.Do("appbar fahrenheit")));
-        p.Do("appbar celsius");
-        p = Start(false);
-        Assert.Contains("appbar: [fahrenheit]", p.Do("type searchText London,GB"));
-        p.Do("tap searchButton");
-        Near(c, Temps(Until(p, s => Temps(s).Length == 28)));
-    }
-
-    [Fact]
-    public void Job21_LookUpsAnswerOneAfterAnotherInOrder()
-    {
-        Assert.NotNull(WebServer.Url);
-        RestHelper.PLACES_URL = WebServer.Url;
-        var got = new List<(CMD code, object result)>();
-        RestHelper.MicrosoftMulitplayerCommandResultParser cb = (c, r) => { lock (got) got.Add((c, r[0])); };
-        var london = new GeoCoordinate(51.51, -0.13);
-        RestHelper.getLocation(london, cb);
-        RestHelper.searchLocation(london, 1000, cb);
-        RestHelper.searchLocationByTerm(london, 5000, "museum London", cb);
-        RestHelper.getSearchHint(london, 5000, "Har", cb);
-        Assert.True(SpinWait.SpinUntil(() => got.Count == 4, 20000));
-        Assert.Equal(new[] { CMD.CMD_GET_LOCATIONS, CMD.CMD_GET_LOCATIONS, CMD.CMD_SEARCH, CMD.CMD_GET_HINT }, got.Select(g => g.code));
-        Assert.Equal("London, United Kingdom", ((BingMapData.Response)got[0].result).ResourceSets[0].Resources[0].Name);
-        var near = (List<LocationGeneral>)got[1].result;
-        Assert.Equal(new[] { "National Gallery", "The Savoy" }, near.Select(l => l.Name));
-        Assert.Equal("Strand, London", near[1].Address);
-        Assert.Equal(51.5104, near[1].Location.Latitude);
-        var found = (List<LocationGeneral>)got[2].result;
-        Assert.Equal(new[] { "National Gallery", "British Museum" }, found.Select(l => l.Name));
-        Assert.Equal("Great Russell St, London, United Kingdom", found[1].Address);
-        Assert.Equal(new[] { "Harrods, 87-135 Brompton Rd, London, United Kingdom" }, (List<string>)got[3].result);
-    }
-
-    [Fact]
-    public void UnknownTownShowsTheAppsMessage()
-    {
-        Phone p = Start(true);
-        p.Do("type searchText Nowhere");
-        p.Answer("ok");
-        p.Do("tap searchButton");
-        Until(p, s => p.Printed.Contains("[message box] Error\n  Could not get the weather forecast"));
-    }
-
-    // A web service of one answer, met through the proxy setting: every request gets the same status and body.
-    sealed class Service : IDisposable
-    {
-        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        readonly IWebProxy old;
-        public int Hits;
-
-        public Service(int code, string body)
+        static Phone Start(bool reset)
         {
-            Assert.NotNull(WebServer.Url);
-            RestHelper.cancelAll(); // commands an earlier test left (a town search of its hint timer) end first
-            Thread.Sleep(500);
-            old = WebRequest.DefaultWebProxy;
-            listener.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-            byte[] data = Encoding.UTF8.GetBytes(body);
-            new Thread(() =>
+            WebStandIn.Start();
+            var p = new Phone();
+            p.Answer("cancel");
+            p.Start(typeof(MyUnits.App).Assembly, "en-US", reset);
+            p.Do("select mainPivot 6");
+            return p;
+        }
+
+        // Web answers come on other threads: run the phone a second at a time until the screen shows what is awaited.
+        static string Until(Phone p, Func<string, bool> ok)
+        {
+            string s = p.Do("show");
+            for (int i = 0; i < 30 && !ok(s); i++)
+                s = p.Do("wait 1");
+            Assert.True(ok(s), s);
+            return s;
+        }
+
+        static double[] Temps(string screen)
+        {
+            return Regex.Matches(screen, @"\[\d\] ""(-?[\d.]+)"" ""(-?[\d.]+)"" ""(-?[\d.]+)"" ""(-?[\d.]+)""")
+                .SelectMany(m => m.Groups.Cast<Group>().Skip(1)).Select(g => double.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        static void Near(double[] expected, double[] actual)
+        {
+            Assert.Equal(expected.Length, actual.Length);
+            for (int i = 0; i < expected.Length; i++)
+                Assert.InRange(actual[i], expected[i] - 0.02, expected[i] + 0.02);
+        }
+
+        [Fact]
+        public void Job19_TownHintsForecastAndUnits()
+        {
+            Phone p = Start(true);
+            p.Do("type searchText Lon");
+            Assert.DoesNotContain("London (GB)", p.Do("wait 1"));
+            Assert.Contains("[1] \"London (CA)\"", Until(p, s => s.Contains("[0] \"London (GB)\"")));
+            Assert.Contains("searchText TextBox \"London (GB)\"", p.Do("select hintList 0"));
+            string screen = Until(p, s => Temps(s).Length == 28);
+            double[] f = Temps(screen);
+            Assert.Contains("appbar: [celsius]", screen);
+            screen = p.Do("appbar celsius");
+            Assert.Contains("appbar: [fahrenheit]", screen);
+            double[] c = Temps(screen);
+            Near(f, c.Select(x => 32 + 1.8 * x).ToArray());
+            Near(f, Temps(p.Do("appbar fahrenheit")));
+            p.Do("appbar celsius");
+            p = Start(false);
+            Assert.Contains("appbar: [fahrenheit]", p.Do("type searchText London,GB"));
+            p.Do("tap searchButton");
+            Near(c, Temps(Until(p, s => Temps(s).Length == 28)));
+        }
+
+        [Fact]
+        public void Job21_LookUpsAnswerOneAfterAnotherInOrder()
+        {
+            RestHelper.PLACES_URL = WebStandIn.Start();
+            var got = new List<(CMD code, object result)>();
+            RestHelper.MicrosoftMulitplayerCommandResultParser cb = (c, r) => { lock (got) got.Add((c, r[0])); };
+            var london = new GeoCoordinate(51.51, -0.13);
+            RestHelper.getLocation(london, cb);
+            RestHelper.searchLocation(london, 1000, cb);
+            RestHelper.searchLocationByTerm(london, 5000, "museum London", cb);
+            RestHelper.getSearchHint(london, 5000, "Har", cb);
+            Assert.True(SpinWait.SpinUntil(() => got.Count == 4, 20000));
+            Assert.Equal(new[] { CMD.CMD_GET_LOCATIONS, CMD.CMD_GET_LOCATIONS, CMD.CMD_SEARCH, CMD.CMD_GET_HINT }, got.Select(g => g.code));
+            Assert.Equal("London, United Kingdom", ((BingMapData.Response)got[0].result).ResourceSets[0].Resources[0].Name);
+            var near = (List<LocationGeneral>)got[1].result;
+            Assert.Equal(new[] { "National Gallery", "The Savoy" }, near.Select(l => l.Name));
+            Assert.Equal("Strand, London", near[1].Address);
+            Assert.Equal(51.5104, near[1].Location.Latitude);
+            var found = (List<LocationGeneral>)got[2].result;
+            Assert.Equal(new[] { "National Gallery", "British Museum" }, found.Select(l => l.Name));
+            Assert.Equal("Great Russell St, London, United Kingdom", found[1].Address);
+            Assert.Equal(new[] { "Harrods, 87-135 Brompton Rd, London, United Kingdom" }, (List<string>)got[3].result);
+        }
+
+        [Fact]
+        public void UnknownTownShowsTheAppsMessage()
+        {
+            Phone p = Start(true);
+            p.Do("type searchText Nowhere");
+            p.Answer("ok");
+            p.Do("tap searchButton");
+            Until(p, s => p.Printed.Contains("[message box] Error\n  Could not get the weather forecast"));
+        }
+
+        // A web service of one answer, met through the proxy setting: every request gets the same status and body.
+        sealed class Service : IDisposable
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly IWebProxy old;
+            public int Hits;
+
+            public Service(int code, string body)
             {
-                try
+                WebStandIn.Start();
+                RestHelper.cancelAll(); // commands an earlier test left (a town search of its hint timer) end first
+                Thread.Sleep(500);
+                old = WebRequest.DefaultWebProxy;
+                listener.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+                byte[] data = Encoding.UTF8.GetBytes(body);
+                new Thread(() =>
                 {
-                    while (true)
-                        using (TcpClient c = listener.AcceptTcpClient())
-                        {
-                            var r = new StreamReader(c.GetStream());
-                            while (r.ReadLine() is string h && h != "") { }
-                            Interlocked.Increment(ref Hits);
-                            c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + code + " X\r\nContent-Length: " + data.Length + "\r\nConnection: close\r\n\r\n"));
-                            c.GetStream().Write(data);
-                        }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
+                    try
+                    {
+                        while (true)
+                            using (TcpClient c = listener.AcceptTcpClient())
+                            {
+                                var r = new StreamReader(c.GetStream());
+                                while (r.ReadLine() is string h && h != "") { }
+                                Interlocked.Increment(ref Hits);
+                                c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + code + " X\r\nContent-Length: " + data.Length + "\r\nConnection: close\r\n\r\n"));
+                                c.GetStream().Write(data);
+                            }
+                    }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose() { WebRequest.DefaultWebProxy = old; listener.Stop(); }
         }
 
-        public void Dispose() { WebRequest.DefaultWebProxy = old; listener.Stop(); }
-    }
-
-    static object[] Forecast(out CMD code)
-    {
-        object[] res = null;
-        CMD c = CMD.CMD_ERROR;
-        RestHelper.forecastByTownId("1", (k, r) => { c = k; res = r; });
-        Assert.True(SpinWait.SpinUntil(() => res != null, 20000));
-        code = c;
-        return res;
-    }
-
-    [Fact]
-    public void ForecastDropsEntriesWithoutDateTempOrWeather()
-    {
-        string temp = "\"temp\":{\"day\":20.5,\"night\":10,\"eve\":15,\"morn\":12,\"min\":9,\"max\":21}", sky = "\"weather\":[{\"description\":\"rain\",\"icon\":\"10d\"}]";
-        using (new Service(200, "{\"list\":[{\"dt\":86400," + temp + "," + sky + "},{\"dt\":1," + temp + ",\"weather\":[]},{" + temp + "," + sky + "},{\"dt\":1," + sky + "}]}"))
+        static object[] Forecast(out CMD code)
         {
-            CMD code;
-            var list = (List<WeatherGeneral>)Forecast(out code)[0];
-            Assert.Equal(CMD.CMD_FORECATS_TOWNID, code);
-            WeatherGeneral w = Assert.Single(list);
-            Assert.Equal(new DateTime(1970, 1, 2).ToString("f"), w.date);
-            Assert.Equal(new[] { "20.5", "10", "15", "12", "rain", "/Images/Weather/10d.png" }, new[] { w.tempDay, w.tempNight, w.tempEvening, w.tempMorning, w.weatherDescr, w.weatherIcon });
+            object[] res = null;
+            CMD c = CMD.CMD_ERROR;
+            RestHelper.forecastByTownId("1", (k, r) => { c = k; res = r; });
+            Assert.True(SpinWait.SpinUntil(() => res != null, 20000));
+            code = c;
+            return res;
         }
-    }
 
-    [Theory]
-    [InlineData(503, 4)]
-    [InlineData(500, 1)]
-    public void NotFoundOrUnavailableIsTriedFourTimesOthersOnce(int status, int tries)
-    {
-        using (var s = new Service(status, "{}"))
+        [Fact]
+        public void ForecastDropsEntriesWithoutDateTempOrWeather()
         {
-            CMD code;
-            object[] r = Forecast(out code);
-            Assert.Equal(CMD.CMD_ERROR, code);
-            Assert.Equal((HttpStatusCode)status, r[0]);
-            Assert.Equal(tries, s.Hits);
+            string temp = "\"temp\":{\"day\":20.5,\"night\":10,\"eve\":15,\"morn\":12,\"min\":9,\"max\":21}", sky = "\"weather\":[{\"description\":\"rain\",\"icon\":\"10d\"}]";
+            using (new Service(200, "{\"list\":[{\"dt\":86400," + temp + "," + sky + "},{\"dt\":1," + temp + ",\"weather\":[]},{" + temp + "," + sky + "},{\"dt\":1," + sky + "}]}"))
+            {
+                CMD code;
+                var list = (List<WeatherGeneral>)Forecast(out code)[0];
+                Assert.Equal(CMD.CMD_FORECATS_TOWNID, code);
+                WeatherGeneral w = Assert.Single(list);
+                Assert.Equal(new DateTime(1970, 1, 2).ToString("f"), w.date);
+                Assert.Equal(new[] { "20.5", "10", "15", "12", "rain", "/Images/Weather/10d.png" }, new[] { w.tempDay, w.tempNight, w.tempEvening, w.tempMorning, w.weatherDescr, w.weatherIcon });
+            }
         }
-    }
 
-    [Fact]
-    public void CancelAllDropsQueuedCommands()
-    {
-        using (var s = new Service(200, "{\"list\":[]}"))
+        [Theory]
+        [InlineData(503, 4)]
+        [InlineData(500, 1)]
+        public void NotFoundOrUnavailableIsTriedFourTimesOthersOnce(int status, int tries)
         {
-            int answered = 0;
-            for (int i = 0; i < 3; i++)
+            using (var s = new Service(status, "{}"))
+            {
+                CMD code;
+                object[] r = Forecast(out code);
+                Assert.Equal(CMD.CMD_ERROR, code);
+                Assert.Equal((HttpStatusCode)status, r[0]);
+                Assert.Equal(tries, s.Hits);
+            }
+        }
+
+        [Fact]
+        public void CancelAllDropsQueuedCommands()
+        {
+            using (var s = new Service(200, "{\"list\":[]}"))
+            {
+                int answered = 0;
+                for (int i = 0; i < 3; i++)
+                    RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
+                RestHelper.cancelAll();
+                Thread.Sleep(1500);
+                Assert.Equal(0, answered);
+                Assert.Equal(1, s.Hits);
                 RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
-            RestHelper.cancelAll();
-            Thread.Sleep(1500);
-            Assert.Equal(0, answered);
-            Assert.Equal(1, s.Hits);
-            RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
-            Assert.True(SpinWait.SpinUntil(() => answered == 1, 20000));
-            Assert.Equal(2, s.Hits);
+                Assert.True(SpinWait.SpinUntil(() => answered == 1, 20000));
+                Assert.Equal(2, s.Hits);
+            }
         }
     }
 }
