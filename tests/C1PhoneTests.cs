@@ -15,7 +15,6 @@ using Xunit;
 namespace MyUnits.Tests
 {
     // Jobs 27-31: the C1.Phone controls with their default templates from the program's Themes/generic.xaml, shown on the screen.
-    [Collection("Phone screen")]
     public class C1PhoneTests : IDisposable
     {
         readonly List<UIElement> shown = new List<UIElement>();

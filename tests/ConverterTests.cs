@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
+using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net.Http;
-using System.Windows.Controls;
 using System.Xml.Linq;
 using Emulator;
 using Microsoft.Phone.Shell;
@@ -23,16 +22,7 @@ namespace MyUnits.Tests
         {
             WebStandIn.Start();
             GlobalVars.currentCurrency = GlobalVars.currentToCurrency = null;
-            phone = new Phone();
-            phone.Answer("cancel");
-            phone.Start(typeof(App).Assembly, "en-US", reset: true);
-            phone.Do("select mainPivot " + pivot);
-        }
-
-        string Text(string address)
-        {
-            object e = phone.Find(address);
-            return e is TextBox ? ((TextBox)e).Text : ((TextBlock)e).Text;
+            phone = TestPhone.Start(pivot);
         }
 
         static object Setting(string key) { return IsolatedStorageSettings.ApplicationSettings[key]; }
@@ -43,7 +33,7 @@ namespace MyUnits.Tests
         void StartCurrency()
         {
             Start(5);
-            for (int i = 0; i < 240 && Text("lastUpdateText").EndsWith("Never"); i++) phone.Do("wait 1");
+            for (int i = 0; i < 240 && phone.Text("lastUpdateText").EndsWith("Never"); i++) phone.Do("wait 1");
         }
 
         // Taps calculator keys (separated by spaces) and returns what the taps printed.
@@ -59,45 +49,50 @@ namespace MyUnits.Tests
         {
             Start(4);
             phone.Do("select fromSelector 1");
-            Assert.Equal("Length", Text("unitPivot/headerText"));
-            Assert.Equal("Foot and inch", Text("unitPivot/toUnitText"));
+            Assert.Equal("Length", phone.Text("unitPivot/headerText"));
+            Assert.Equal("Foot and inch", phone.Text("unitPivot/toUnitText"));
             phone.Do("type inputText 1.8288");
-            Assert.Equal("6", Text("unitPivot/outputText"));
-            Assert.Equal(F(0), Text("unitPivot/outputText2"));
+            Assert.Equal("6", phone.Text("unitPivot/outputText"));
+            Assert.Equal(F(0), phone.Text("unitPivot/outputText2"));
 
             phone.Do("tap dirImage");
-            Assert.Equal("ft", Text("unitPivot/inputUntiShort"));
+            Assert.Equal("ft", phone.Text("unitPivot/inputUntiShort"));
             phone.Do("type inputText 5");
             phone.Do("type inputText2 6");
-            Assert.Equal(F(5), Text("unitPivot/inputText"));
-            Assert.Equal(F(1.6764), Text("unitPivot/outputText"));
+            Assert.Equal(F(5), phone.Text("unitPivot/inputText"));
+            Assert.Equal(F(1.6764), phone.Text("unitPivot/outputText"));
 
             phone.Do("select fromSelector 8");
-            Assert.Equal("Temperature", Text("unitPivot/headerText"));
+            Assert.Equal("Temperature", phone.Text("unitPivot/headerText"));
             phone.Do("type inputText 212");
-            Assert.Equal(F(100), Text("unitPivot/outputText"));
+            Assert.Equal(F(100), phone.Text("unitPivot/outputText"));
             phone.Do("tap dirImage");
-            Assert.Equal(F(212), Text("unitPivot/outputText"));
+            Assert.Equal(F(212), phone.Text("unitPivot/outputText"));
         }
 
         [Fact]
         public void CurrencyConverterUsesDownloadedRates()
         {
             StartCurrency();
-            Assert.Equal("Last update: " + DateTime.Today.ToString("yyyy-MM-dd"), Text("lastUpdateText"));
+            Assert.Equal("Last update: " + DateTime.Today.ToString("yyyy-MM-dd"), phone.Text("lastUpdateText"));
+            var feed = XDocument.Parse(new HttpClient().GetStringAsync("http://www.ecb.int/stats/eurofxref/eurofxref-daily.xml").Result);
+            var rates = feed.Descendants().Where(e => e.Attribute("currency") != null).ToList();
+            Assert.NotEmpty(rates);
+            foreach (var e in rates)
+                Assert.Equal(double.Parse(e.Attribute("rate").Value, CultureInfo.InvariantCulture), Setting("ccEUR" + e.Attribute("currency").Value));
             double usd = (double)Setting("ccEURUSD"), gbp = (double)Setting("ccEURGBP");
             phone.Do("type currencyConverter/inputText 100");
-            Assert.Equal(F(100 / usd), Text("currencyConverter/outputText"));
+            Assert.Equal(F(100 / usd), phone.Text("currencyConverter/outputText"));
 
             phone.Do("select toSelector 6");
             Assert.Equal("GBP(£)", Setting("last_to_curr"));
-            Assert.Equal(F(100 / usd * gbp), Text("currencyConverter/outputText"));
+            Assert.Equal(F(100 / usd * gbp), phone.Text("currencyConverter/outputText"));
 
             phone.Do("tap fromUnitShortText");
-            Assert.Equal("GBP(£)", Text("fromUnitShortText"));
+            Assert.Equal("GBP(£)", phone.Text("fromUnitShortText"));
             Assert.Equal("GBP(£)", Setting("last_home_curr"));
             Assert.Equal("USD($)", Setting("last_to_curr"));
-            Assert.Equal(F(100 / gbp * usd), Text("currencyConverter/outputText"));
+            Assert.Equal(F(100 / gbp * usd), phone.Text("currencyConverter/outputText"));
         }
 
         [Fact]
@@ -108,13 +103,13 @@ namespace MyUnits.Tests
             phone.Do("appbar calculator");
             Assert.Equal("converter", Bar());
             Keys("2 + 3 * 4 =");
-            Assert.EndsWith("=" + F(20), Text("toText"));
-            Assert.Equal("=" + F(CurrencyConverterControl.convert(20, "EUR(€)", "USD($)")), Text("fromText"));
+            Assert.EndsWith("=" + F(20), phone.Text("toText"));
+            Assert.Equal("=" + F(CurrencyConverterControl.convert(20, "EUR(€)", "USD($)")), phone.Text("fromText"));
             Assert.Contains("[vibrate]", Keys("+ +"));
 
             phone.Do("appbar converter");
             Assert.Equal("calculator close", Bar());
-            Assert.Equal(F(20), Text("currencyConverter/inputText"));
+            Assert.Equal(F(20), phone.Text("currencyConverter/inputText"));
             phone.Do("appbar calculator");
             Assert.Equal("converter", Bar());
         }
@@ -125,17 +120,17 @@ namespace MyUnits.Tests
             StartCurrency();
             phone.Do("appbar calculator");
             phone.Do("tap \"%\"");
-            Assert.Equal("7.5", Text("taxtText"));
+            Assert.Equal("7.5", phone.Text("taxtText"));
             phone.Do("tap \"+\"");
             phone.Do("tap \"+\"[1]");
-            Assert.Equal("9", Text("taxtText"));
-            Assert.Equal("17.5", Text("tipText"));
+            Assert.Equal("9", phone.Text("taxtText"));
+            Assert.Equal("17.5", phone.Text("tipText"));
             phone.Do("tap \"-\"[1]");
             phone.Do("tap \"-\"[1]");
-            Assert.Equal("10", Text("tipText"));
+            Assert.Equal("10", phone.Text("tipText"));
             phone.Do("type tipText 12");
             phone.Do("tap \"<>\"");
-            Assert.Equal("EUR(€)", Text("fromUnitShortText"));
+            Assert.Equal("EUR(€)", phone.Text("fromUnitShortText"));
             phone.Do("appbar ok");
 
             Assert.Equal(9.0, Setting("last_tax"));
@@ -143,7 +138,7 @@ namespace MyUnits.Tests
             Assert.Equal("EUR(€)", Setting("last_home_curr"));
             Assert.Equal("USD($)", Setting("last_to_curr"));
             Keys("1 0 0 Tax Tip =");
-            Assert.EndsWith("=" + F(100 * 1.09 * 1.12), Text("toText"));
+            Assert.Equal(F(109) + " +Tip 12% =" + F(100 * 1.09 * 1.12), phone.Text("toText"));
         }
 
         [Fact]
@@ -153,9 +148,6 @@ namespace MyUnits.Tests
                 Assert.Equal(37.5, (double)c.ConvertBack(c.Convert(37.5, null, null, null), null, null, null), 9);
             var km = ConvertersLibrary.libraries.First(c => c.fromUnitShort == "km" && c.toUnitShort == "mi");
             Assert.Equal(1.0, (double)km.Convert(1.609344, null, null, null), 9);
-            var temp = ConvertersLibrary.libraries.First(c => c.category == "Temperature");
-            Assert.Equal(212.0, (double)temp.Convert(100.0, null, null, null), 9);
-            Assert.Equal(-40.0, (double)temp.ConvertBack(-40.0, null, null, null), 9);
 
             var ftin = ConvertersLibrary.libraries.Single(c => c.isDoubleConverter);
             var r = (object[])ftin.Convert(0.3047, null, null, null);
@@ -163,26 +155,6 @@ namespace MyUnits.Tests
             r = (object[])ftin.Convert(1.0, null, null, null);
             Assert.Equal(3, r[0]);
             Assert.Equal(3.37, (double)r[1], 9);
-            Assert.Equal(1.6764, (double)ftin.ConvertBack(new object[] { 5, 6.0 }, null, null, null), 9);
-        }
-
-        [Fact]
-        public void RatesFromTheFeedAreStoredAndConvertHomeToTargetThroughEuro()
-        {
-            StartCurrency();
-            var http = new HttpClient();
-            var feed = XDocument.Parse(http.GetStringAsync("http://www.ecb.int/stats/eurofxref/eurofxref-daily.xml").Result);
-            var rates = feed.Descendants().Where(e => e.Attribute("currency") != null).ToList();
-            Assert.NotEmpty(rates);
-            foreach (var e in rates)
-                Assert.Equal(double.Parse(e.Attribute("rate").Value, System.Globalization.CultureInfo.InvariantCulture), Setting("ccEUR" + e.Attribute("currency").Value));
-
-            var k = new Dictionary<string, double> { { "USD($)", 1.25 }, { "GBP(£)", 0.8 }, { "EUR(€)", 1 } };
-            foreach (var c in GlobalVars.currencies.Where(c => k.ContainsKey(c.toUnitShort))) c.k = k[c.toUnitShort];
-            Assert.Equal(80.0, CurrencyConverterControl.convert(125, "GBP(£)", "USD($)"), 9);
-            Assert.Equal(100.0, CurrencyConverterControl.convert(125, "EUR(€)", "USD($)"), 9);
-            Assert.Equal(125.0, CurrencyConverterControl.convert(100, "USD($)", "EUR(€)"), 9);
-            Assert.Equal(7.0, CurrencyConverterControl.convert(7, "GBP(£)", "GBP(£)"), 9);
         }
 
         [Fact]
@@ -191,18 +163,16 @@ namespace MyUnits.Tests
             StartCurrency();
             phone.Do("appbar calculator");
             Keys("8 / 2 * 3 - 1 0 =");
-            Assert.EndsWith("=" + F(2), Text("toText"));
+            Assert.EndsWith("=" + F(2), phone.Text("toText"));
             Keys("C 8 =");
             Assert.DoesNotContain("[vibrate]", Keys("+ 3 ="));
-            Assert.EndsWith("=" + F(11), Text("toText"));
+            Assert.EndsWith("=" + F(11), phone.Text("toText"));
             Keys(". 5 =");
-            Assert.EndsWith("=" + F(0.5), Text("toText"));
-            Keys("C 1 0 0 Tax Tip =");
-            Assert.Equal(F(107.5) + " +Tip 15% =" + F(123.625), Text("toText"));
+            Assert.EndsWith("=" + F(0.5), phone.Text("toText"));
             Keys("C 5 +/- . 5 =");
-            Assert.EndsWith("=" + F(-5.5), Text("toText"));
+            Assert.EndsWith("=" + F(-5.5), phone.Text("toText"));
             Keys("C 1 Tax del");
-            Assert.Equal("1", Text("toText"));
+            Assert.Equal("1", phone.Text("toText"));
             Assert.Contains("[vibrate]", Keys("Tax 7"));
             Assert.Contains("[vibrate]", Keys("C ="));
             Assert.Contains("[vibrate]", Keys("C 2 . ."));

@@ -13,23 +13,14 @@ namespace MyUnits.Tests
     // Jobs 2-5: the countries on the info pivot and CountryViewPage, driven through the device.
     public class CountryTests
     {
-        static Phone Start(bool reset = true)
-        {
-            var phone = new Phone();
-            phone.Answer("cancel"); // the trial prompt
-            phone.Start(typeof(App).Assembly, "en-US", reset);
-            return phone;
-        }
-
         static List<Country> Shown(Phone phone) { return (List<Country>)((ListBox)phone.Find("InfoListBox")).ItemsSource; }
         static List<Country> Stored() { return SerializeHelper<List<Country>>.loadElement("countriesdb"); }
         static int IndexOf(Phone phone, string name) { return Shown(phone).FindIndex(c => c.Name == name && c.ItemType == "item"); }
-        static string Text(Phone phone, string name) { return ((TextBox)phone.Find(name)).Text; }
 
         [Fact]
         public void FirstStartSeedsCountriesByContinentAndLaterStartsReadTheSavedList()
         {
-            var phone = Start();
+            var phone = TestPhone.Start();
             var list = Shown(phone);
             Assert.Equal(23, list.Count(c => c.ItemType == "item"));
             Assert.Equal(new[] { "Europe", "Asia", "North America", "Oceania", "South America", "Africa", "Caribbean" },
@@ -39,23 +30,23 @@ namespace MyUnits.Tests
             Assert.Equal(list.Count, Stored().Count);
 
             SerializeHelper<List<Country>>.saveElement(new List<Country> { new Country { Name = "Atlantis", Continent = "Oceania", ItemType = "item" } }, "countriesdb");
-            phone = Start(false);
+            phone = TestPhone.Start(reset: false);
             Assert.Equal(new[] { "header Oceania", "item Atlantis" }, Shown(phone).Select(c => c.ItemType + " " + (c.Name ?? c.Continent)));
         }
 
         [Fact]
         public void SelectedCountryShowsReadOnlyWithTickingTimeStarsAndLaunchers()
         {
-            var phone = Start();
+            var phone = TestPhone.Start();
             string screen = phone.Do("select InfoListBox " + IndexOf(phone, "India"));
             Assert.Contains("/Pages/CountryViewPage.xaml", screen);
-            Assert.Equal("New Delhi", Text(phone, "capitalBox"));
+            Assert.Equal("New Delhi", phone.Text("capitalBox"));
             Assert.Contains("! read-only", phone.Do("type capitalBox Delhi"));
             Assert.Contains("does not take touch", phone.Do("select ContinentList 0"));
 
             phone.Do("wait 1");
             DateTime india = DateTime.UtcNow.AddHours(5.5);
-            Assert.Contains(Text(phone, "CurrentTime"), new[] { india.AddMinutes(-1).ToString("HH:mm"), india.ToString("HH:mm") });
+            Assert.Contains(phone.Text("CurrentTime"), new[] { india.AddMinutes(-1).ToString("HH:mm"), india.ToString("HH:mm") });
 
             var stars = (StarRatingControl)phone.Find("starRatingControl_HumanDevelIndex");
             double rating = stars.Rating;
@@ -70,10 +61,10 @@ namespace MyUnits.Tests
         [Fact]
         public void AddedCountryGoesUnderItsContinentAndIsStored()
         {
-            var phone = Start();
+            var phone = TestPhone.Start();
             phone.Answer("Atlantis");
             Assert.Contains("[save] [cancel]", phone.Do("appbar add"));
-            Assert.Equal("Atlantis", Text(phone, "nameBox"));
+            Assert.Equal("Atlantis", phone.Text("nameBox"));
             phone.Do("select ContinentList 3");
             phone.Do("type capitalBox Poseidonia");
             phone.Answer("ok");
@@ -88,7 +79,7 @@ namespace MyUnits.Tests
         [Fact]
         public void CountryIsEditedAndDeletedFromTheMenuAndThePage()
         {
-            var phone = Start();
+            var phone = TestPhone.Start();
             phone.Do("menu InfoListBox[" + IndexOf(phone, "Japan") + "] edit");
             phone.Do("type capitalBox Kyoto");
             phone.Answer("ok");
@@ -118,7 +109,7 @@ namespace MyUnits.Tests
             Assert.Equal("1", StorageHelper.ContinentWeight("Europe"));
             Assert.Equal("7", StorageHelper.ContinentWeight("Caribbean"));
             Assert.Equal("8", StorageHelper.ContinentWeight("Antarctica"));
-            Start();
+            TestPhone.Start();
             SerializeHelper<List<Country>>.saveElement(new List<Country> {
                 new Country { ItemType = "header", Continent = "Europe" },
                 new Country { ItemType = "item", Name = "Zed", Continent = "Antarctica" },
@@ -138,7 +129,7 @@ namespace MyUnits.Tests
         [Fact]
         public void SeedRewritesGmtZonesAndReadsThePurchaseColumn()
         {
-            Start();
+            TestPhone.Start();
             var india = GlobalVars.countryList.Single(c => c.Name == "India");
             var france = GlobalVars.countryList.Single(c => c.Name == "France");
             Assert.Equal("UTC+5:30", india.TimeZone);

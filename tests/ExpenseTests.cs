@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Windows.Controls;
 using System.Windows.Media;
 using C1.Phone.Excel;
 using Emulator;
@@ -30,15 +29,6 @@ namespace MyUnits.Tests
             if (Directory.Exists(drive)) Directory.Delete(drive, true);
         }
 
-        static Phone Start()
-        {
-            var phone = new Phone();
-            phone.Answer("cancel"); // the trial prompt
-            phone.Start(typeof(App).Assembly, "en-US", true);
-            phone.Do("select mainPivot 3");
-            return phone;
-        }
-
         static string NewList(Phone phone, string name)
         {
             phone.Answer(name);
@@ -57,8 +47,7 @@ namespace MyUnits.Tests
             return phone.Do("appbar add");
         }
 
-        static string Text(Phone phone, string name) { return ((dynamic)phone.Find(name)).Text; }
-        static double Sum(Phone phone) { return double.Parse(Text(phone, "listSumText")); }
+        static double Sum(Phone phone) { return double.Parse(phone.Text("listSumText")); }
         static bool Stored(string file) { using (var s = IsolatedStorageFile.GetUserStoreForApplication()) return s.FileExists(file); }
         static ExpenseList List(int i) { return GlobalVars.expenses.lists[i]; }
         static string Rows(Phone phone)
@@ -70,9 +59,9 @@ namespace MyUnits.Tests
         [Fact]
         public void NewListOpensAndShowsExpensesByCategoryWithTotal()
         {
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             Assert.Contains("/Expenses/ShowEditExpListPage.xaml", NewList(phone, "Rome"));
-            Assert.Equal("Rome", Text(phone, "listNameText"));
+            Assert.Equal("Rome", phone.Text("listNameText"));
             Assert.Equal(0, Sum(phone));
             Add(phone, "Taxi", 0, "1.5");
             Add(phone, "Hotel", 1, "80");
@@ -89,7 +78,7 @@ namespace MyUnits.Tests
         [Fact]
         public void ExpenseIsAddedWithPhotoEditedAndDeleted()
         {
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             NewList(phone, "Rome");
             Add(phone, "Taxi", 0, "12.5", true, "EUR");
             string file = List(0).items[0].photoURL;
@@ -97,7 +86,7 @@ namespace MyUnits.Tests
             Assert.Equal(new[] { "Taxi", "Transport", "EUR" }, new[] { List(0).items[0].name, List(0).items[0].category, List(0).items[0].currency });
 
             phone.Do("appbar add"); // the last currency is offered; cancel drops the new item and its photo
-            Assert.Equal("EUR", Text(phone, "currencyBox"));
+            Assert.Equal("EUR", phone.Text("currencyBox"));
             phone.Answer(photo);
             phone.Do("tap photoImage");
             string dropped = GlobalVars.curExpItem.photoURL;
@@ -125,13 +114,13 @@ namespace MyUnits.Tests
         [Fact]
         public void ListIsEditedAndDeletedFromItsContextMenu()
         {
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             NewList(phone, "Rome");
             Add(phone, "Taxi", 0, "3", true);
             string file = List(0).items[0].photoURL;
             phone.Do("back");
             phone.Do("menu expenseList/selectorMain[0] edit");
-            Assert.Equal("Rome", Text(phone, "listNameText"));
+            Assert.Equal("Rome", phone.Text("listNameText"));
             Add(phone, "Bus", 0, "2");
             Assert.Equal(5, Sum(phone));
             phone.Do("back");
@@ -157,7 +146,7 @@ namespace MyUnits.Tests
         [Fact]
         public void ExportUploadsSheetAndPhotosToNewFolders()
         {
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             NewList(phone, "Trip one");
             Add(phone, "Taxi fare, 3.5$", 0, "12.5", true, "EUR");
             Add(phone, "Hotel", 1, "80");
@@ -183,7 +172,7 @@ namespace MyUnits.Tests
         public void ExportFindsExistingFoldersAndCreatesOnlyWhatIsMissing()
         {
             Directory.CreateDirectory(Path.Combine(drive, "TravelExpenses", "Other"));
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             NewList(phone, "Rome");
             Add(phone, "Receipt #4", 0, "1", true);
             phone.Do("back");
@@ -198,7 +187,7 @@ namespace MyUnits.Tests
         [Fact]
         public void UploadChainSkipsItemsWithoutPhotoOrWithMissingFile()
         {
-            var phone = Start();
+            var phone = TestPhone.Start(3);
             NewList(phone, "Rome");
             Add(phone, "A", 0, "1");
             Add(phone, "B", 0, "1", true);

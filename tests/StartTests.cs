@@ -1,38 +1,20 @@
-using System;
-using System.Globalization;
-using System.Reflection;
 using Emulator;
 using Xunit;
 
 namespace MyUnits.Tests
 {
     // Job 1 (start: trial prompt, the eight pivots, the last pivot remembered) and job 20 (about links).
-    public class StartTests : IDisposable
+    public class StartTests
     {
-        // Phone.Start sets the process's default culture to the phone's: later tests get the machine's again.
-        public void Dispose() { CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = null; }
-
-        static readonly Assembly App = typeof(MyUnits.App).Assembly;
-
-        static Phone Start(string answer, bool reset, out string screen)
-        {
-            var phone = new Phone();
-            phone.Answer(answer);
-            screen = phone.Start(App, "en-US", reset);
-            return phone;
-        }
-
         [Fact]
         public void TrialCountsDownAndLastPivotIsShownAgain()
         {
-            string s;
-            Start("cancel", true, out s);
+            string s = TestPhone.Start().Printed;
             Assert.Contains("You have 10 trial run left", s);
             Assert.Contains("mainPivot Pivot [countries] | pack | to-do | expenses | units | currency | weather | about", s);
             Assert.Contains("\"Europe\"", s);
-            Start("cancel", false, out s).Do("select mainPivot 4");
-            Assert.Contains("You have 9 trial run left", s);
-            Start("cancel", false, out s);
+            Assert.Contains("You have 9 trial run left", TestPhone.Start(4, false).Printed);
+            s = TestPhone.Start(reset: false).Printed;
             Assert.Contains("You have 8 trial run left", s);
             Assert.Contains("| [units] |", s);
         }
@@ -40,31 +22,25 @@ namespace MyUnits.Tests
         [Fact]
         public void OkOpensTheStoreAndKeepsTheCount()
         {
-            string s;
-            Start("ok", true, out s);
-            Assert.Contains("[launch] Marketplace: this app's details page", s);
-            Start("cancel", false, out s);
-            Assert.Contains("You have 10 trial run left", s);
+            Assert.Contains("[launch] Marketplace: this app's details page", TestPhone.Start(answer: "ok").Printed);
+            Assert.Contains("You have 10 trial run left", TestPhone.Start(reset: false).Printed);
         }
 
         [Fact]
         public void CancelAtZeroQuits()
         {
-            string s;
-            Assert.False(Start("cancel", true, out s).Exited);
-            for (int n = 9; n > 0; n--) Start("cancel", false, out s);
-            Phone last = Start("cancel", false, out s);
-            Assert.Contains("You have 0 trial run left", s);
+            Assert.False(TestPhone.Start().Exited);
+            for (int n = 9; n > 0; n--) TestPhone.Start(reset: false);
+            Phone last = TestPhone.Start(reset: false);
+            Assert.Contains("You have 0 trial run left", last.Printed);
             Assert.True(last.Exited);
-            Assert.Contains("(app closed)", s);
+            Assert.Contains("(app closed)", last.Printed);
         }
 
         [Fact]
         public void AboutLinksOpenTheirLaunchers()
         {
-            string s;
-            Phone phone = Start("cancel", true, out s);
-            phone.Do("select mainPivot 7");
+            Phone phone = TestPhone.Start(7);
             Assert.Contains("[launch] Marketplace: review this app", phone.Do("tap reviewLink"));
             Assert.Contains("[launch] Email to support@appmaker.example", phone.Do("tap supportLink"));
             Assert.Contains("[launch] Browser: http://www.appmaker.example/", phone.Do("tap moreLink"));

@@ -22,11 +22,7 @@ namespace MyUnits.Tests
         static Phone Start(bool reset)
         {
             WebStandIn.Start();
-            var p = new Phone();
-            p.Answer("cancel");
-            p.Start(typeof(MyUnits.App).Assembly, "en-US", reset);
-            p.Do("select mainPivot 6");
-            return p;
+            return TestPhone.Start(6, reset);
         }
 
         // Web answers come on other threads: run the phone a second at a time until the screen shows what is awaited.
@@ -78,7 +74,7 @@ namespace MyUnits.Tests
         [Fact]
         public void Job21_LookUpsAnswerOneAfterAnotherInOrder()
         {
-            RestHelper.PLACES_URL = WebStandIn.Start();
+            WebStandIn.Start();
             var got = new List<(CMD code, object result)>();
             RestHelper.MicrosoftMulitplayerCommandResultParser cb = (c, r) => { lock (got) got.Add((c, r[0])); };
             var london = new GeoCoordinate(51.51, -0.13);
@@ -195,7 +191,8 @@ namespace MyUnits.Tests
                 for (int i = 0; i < 3; i++)
                     RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
                 RestHelper.cancelAll();
-                Thread.Sleep(1500);
+                Assert.True(SpinWait.SpinUntil(() => s.Hits == 1, 20000)); // the first was sent at once
+                Thread.Sleep(500);
                 Assert.Equal(0, answered);
                 Assert.Equal(1, s.Hits);
                 RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
