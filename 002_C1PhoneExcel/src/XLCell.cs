@@ -107,12 +107,7 @@ namespace C1.Phone.Excel
         private static readonly string[] _errorTexts = { "#NULL!", "#DIV/0!", "#VALUE!", "#REF!", "#NAME?", "#NUM!", "#N/A" };
         internal static byte GetErrorCode(Exception x)
         {
-            int i = Array.IndexOf(_errorTexts, x.Message);
-            if (i > -1)
-            {
-                return _errorCodes[i];
-            }
-            return x is DivideByZeroException ? (byte)0x07 : (byte)0x0F;
+            return x is DivideByZeroException && Array.IndexOf(_errorTexts, x.Message) < 0 ? (byte)0x07 : GetErrorCode(x.Message);
         }
         internal static byte GetErrorCode(string text)
         {

@@ -8,7 +8,6 @@ namespace C1.Phone.Excel
     /// </summary>
     public class XLCellRange
     {
-        private XLSheet _sheet;
         private int _rowFrom, _rowTo, _colFrom, _colTo;
 
         /// <summary>
@@ -16,7 +15,6 @@ namespace C1.Phone.Excel
         /// </summary>
         public XLCellRange(XLSheet sheet, int rowFrom, int rowTo, int colFrom, int colTo)
         {
-            _sheet = sheet;
             _rowFrom = rowFrom;
             _rowTo = rowTo;
             _colFrom = colFrom;
@@ -103,12 +101,10 @@ namespace C1.Phone.Excel
     /// </summary>
     public class XLCellRangeCollection
     {
-        private XLSheet _sheet;
         private List<XLCellRange> _list = new List<XLCellRange>();
 
         internal XLCellRangeCollection(XLSheet sheet)
         {
-            _sheet = sheet;
         }
         /// <summary>Gets the number of ranges.</summary>
         public int Count

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace C1.Phone.Excel
 {
     /// <summary>
@@ -38,45 +36,14 @@ namespace C1.Phone.Excel
     /// <summary>
     /// The columns of a sheet.
     /// </summary>
-    public class XLColumnCollection
+    public class XLColumnCollection : XLRowColCollection<XLColumn>
     {
-        private XLSheet _sheet;
-        private List<XLColumn> _list = new List<XLColumn>();
-        private int _frozen;
-
         internal XLColumnCollection(XLSheet sheet)
         {
-            _sheet = sheet;
-        }
-        /// <summary>Gets the number of columns.</summary>
-        public int Count
-        {
-            get { return _list.Count; }
-        }
-        /// <summary>Gets the column at an index, or null past the last column.</summary>
-        public XLColumn this[int index]
-        {
-            get { return index < _list.Count ? _list[index] : null; }
-        }
-        /// <summary>Gets or sets the number of columns frozen at the left.</summary>
-        public int Frozen
-        {
-            get { return _frozen; }
-            set { _frozen = value; }
-        }
-        /// <summary>Appends a column.</summary>
-        public XLColumn Add()
-        {
-            XLColumn col = new XLColumn();
-            _list.Add(col);
-            return col;
         }
         internal XLColumnCollection Clone(XLSheet sheet)
         {
-            XLColumnCollection cols = new XLColumnCollection(sheet);
-            cols._frozen = _frozen;
-            cols._list = _list.ConvertAll(c => c.Clone());
-            return cols;
+            return CloneInto(new XLColumnCollection(sheet), c => c.Clone());
         }
     }
 }

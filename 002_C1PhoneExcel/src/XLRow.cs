@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace C1.Phone.Excel
@@ -42,47 +43,55 @@ namespace C1.Phone.Excel
     }
 
     /// <summary>
-    /// The rows of a sheet.
+    /// The rows or the columns of a sheet.
     /// </summary>
-    public class XLRowCollection
+    public class XLRowColCollection<T> where T : class, new()
     {
-        private XLSheet _sheet;
-        private List<XLRow> _list = new List<XLRow>();
+        private List<T> _list = new List<T>();
         private int _frozen;
 
-        internal XLRowCollection(XLSheet sheet)
-        {
-            _sheet = sheet;
-        }
-        /// <summary>Gets the number of rows.</summary>
+        /// <summary>Gets the number of items.</summary>
         public int Count
         {
             get { return _list.Count; }
         }
-        /// <summary>Gets the row at an index, or null past the last row.</summary>
-        public XLRow this[int index]
+        /// <summary>Gets the item at an index, or null past the last one.</summary>
+        public T this[int index]
         {
             get { return index < _list.Count ? _list[index] : null; }
         }
-        /// <summary>Gets or sets the number of rows frozen at the top.</summary>
+        /// <summary>Gets or sets the number of rows frozen at the top, or of columns at the left.</summary>
         public int Frozen
         {
             get { return _frozen; }
             set { _frozen = value; }
         }
-        /// <summary>Appends a row.</summary>
-        public XLRow Add()
+        /// <summary>Appends an item.</summary>
+        public T Add()
         {
-            XLRow row = new XLRow();
-            _list.Add(row);
-            return row;
+            T item = new T();
+            _list.Add(item);
+            return item;
+        }
+        internal C CloneInto<C>(C copy, Converter<T, T> clone) where C : XLRowColCollection<T>
+        {
+            copy._frozen = _frozen;
+            copy._list = _list.ConvertAll(clone);
+            return copy;
+        }
+    }
+
+    /// <summary>
+    /// The rows of a sheet.
+    /// </summary>
+    public class XLRowCollection : XLRowColCollection<XLRow>
+    {
+        internal XLRowCollection(XLSheet sheet)
+        {
         }
         internal XLRowCollection Clone(XLSheet sheet)
         {
-            XLRowCollection rows = new XLRowCollection(sheet);
-            rows._frozen = _frozen;
-            rows._list = _list.ConvertAll(r => r.Clone(sheet.Book));
-            return rows;
+            return CloneInto(new XLRowCollection(sheet), r => r.Clone(sheet.Book));
         }
     }
 }

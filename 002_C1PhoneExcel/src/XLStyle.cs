@@ -10,7 +10,6 @@ namespace C1.Phone.Excel
     public class XLStyle
     {
         #region ** fields
-        private C1XLBook _book;
         private Color _backColor = Color.FromArgb(0, 255, 255, 255);
         private string _format;
         internal bool _isDateFormat;
@@ -22,7 +21,6 @@ namespace C1.Phone.Excel
         /// </summary>
         public XLStyle(C1XLBook book)
         {
-            _book = book;
         }
         #endregion
 
