@@ -25,26 +25,13 @@ namespace System.Windows.Controls.Primitives
 
     public partial class ToggleButton : ButtonBase
     {
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false, (d, e) => ((ToggleButton)d).CheckedChanged((bool?)e.NewValue)));
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false));
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
-        public event RoutedEventHandler Checked, Unchecked;
-
-        void CheckedChanged(bool? v)
-        {
-            var h = v == true ? Checked : Unchecked;
-            if (h != null) h(this, new RoutedEventArgs { OriginalSource = this });
-        }
 
         protected override void OnClick()
         {
-            OnToggle();
+            IsChecked = IsChecked != true;
             base.OnClick();
-        }
-
-        protected internal virtual void OnToggle()
-        {
-            bool? v = IsChecked;
-            IsChecked = v != true;
         }
     }
 }

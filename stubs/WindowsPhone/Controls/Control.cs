@@ -118,9 +118,6 @@ namespace System.Windows.Controls
                 case InputKind.Hold: OnHold((GestureEventArgs)e); break;
                 case InputKind.MouseLeftButtonDown: OnMouseLeftButtonDown((MouseButtonEventArgs)e); break;
                 case InputKind.MouseLeftButtonUp: OnMouseLeftButtonUp((MouseButtonEventArgs)e); break;
-                case InputKind.KeyDown: OnKeyDown((KeyEventArgs)e); break;
-                case InputKind.KeyUp: OnKeyUp((KeyEventArgs)e); break;
-                case InputKind.GotFocus: OnGotFocus(e); break;
                 case InputKind.LostFocus: OnLostFocus(e); break;
                 case InputKind.ManipulationStarted: OnManipulationStarted((ManipulationStartedEventArgs)e); break;
                 case InputKind.ManipulationDelta: OnManipulationDelta((ManipulationDeltaEventArgs)e); break;
@@ -133,9 +130,6 @@ namespace System.Windows.Controls
         protected virtual void OnHold(GestureEventArgs e) { }
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }
-        protected virtual void OnKeyDown(KeyEventArgs e) { }
-        protected virtual void OnKeyUp(KeyEventArgs e) { }
-        protected virtual void OnGotFocus(RoutedEventArgs e) { }
         protected virtual void OnLostFocus(RoutedEventArgs e) { }
         protected virtual void OnManipulationStarted(ManipulationStartedEventArgs e) { }
         protected virtual void OnManipulationDelta(ManipulationDeltaEventArgs e) { }
@@ -146,7 +140,7 @@ namespace System.Windows.Controls
     public partial class ContentControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), new PropertyMetadata((d, e) => ((ContentControl)d).ContentChanged(e.OldValue, e.NewValue)));
-        public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), new PropertyMetadata((d, e) => ((ContentControl)d).OnContentTemplateChanged((DataTemplate)e.OldValue, (DataTemplate)e.NewValue)));
+        public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), null);
 
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
         public DataTemplate ContentTemplate { get { return (DataTemplate)GetValue(ContentTemplateProperty); } set { SetValue(ContentTemplateProperty, value); } }
@@ -159,7 +153,6 @@ namespace System.Windows.Controls
         }
 
         protected virtual void OnContentChanged(object oldContent, object newContent) { }
-        protected virtual void OnContentTemplateChanged(DataTemplate oldContentTemplate, DataTemplate newContentTemplate) { }
 
         internal override UIElement DefaultTemplate() { return new ContentPresenter { TemplatedParent = this }; }
         internal override UIElement LogicalOnlyChild { get { return Content as UIElement; } }

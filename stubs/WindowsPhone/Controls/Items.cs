@@ -30,8 +30,6 @@ namespace System.Windows.Controls
     {
         readonly ItemsControl owner;
         internal ItemContainerGenerator(ItemsControl owner) { this.owner = owner; }
-        public DependencyObject ContainerFromIndex(int index) { return index >= 0 && index < owner.Containers.Count ? owner.Containers[index] : null; }
-        public DependencyObject ContainerFromItem(object item) { int i = owner.Items.IndexOf(item); return ContainerFromIndex(i); }
         public int IndexFromContainer(DependencyObject container) { return owner.Containers.IndexOf(container); }
     }
 
@@ -66,14 +64,6 @@ namespace System.Windows.Controls
             return ic != null && ic.Containers.Contains(container) ? ic : null;
         }
 
-        public static ItemsControl GetItemsOwner(DependencyObject element)
-        {
-            var p = element as Panel;
-            return p != null && p.VisualParent is ItemsPresenter ? ((ItemsPresenter)p.VisualParent).Owner : null;
-        }
-
-        protected virtual void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue) { }
-
         void SourceChanged(IEnumerable old, IEnumerable now)
         {
             var o = old as INotifyCollectionChanged; if (o != null) o.CollectionChanged -= SourceCollectionChanged;
@@ -81,7 +71,6 @@ namespace System.Windows.Controls
             items.ReadOnly = false;
             if (now == null) items.Clear(); else items.Fill(now);
             items.ReadOnly = now != null;
-            OnItemsSourceChanged(old, now);
         }
 
         void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) { items.ReadOnly = false; items.Fill(ItemsSource); items.ReadOnly = true; }
@@ -188,9 +177,8 @@ namespace System.Windows.Controls
 
     public sealed class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; private set; }
-        public IList RemovedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);

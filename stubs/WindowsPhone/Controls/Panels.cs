@@ -112,13 +112,9 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static int GetRow(FrameworkElement e) { return (int)e.GetValue(RowProperty); }
         public static void SetRow(FrameworkElement e, int v) { e.SetValue(RowProperty, v); }
         public static int GetColumn(FrameworkElement e) { return (int)e.GetValue(ColumnProperty); }
         public static void SetColumn(FrameworkElement e, int v) { e.SetValue(ColumnProperty, v); }
-        public static int GetRowSpan(FrameworkElement e) { return (int)e.GetValue(RowSpanProperty); }
-        public static void SetRowSpan(FrameworkElement e, int v) { e.SetValue(RowSpanProperty, v); }
-        public static int GetColumnSpan(FrameworkElement e) { return (int)e.GetValue(ColumnSpanProperty); }
         public static void SetColumnSpan(FrameworkElement e, int v) { e.SetValue(ColumnSpanProperty, v); }
 
         readonly RowDefinitionCollection rows = new RowDefinitionCollection();
@@ -126,7 +122,6 @@ namespace System.Windows.Controls
         public RowDefinitionCollection RowDefinitions { get { return rows; } }
         public ColumnDefinitionCollection ColumnDefinitions { get { return cols; } }
 
-        static readonly DefinitionBase[] one = new DefinitionBase[0];
         DefinitionBase[] Defs(bool x)
         {
             var list = new List<DefinitionBase>();
@@ -234,36 +229,30 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Brush), typeof(Border), null);
         public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(Border), null);
         public static readonly DependencyProperty BorderThicknessProperty = DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(Border), null);
-        public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(Border), null);
         public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(Border), null);
         public UIElement Child { get { return (UIElement)GetValue(ChildProperty); } set { SetValue(ChildProperty, value); } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush BorderBrush { get { return (Brush)GetValue(BorderBrushProperty); } set { SetValue(BorderBrushProperty, value); } }
         public Thickness BorderThickness { get { return (Thickness)GetValue(BorderThicknessProperty); } set { SetValue(BorderThicknessProperty, value); } }
-        public CornerRadius CornerRadius { get { return (CornerRadius)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
 
+        // The child sits inside the border thickness plus padding.
         Thickness Inset { get { var b = BorderThickness; var p = Padding; return new Thickness(b.Left + p.Left, b.Top + p.Top, b.Right + p.Right, b.Bottom + p.Bottom); } }
 
-        protected override Size MeasureOverride(Size availableSize) { return Inner.Measure(this, Child, Inset, availableSize); }
-        protected override Size ArrangeOverride(Size finalSize) { return Inner.Arrange(Child, Inset, finalSize); }
-    }
-
-    // Measure and arrange of one child inside an inset (border thickness plus padding).
-    internal static class Inner
-    {
-        internal static Size Measure(FrameworkElement owner, UIElement child, Thickness t, Size available)
+        protected override Size MeasureOverride(Size availableSize)
         {
+            var t = Inset; var child = Child;
             double w = t.Left + t.Right, h = t.Top + t.Bottom;
             if (child == null) return new Size(w, h);
-            child.Measure(new Size(Math.Max(0, available.Width - w), Math.Max(0, available.Height - h)));
+            child.Measure(new Size(Math.Max(0, availableSize.Width - w), Math.Max(0, availableSize.Height - h)));
             return new Size(child.DesiredSize.Width + w, child.DesiredSize.Height + h);
         }
 
-        internal static Size Arrange(UIElement child, Thickness t, Size final)
+        protected override Size ArrangeOverride(Size finalSize)
         {
-            if (child != null) child.Arrange(new Rect(t.Left, t.Top, Math.Max(0, final.Width - t.Left - t.Right), Math.Max(0, final.Height - t.Top - t.Bottom)));
-            return final;
+            var t = Inset;
+            if (Child != null) Child.Arrange(new Rect(t.Left, t.Top, Math.Max(0, finalSize.Width - t.Left - t.Right), Math.Max(0, finalSize.Height - t.Top - t.Bottom)));
+            return finalSize;
         }
     }
 

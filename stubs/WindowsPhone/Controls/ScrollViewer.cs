@@ -11,7 +11,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty HorizontalOffsetProperty = P("HorizontalOffset", typeof(double));
         public static readonly DependencyProperty VerticalOffsetProperty = P("VerticalOffset", typeof(double));
         public static readonly DependencyProperty ExtentWidthProperty = P("ExtentWidth", typeof(double));
-        public static readonly DependencyProperty ExtentHeightProperty = P("ExtentHeight", typeof(double));
         public static readonly DependencyProperty ViewportWidthProperty = P("ViewportWidth", typeof(double));
         public static readonly DependencyProperty ViewportHeightProperty = P("ViewportHeight", typeof(double));
         public static readonly DependencyProperty ScrollableWidthProperty = P("ScrollableWidth", typeof(double));
@@ -22,17 +21,12 @@ namespace System.Windows.Controls
         public double HorizontalOffset { get { return (double)GetValue(HorizontalOffsetProperty); } }
         public double VerticalOffset { get { return (double)GetValue(VerticalOffsetProperty); } }
         public double ExtentWidth { get { return (double)GetValue(ExtentWidthProperty); } }
-        public double ExtentHeight { get { return (double)GetValue(ExtentHeightProperty); } }
         public double ViewportWidth { get { return (double)GetValue(ViewportWidthProperty); } }
         public double ViewportHeight { get { return (double)GetValue(ViewportHeightProperty); } }
         public double ScrollableWidth { get { return (double)GetValue(ScrollableWidthProperty); } }
         public double ScrollableHeight { get { return (double)GetValue(ScrollableHeightProperty); } }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); } set { SetValue(HorizontalScrollBarVisibilityProperty, value); } }
         public ScrollBarVisibility VerticalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); } set { SetValue(VerticalScrollBarVisibilityProperty, value); } }
-        public static ScrollBarVisibility GetHorizontalScrollBarVisibility(DependencyObject e) { return (ScrollBarVisibility)e.GetValue(HorizontalScrollBarVisibilityProperty); }
-        public static void SetHorizontalScrollBarVisibility(DependencyObject e, ScrollBarVisibility v) { e.SetValue(HorizontalScrollBarVisibilityProperty, v); }
-        public static ScrollBarVisibility GetVerticalScrollBarVisibility(DependencyObject e) { return (ScrollBarVisibility)e.GetValue(VerticalScrollBarVisibilityProperty); }
-        public static void SetVerticalScrollBarVisibility(DependencyObject e, ScrollBarVisibility v) { e.SetValue(VerticalScrollBarVisibilityProperty, v); }
 
         bool measured;
         DispatcherTimer settle;
@@ -94,7 +88,7 @@ namespace System.Windows.Controls
             var c = TemplateRoot;
             if (c == null) return finalSize;
             double ew = c.DesiredSize.Width, eh = c.DesiredSize.Height;
-            SetLocal(ExtentWidthProperty, ew); SetLocal(ExtentHeightProperty, eh);
+            SetLocal(ExtentWidthProperty, ew);
             SetLocal(ViewportWidthProperty, finalSize.Width); SetLocal(ViewportHeightProperty, finalSize.Height);
             SetLocal(ScrollableWidthProperty, Math.Max(0, ew - finalSize.Width)); SetLocal(ScrollableHeightProperty, Math.Max(0, eh - finalSize.Height));
             measured = true;

@@ -154,8 +154,6 @@ namespace System.Windows
             return local.TryGetValue(dp, out v) ? v : DependencyProperty.UnsetValue;
         }
 
-        internal bool HasLocalValue(DependencyProperty dp) { return local.ContainsKey(dp); }
-
         internal void SetStyled(Dictionary<DependencyProperty, object> values)
         {
             var old = new Dictionary<DependencyProperty, object>();

@@ -8,12 +8,7 @@ namespace System.Windows
 {
     public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
 
-    public class SizeChangedEventArgs : RoutedEventArgs
-    {
-        internal SizeChangedEventArgs(Size previous, Size now) { PreviousSize = previous; NewSize = now; }
-        public Size PreviousSize { get; private set; }
-        public Size NewSize { get; private set; }
-    }
+    public class SizeChangedEventArgs : RoutedEventArgs { }
 
     public partial class FrameworkElement : UIElement
     {
@@ -71,11 +66,11 @@ namespace System.Windows
 
         internal void RaiseLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this }); }
         internal void RaiseUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseSizeChanged(Size old)
+        internal void RaiseSizeChanged()
         {
             SetLocal(ActualWidthProperty, RenderSize.Width);
             SetLocal(ActualHeightProperty, RenderSize.Height);
-            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs(old, RenderSize) { OriginalSource = this });
+            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs { OriginalSource = this });
         }
 
         // Logical parent: set by the content, child and children properties that take this element.
@@ -142,17 +137,6 @@ namespace System.Windows
                 var st = b as Setter;
                 if (st != null && st.Property != null) values[st.Property] = BindingExpression.ConvertTo(st.Value, st.Property.PropertyType) ?? st.Value;
             }
-        }
-
-        // Finds a resource in this element's and its parents' dictionaries.
-        internal object FindResource(object key)
-        {
-            for (DependencyObject e = this; e != null; e = e is FrameworkElement ? (DependencyObject)((FrameworkElement)e).parent ?? ((FrameworkElement)e).VisualParent : null)
-            {
-                var fe = (FrameworkElement)e;
-                if (fe.resources != null && fe.resources.Contains(key)) return fe.resources[key];
-            }
-            return null;
         }
 
         // ---- layout: size, min/max, margin and alignment around MeasureOverride/ArrangeOverride ----

@@ -10,7 +10,7 @@ namespace System.Windows
         internal static readonly List<UIElement> Roots = new List<UIElement>();
         internal static Size Screen = new Size(480, 800);
         static bool pending, running;
-        static readonly List<KeyValuePair<FrameworkElement, Size>> sizeChanged = new List<KeyValuePair<FrameworkElement, Size>>();
+        static readonly List<FrameworkElement> sizeChanged = new List<FrameworkElement>();
 
         internal static void Show(UIElement root)
         {
@@ -36,10 +36,10 @@ namespace System.Windows
             Dispatcher.Main.Post(() => { pending = false; UpdateLayout(); });
         }
 
-        internal static void SizeChanged(UIElement e, Size old)
+        internal static void SizeChanged(UIElement e)
         {
             var fe = e as FrameworkElement;
-            if (fe != null) sizeChanged.Add(new KeyValuePair<FrameworkElement, Size>(fe, old));
+            if (fe != null) sizeChanged.Add(fe);
         }
 
         // Measures and arranges every shown root, raises SizeChanged, then Loaded on elements newly in a shown tree.
@@ -57,7 +57,7 @@ namespace System.Windows
                         r.Arrange(new Rect(0, 0, Screen.Width, Screen.Height));
                     }
                     var changed = sizeChanged.ToArray(); sizeChanged.Clear();
-                    foreach (var c in changed) c.Key.RaiseSizeChanged(c.Value);
+                    foreach (var c in changed) c.RaiseSizeChanged();
                     var loaded = new List<FrameworkElement>();
                     foreach (var r in Roots.ToArray()) CollectNew(r, loaded);
                     foreach (var fe in loaded) fe.RaiseLoaded();

@@ -117,7 +117,7 @@ namespace System.Windows
         {
             var old = RenderSize;
             RenderSize = s;
-            if (old.Width != s.Width || old.Height != s.Height) LayoutManager.SizeChanged(this, old);
+            if (old.Width != s.Width || old.Height != s.Height) LayoutManager.SizeChanged(this);
         }
 
         public void InvalidateMeasure() { MeasureDirty = true; LayoutManager.Invalidate(); }

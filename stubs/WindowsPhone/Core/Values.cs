@@ -23,16 +23,6 @@ namespace System.Windows
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Left, Top, Right, Bottom); }
     }
 
-    public struct CornerRadius
-    {
-        public CornerRadius(double uniform) : this(uniform, uniform, uniform, uniform) { }
-        public CornerRadius(double topLeft, double topRight, double bottomRight, double bottomLeft) : this() { TopLeft = topLeft; TopRight = topRight; BottomRight = bottomRight; BottomLeft = bottomLeft; }
-        public double TopLeft { get; set; }
-        public double TopRight { get; set; }
-        public double BottomRight { get; set; }
-        public double BottomLeft { get; set; }
-    }
-
     public struct GridLength
     {
         readonly double value; readonly GridUnitType type;
@@ -41,7 +31,6 @@ namespace System.Windows
         public static GridLength Auto { get { return new GridLength(1, GridUnitType.Auto); } }
         public double Value { get { return value; } }
         public GridUnitType GridUnitType { get { return type; } }
-        public bool IsAuto { get { return type == GridUnitType.Auto; } }
         public bool IsStar { get { return type == GridUnitType.Star; } }
         public bool IsAbsolute { get { return type == GridUnitType.Pixel; } }
         public override string ToString() { return type == GridUnitType.Auto ? "Auto" : type == GridUnitType.Star ? value + "*" : value.ToString(CultureInfo.InvariantCulture); }
@@ -89,7 +78,6 @@ namespace System.Windows
         Duration(DurationType t) { ts = TimeSpan.Zero; type = t; }
         public static Duration Automatic { get { return new Duration(DurationType.Automatic); } }
         public static Duration Forever { get { return new Duration(DurationType.Forever); } }
-        public bool HasTimeSpan { get { return type == DurationType.TimeSpan; } }
         public TimeSpan TimeSpan { get { return ts; } }
         public static implicit operator Duration(TimeSpan t) { return new Duration(t); }
     }
@@ -111,6 +99,4 @@ namespace System.Windows.Controls
 {
     public enum Orientation { Vertical, Horizontal }
     public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
-    public enum ClickMode { Release, Press, Hover }
-    public enum SelectionMode { Single, Multiple, Extended }
 }

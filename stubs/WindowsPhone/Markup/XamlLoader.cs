@@ -374,7 +374,6 @@ namespace System.Windows.Markup
             if (t == typeof(TimeSpan)) return TimeSpan.Parse(s, inv);
             var n = s.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x == "Auto" ? double.NaN : double.TryParse(x, System.Globalization.NumberStyles.Float, inv, out double d) ? d : double.NaN).ToArray();
             if (t == typeof(Thickness)) return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
-            if (t == typeof(CornerRadius)) return n.Length == 1 ? new CornerRadius(n[0]) : new CornerRadius(n[0], n[1], n[2], n[3]);
             if (t == typeof(Size)) return new Size(n[0], n[1]);
             if (t == typeof(Point)) return new Point(n[0], n[1]);
             if (t == typeof(Rect)) return new Rect(n[0], n[1], n[2], n[3]);
