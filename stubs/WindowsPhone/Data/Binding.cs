@@ -9,10 +9,9 @@ namespace System.Windows
 {
     public sealed class PropertyPath
     {
-        public PropertyPath(string path, params object[] pathParameters) { Path = path; PathParameters = pathParameters; }
+        public PropertyPath(string path, params object[] pathParameters) { Path = path; }
         public PropertyPath(object parameter) { var dp = parameter as DependencyProperty; Path = dp != null ? dp.Name : (string)parameter; Property = dp; }
         public string Path { get; private set; }
-        internal object[] PathParameters;
         internal DependencyProperty Property;
     }
 }
@@ -55,7 +54,6 @@ namespace System.Windows.Data
 
         internal BindingExpression(DependencyObject target, DependencyProperty dp, Binding b) { this.target = target; this.dp = dp; ParentBinding = b; }
         public Binding ParentBinding { get; private set; }
-        public object DataItem { get; private set; }
 
         bool UsesDataContext { get { return ParentBinding.Source == null && ParentBinding.ElementName == null && ParentBinding.RelativeSource == null; } }
 
@@ -97,7 +95,7 @@ namespace System.Windows.Data
         {
             Unhook();
             object o = Root();
-            DataItem = o; leaf = null; leafName = null;
+            leaf = null; leafName = null;
             string path = ParentBinding.Path == null ? "" : ParentBinding.Path.Path.Trim();
             value = o;
             if (path == "" || path == ".") return o != null || ParentBinding.Source != null;

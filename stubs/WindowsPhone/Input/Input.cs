@@ -5,18 +5,19 @@ using System.Windows.Controls;
 
 namespace System.Windows.Input
 {
-    public delegate void MouseEventHandler(object sender, MouseEventArgs e);
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
 
     public class MouseEventArgs : RoutedEventArgs
     {
         internal Point Screen;
-        public Point GetPosition(UIElement relativeTo)
+        public Point GetPosition(UIElement relativeTo) { return Relative(Screen, relativeTo); }
+
+        internal static Point Relative(Point screen, UIElement to)
         {
-            if (relativeTo == null) return Screen;
-            var o = relativeTo.ScreenOffset();
-            return new Point(Screen.X - o.X, Screen.Y - o.Y);
+            if (to == null) return screen;
+            var o = to.ScreenOffset();
+            return new Point(screen.X - o.X, screen.Y - o.Y);
         }
     }
 
@@ -29,12 +30,7 @@ namespace System.Windows.Input
     {
         internal Point Screen;
         public bool Handled { get; set; }
-        public Point GetPosition(UIElement relativeTo)
-        {
-            if (relativeTo == null) return Screen;
-            var o = relativeTo.ScreenOffset();
-            return new Point(Screen.X - o.X, Screen.Y - o.Y);
-        }
+        public Point GetPosition(UIElement relativeTo) { return MouseEventArgs.Relative(Screen, relativeTo); }
     }
 
     public sealed class ManipulationDelta
@@ -48,7 +44,6 @@ namespace System.Windows.Input
         public bool Handled { get; set; }
         public UIElement ManipulationContainer { get; internal set; }
         public Point ManipulationOrigin { get; internal set; }
-        public void Complete() { }
     }
 
     public sealed class ManipulationDeltaEventArgs : RoutedEventArgs, IHandled
@@ -58,7 +53,6 @@ namespace System.Windows.Input
         public Point ManipulationOrigin { get; internal set; }
         public ManipulationDelta DeltaManipulation { get; internal set; }
         public ManipulationDelta CumulativeManipulation { get; internal set; }
-        public void Complete() { }
     }
 
     public sealed class ManipulationCompletedEventArgs : RoutedEventArgs, IHandled

@@ -13,24 +13,15 @@ namespace System.Windows.Media.Animation
     public enum ClockState { Active, Filling, Stopped }
     public enum EasingMode { EaseOut, EaseIn, EaseInOut }
 
-    public interface IEasingFunction { double Ease(double normalizedTime); }
+    // Animations end at once, so an easing function is only kept.
+    public interface IEasingFunction { }
 
     public abstract class EasingFunctionBase : DependencyObject, IEasingFunction
     {
         public EasingMode EasingMode { get; set; }
-        public double Ease(double t)
-        {
-            switch (EasingMode)
-            {
-                case EasingMode.EaseIn: return EaseInCore(t);
-                case EasingMode.EaseOut: return 1 - EaseInCore(1 - t);
-                default: return t < 0.5 ? EaseInCore(t * 2) / 2 : 1 - EaseInCore((1 - t) * 2) / 2;
-            }
-        }
-        protected abstract double EaseInCore(double normalizedTime);
     }
 
-    public class QuadraticEase : EasingFunctionBase { protected override double EaseInCore(double t) { return t * t; } }
+    public class QuadraticEase : EasingFunctionBase { }
 
     public abstract class Timeline : DependencyObject
     {
@@ -140,26 +131,17 @@ namespace System.Windows.Media.Animation
     {
         public double? From { get; set; }
         public double? To { get; set; }
-        public double? By { get; set; }
         public IEasingFunction EasingFunction { get; set; }
         internal override object StartValue() { return From; }
         internal override object EndValue(object current)
         {
             double c = current is double ? (double)current : 0;
-            return To ?? (By.HasValue ? (From ?? c) + By.Value : From ?? c);
+            return To ?? From ?? c;
         }
-    }
-
-    public sealed class KeyTime
-    {
-        public TimeSpan TimeSpan { get; private set; }
-        public static KeyTime FromTimeSpan(TimeSpan timeSpan) { return new KeyTime { TimeSpan = timeSpan }; }
-        public static implicit operator KeyTime(TimeSpan timeSpan) { return FromTimeSpan(timeSpan); }
     }
 
     public sealed class DiscreteObjectKeyFrame : DependencyObject
     {
-        public KeyTime KeyTime { get; set; }
         public object Value { get; set; }
     }
 

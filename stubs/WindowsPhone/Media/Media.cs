@@ -38,12 +38,7 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Imaging
 {
-
-    public abstract class BitmapSource : ImageSource
-    {
-    }
-
-    public sealed class BitmapImage : BitmapSource
+    public sealed class BitmapImage : ImageSource
     {
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }

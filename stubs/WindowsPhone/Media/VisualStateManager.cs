@@ -10,9 +10,7 @@ namespace System.Windows
 {
     public class VisualStateChangedEventArgs : EventArgs
     {
-        public VisualState OldState { get; internal set; }
         public VisualState NewState { get; internal set; }
-        public Control Control { get; internal set; }
     }
 
     [ContentProperty("Storyboard")]
@@ -29,18 +27,16 @@ namespace System.Windows
         public string Name { get; set; }
         public IList States { get { return states; } }
         public VisualState CurrentState { get; internal set; }
-        public event EventHandler<VisualStateChangedEventArgs> CurrentStateChanging, CurrentStateChanged;
+        public event EventHandler<VisualStateChangedEventArgs> CurrentStateChanging;
 
         internal VisualState Find(string name) { foreach (var s in states) if (s.Name == name) return s; return null; }
 
-        internal void GoTo(Control c, FrameworkElement root, VisualState s)
+        internal void GoTo(FrameworkElement root, VisualState s)
         {
-            var args = new VisualStateChangedEventArgs { OldState = CurrentState, NewState = s, Control = c };
-            if (CurrentStateChanging != null) CurrentStateChanging(this, args);
+            if (CurrentStateChanging != null) CurrentStateChanging(this, new VisualStateChangedEventArgs { NewState = s });
             if (CurrentState != null && CurrentState.Storyboard != null) CurrentState.Storyboard.Stop();
             CurrentState = s;
             if (s.Storyboard != null) { if (s.Storyboard.Scope == null) s.Storyboard.Scope = root; s.Storyboard.Begin(); }
-            if (CurrentStateChanged != null) CurrentStateChanged(this, args);
         }
     }
 
@@ -63,7 +59,7 @@ namespace System.Windows
             {
                 var s = g.Find(stateName);
                 if (s == null) continue;
-                if (g.CurrentState != s) g.GoTo(control, root, s);
+                if (g.CurrentState != s) g.GoTo(root, s);
                 return true;
             }
             return false;

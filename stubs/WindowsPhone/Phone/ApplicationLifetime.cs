@@ -1,20 +1,15 @@
-// Stand-in for Silverlight's Application lifetime on the phone: the root visual shown on the screen, Startup, Exit and Terminate.
+// Stand-in for Silverlight's Application lifetime on the phone: the root visual shown on the screen, Exit and Terminate.
 using System;
 using WindowsPhone.Host;
 
 namespace System.Windows
 {
-    public delegate void StartupEventHandler(object sender, StartupEventArgs e);
-
-    public sealed class StartupEventArgs : EventArgs { }
-
     public partial class Application
     {
         static UIElement shown;
         UIElement rootVisual;
         bool exited;
 
-        public event StartupEventHandler Startup;
         public event EventHandler Exit;
 
         // Setting it shows the element on the phone's screen in place of the root shown before (of any app).
@@ -30,8 +25,6 @@ namespace System.Windows
                 if (value != null) Screen.Show(value);
             }
         }
-
-        internal void RaiseStartup() { if (Startup != null) Startup(this, new StartupEventArgs()); }
 
         // Ends the app: Exit is raised once; the device watches it and ends the run.
         public void Terminate()

@@ -16,11 +16,10 @@ namespace WindowsPhone.Host
         public static PhoneApplicationFrame Frame { get { return Application.Current != null ? Application.Current.RootVisual as PhoneApplicationFrame : null; } }
         public static PhoneApplicationPage Page { get { return Frame != null ? Frame.Content as PhoneApplicationPage : null; } }
 
-        // Raises Startup, then the app's frame (RootVisual, else a PhoneApplicationFrame property of the app, else a new
-        // frame made the RootVisual) navigates to the start page.
+        // The app's frame (RootVisual, else a PhoneApplicationFrame property of the app, else a new frame made the
+        // RootVisual) navigates to the start page.
         public static PhoneApplicationFrame Start(Application app, Uri startPage)
         {
-            app.RaiseStartup();
             var frame = app.RootVisual as PhoneApplicationFrame ?? app.GetType().GetProperties().Where(p => p.PropertyType == typeof(PhoneApplicationFrame))
                 .Select(p => (PhoneApplicationFrame)p.GetValue(app)).FirstOrDefault(f => f != null);
             if (frame == null) app.RootVisual = frame = new PhoneApplicationFrame();

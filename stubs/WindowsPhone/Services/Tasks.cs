@@ -17,7 +17,6 @@ namespace Microsoft.Phone.Tasks
     public partial class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
-        public string OriginalFileName { get; internal set; }
     }
 
     public partial class PhotoChooserTask
@@ -33,7 +32,6 @@ namespace Microsoft.Phone.Tasks
             {
                 result.TaskResult = TaskResult.OK;
                 result.ChosenPhoto = new MemoryStream(File.ReadAllBytes(path));
-                result.OriginalFileName = path;
             }
             PhoneHost.Post(() => { if (Completed != null) Completed(this, result); });
         }

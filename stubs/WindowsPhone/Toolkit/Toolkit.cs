@@ -20,10 +20,8 @@ namespace Microsoft.Phone.Controls
     public partial class ListPicker : Selector
     {
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ListPicker), null);
-        public static readonly DependencyProperty FullModeItemTemplateProperty = DependencyProperty.Register("FullModeItemTemplate", typeof(DataTemplate), typeof(ListPicker), null);
 
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
-        public DataTemplate FullModeItemTemplate { get { return (DataTemplate)GetValue(FullModeItemTemplateProperty); } set { SetValue(FullModeItemTemplateProperty, value); } }
 
         protected override DependencyObject GetContainerForItemOverride() { return new ListBoxItem(); }
         protected override bool IsItemItsOwnContainerOverride(object item) { return item is ListBoxItem; }
