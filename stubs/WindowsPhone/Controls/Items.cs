@@ -220,8 +220,8 @@ namespace System.Windows.Controls.Primitives
 {
     public abstract partial class Selector : ItemsControl
     {
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), new PropertyMetadata((d, e) => ((Selector)d).Select(((Selector)d).Items.IndexOf(e.NewValue), e.OldValue)));
-        public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector), new PropertyMetadata(-1, (d, e) => ((Selector)d).Select((int)e.NewValue, null)));
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), new PropertyMetadata((d, e) => ((Selector)d).Select(((Selector)d).Items.IndexOf(e.NewValue))));
+        public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector), new PropertyMetadata(-1, (d, e) => ((Selector)d).Select((int)e.NewValue)));
         bool selecting;
 
         public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
@@ -231,7 +231,7 @@ namespace System.Windows.Controls.Primitives
         object lastItem;
 
         // Brings SelectedIndex, SelectedItem and the containers' IsSelected in line, then raises SelectionChanged once.
-        void Select(int index, object unused)
+        void Select(int index)
         {
             if (selecting) return;
             if (index < 0 || index >= Items.Count) index = -1;
@@ -263,15 +263,15 @@ namespace System.Windows.Controls.Primitives
         {
             if (selecting) return;
             int i = Containers.IndexOf(c);
-            if (now) Select(i, null);
-            else if (i == SelectedIndex) Select(-1, null);
+            if (now) Select(i);
+            else if (i == SelectedIndex) Select(-1);
         }
 
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
             int i = lastItem != null ? Items.IndexOf(lastItem) : -1;
-            if (i < 0 && lastItem != null) Select(-1, null);
+            if (i < 0 && lastItem != null) Select(-1);
             else if (i != SelectedIndex) { selecting = true; SetValue(SelectedIndexProperty, i); selecting = false; }
         }
 

@@ -84,11 +84,9 @@ namespace System.Windows
         // ---- layout ----
         public Size DesiredSize { get; private set; }
         public Size RenderSize { get; internal set; }
-        internal bool MeasureDirty = true;
 
         public void Measure(Size availableSize)
         {
-            MeasureDirty = false;
             DesiredSize = Visibility == Visibility.Collapsed ? new Size() : MeasureCore(availableSize);
         }
 
@@ -120,7 +118,7 @@ namespace System.Windows
             if (old.Width != s.Width || old.Height != s.Height) LayoutManager.SizeChanged(this);
         }
 
-        public void InvalidateMeasure() { MeasureDirty = true; LayoutManager.Invalidate(); }
+        public void InvalidateMeasure() { LayoutManager.Invalidate(); }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 
         internal override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)

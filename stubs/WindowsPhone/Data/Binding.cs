@@ -36,7 +36,6 @@ namespace System.Windows.Data
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
         public string ElementName { get; set; }
         public RelativeSource RelativeSource { get; set; }
@@ -146,7 +145,7 @@ namespace System.Windows.Data
             if (!Resolve(out v)) v = DependencyProperty.UnsetValue;
             else
             {
-                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, b.ConverterParameter, CultureInfo.CurrentCulture);
+                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, null, CultureInfo.CurrentCulture);
                 v = ConvertTo(v, dp.PropertyType);
             }
             if (b.Mode == BindingMode.OneTime) Unhook();
@@ -181,7 +180,7 @@ namespace System.Windows.Data
             var p = d != null ? DependencyProperty.Find(leaf.GetType(), leafName) : null;
             var pi = p == null ? leaf.GetType().GetProperty(leafName) : null;
             Type t = p != null ? p.PropertyType : pi != null ? pi.PropertyType : typeof(object);
-            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, b.ConverterParameter, CultureInfo.CurrentCulture);
+            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, null, CultureInfo.CurrentCulture);
             v = ConvertTo(v, t);
             if (v == DependencyProperty.UnsetValue) return;
             Updating = true;

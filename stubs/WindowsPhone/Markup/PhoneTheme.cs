@@ -24,27 +24,17 @@ namespace System.Windows.Markup
         const string Xaml = @"<ResourceDictionary xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'
     xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml' xmlns:s='clr-namespace:System;assembly=mscorlib'>
   <FontFamily x:Key='PhoneFontFamilyNormal'>Segoe WP</FontFamily>
-  <FontFamily x:Key='PhoneFontFamilyLight'>Segoe WP Light</FontFamily>
   <FontFamily x:Key='PhoneFontFamilySemiLight'>Segoe WP SemiLight</FontFamily>
-  <FontFamily x:Key='PhoneFontFamilySemiBold'>Segoe WP Semibold</FontFamily>
   <s:Double x:Key='PhoneFontSizeSmall'>18.667</s:Double>
   <s:Double x:Key='PhoneFontSizeNormal'>20</s:Double>
-  <s:Double x:Key='PhoneFontSizeMedium'>22.667</s:Double>
-  <s:Double x:Key='PhoneFontSizeMediumLarge'>25.333</s:Double>
   <s:Double x:Key='PhoneFontSizeLarge'>32</s:Double>
   <s:Double x:Key='PhoneFontSizeExtraLarge'>42.667</s:Double>
   <s:Double x:Key='PhoneFontSizeExtraExtraLarge'>72</s:Double>
   <SolidColorBrush x:Key='PhoneForegroundBrush' Color='#FFFFFFFF'/>
   <SolidColorBrush x:Key='PhoneBackgroundBrush' Color='#FF000000'/>
-  <SolidColorBrush x:Key='PhoneContrastForegroundBrush' Color='#FF000000'/>
-  <SolidColorBrush x:Key='PhoneContrastBackgroundBrush' Color='#FFFFFFFF'/>
   <SolidColorBrush x:Key='PhoneAccentBrush' Color='#FF1BA1E2'/>
   <SolidColorBrush x:Key='PhoneSubtleBrush' Color='#99FFFFFF'/>
-  <SolidColorBrush x:Key='PhoneDisabledBrush' Color='#66FFFFFF'/>
-  <SolidColorBrush x:Key='PhoneChromeBrush' Color='#FF1F1F1F'/>
-  <SolidColorBrush x:Key='PhoneBorderBrush' Color='#BFFFFFFF'/>
   <Thickness x:Key='PhoneHorizontalMargin'>12,0</Thickness>
-  <Thickness x:Key='PhoneMargin'>12</Thickness>
   <Style x:Key='PhoneTextBlockBase' TargetType='TextBlock'>
     <Setter Property='FontFamily' Value='{StaticResource PhoneFontFamilyNormal}'/>
     <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeNormal}'/>
@@ -60,27 +50,12 @@ namespace System.Windows.Markup
     <Setter Property='FontFamily' Value='{StaticResource PhoneFontFamilySemiLight}'/>
     <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeLarge}'/>
   </Style>
-  <Style x:Key='PhoneTextTitle3Style' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
-    <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeMedium}'/>
-  </Style>
   <Style x:Key='PhoneTextLargeStyle' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
     <Setter Property='FontFamily' Value='{StaticResource PhoneFontFamilySemiLight}'/>
     <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeLarge}'/>
   </Style>
-  <Style x:Key='PhoneTextExtraLargeStyle' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
-    <Setter Property='FontFamily' Value='{StaticResource PhoneFontFamilySemiLight}'/>
-    <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeExtraLarge}'/>
-  </Style>
   <Style x:Key='PhoneTextSubtleStyle' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
     <Setter Property='Foreground' Value='{StaticResource PhoneSubtleBrush}'/>
-  </Style>
-  <Style x:Key='PhoneTextSmallStyle' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
-    <Setter Property='FontSize' Value='{StaticResource PhoneFontSizeSmall}'/>
-    <Setter Property='Foreground' Value='{StaticResource PhoneSubtleBrush}'/>
-  </Style>
-  <Style x:Key='PhoneTextAccentStyle' TargetType='TextBlock' BasedOn='{StaticResource PhoneTextBlockBase}'>
-    <Setter Property='FontFamily' Value='{StaticResource PhoneFontFamilySemiBold}'/>
-    <Setter Property='Foreground' Value='{StaticResource PhoneAccentBrush}'/>
   </Style>
 </ResourceDictionary>";
     }

@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's XAML parser (XamlReader and the loader behind Application.LoadComponent): builds objects from .xaml by reflection.
+// Stand-in for Silverlight's XAML parser (the loader behind Application.LoadComponent): builds objects from .xaml by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,11 +12,6 @@ using System.Xml.Linq;
 
 namespace System.Windows.Markup
 {
-    public static class XamlReader
-    {
-        public static object Load(string xaml) { return XamlLoader.Load(XElement.Parse(xaml, LoadOptions.SetLineInfo), null, "XamlReader.Load"); }
-    }
-
     public class XamlParseException : Exception
     {
         public XamlParseException(string message, Exception innerException = null) : base(message, innerException) { }

@@ -31,15 +31,6 @@ namespace System.Windows.Navigation
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
 
-    public sealed class NavigatingCancelEventArgs : CancelEventArgs
-    {
-        internal NavigatingCancelEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
-        public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
-    }
-
-    public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
-
     public sealed class NavigationContext
     {
         internal NavigationContext(IDictionary<string, string> query) { QueryString = query; }
@@ -97,7 +88,6 @@ namespace Microsoft.Phone.Controls
         readonly List<JournalEntry> journal = new List<JournalEntry>();  // newest first
         NavigationService service;
 
-        public event NavigatingCancelEventHandler Navigating;
         public event NavigatedEventHandler Navigated;
 
         public Uri CurrentSource { get; private set; }
@@ -127,12 +117,6 @@ namespace Microsoft.Phone.Controls
         void Go(Uri uri, JournalEntry back)
         {
             var mode = back != null ? NavigationMode.Back : NavigationMode.New;
-            if (Navigating != null)
-            {
-                var a = new NavigatingCancelEventArgs(uri, mode);
-                Navigating(this, a);
-                if (a.Cancel) return;
-            }
             Page page;
             if (back != null) { page = back.Page; journal.Remove(back); }
             else page = NewPage(uri);
