@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's Panel, Grid, StackPanel, Canvas, Border, TextBlock and Image with a plain measure/arrange.
+// Stand-in for Silverlight's Panel, Grid, StackPanel, Border, TextBlock and Image with a plain measure/arrange.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's System.Windows.Media: brushes, image sources (no pixels), transforms, caches, geometry.
+// Stand-in for Silverlight's System.Windows.Media (brushes, image sources without pixels, cache modes, geometry) and the shapes Shape and Path.
 using System;
 using System.Windows.Markup;
 

@@ -7,7 +7,7 @@ namespace Microsoft.Phone.Marketplace
 {
     public sealed partial class LicenseInformation
     {
-        // Set only by a test's own call.
+        // Only a test's own call may set it.
         internal static bool Trial = true;
 
         public bool IsTrial() { return Trial; }
