@@ -30,8 +30,6 @@ namespace System.Windows.Controls
     {
         readonly ItemsControl owner;
         internal ItemContainerGenerator(ItemsControl owner) { this.owner = owner; }
-        public DependencyObject ContainerFromIndex(int index) { return index >= 0 && index < owner.Containers.Count ? owner.Containers[index] : null; }
-        public DependencyObject ContainerFromItem(object item) { int i = owner.Items.IndexOf(item); return ContainerFromIndex(i); }
         public int IndexFromContainer(DependencyObject container) { return owner.Containers.IndexOf(container); }
     }
 
@@ -66,14 +64,6 @@ namespace System.Windows.Controls
             return ic != null && ic.Containers.Contains(container) ? ic : null;
         }
 
-        public static ItemsControl GetItemsOwner(DependencyObject element)
-        {
-            var p = element as Panel;
-            return p != null && p.VisualParent is ItemsPresenter ? ((ItemsPresenter)p.VisualParent).Owner : null;
-        }
-
-        protected virtual void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue) { }
-
         void SourceChanged(IEnumerable old, IEnumerable now)
         {
             var o = old as INotifyCollectionChanged; if (o != null) o.CollectionChanged -= SourceCollectionChanged;
@@ -81,7 +71,6 @@ namespace System.Windows.Controls
             items.ReadOnly = false;
             if (now == null) items.Clear(); else items.Fill(now);
             items.ReadOnly = now != null;
-            OnItemsSourceChanged(old, now);
         }
 
         void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) { items.ReadOnly = false; items.Fill(ItemsSource); items.ReadOnly = true; }
@@ -188,9 +177,8 @@ namespace System.Windows.Controls
 
     public sealed class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; private set; }
-        public IList RemovedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -232,8 +220,8 @@ namespace System.Windows.Controls.Primitives
 {
     public abstract partial class Selector : ItemsControl
     {
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), new PropertyMetadata((d, e) => ((Selector)d).Select(((Selector)d).Items.IndexOf(e.NewValue), e.OldValue)));
-        public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector), new PropertyMetadata(-1, (d, e) => ((Selector)d).Select((int)e.NewValue, null)));
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), new PropertyMetadata((d, e) => ((Selector)d).Select(((Selector)d).Items.IndexOf(e.NewValue))));
+        public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector), new PropertyMetadata(-1, (d, e) => ((Selector)d).Select((int)e.NewValue)));
         bool selecting;
 
         public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
@@ -243,7 +231,7 @@ namespace System.Windows.Controls.Primitives
         object lastItem;
 
         // Brings SelectedIndex, SelectedItem and the containers' IsSelected in line, then raises SelectionChanged once.
-        void Select(int index, object unused)
+        void Select(int index)
         {
             if (selecting) return;
             if (index < 0 || index >= Items.Count) index = -1;
@@ -275,15 +263,15 @@ namespace System.Windows.Controls.Primitives
         {
             if (selecting) return;
             int i = Containers.IndexOf(c);
-            if (now) Select(i, null);
-            else if (i == SelectedIndex) Select(-1, null);
+            if (now) Select(i);
+            else if (i == SelectedIndex) Select(-1);
         }
 
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
             int i = lastItem != null ? Items.IndexOf(lastItem) : -1;
-            if (i < 0 && lastItem != null) Select(-1, null);
+            if (i < 0 && lastItem != null) Select(-1);
             else if (i != SelectedIndex) { selecting = true; SetValue(SelectedIndexProperty, i); selecting = false; }
         }
 

@@ -9,10 +9,9 @@ namespace System.Windows
 {
     public sealed class PropertyPath
     {
-        public PropertyPath(string path, params object[] pathParameters) { Path = path; PathParameters = pathParameters; }
+        public PropertyPath(string path, params object[] pathParameters) { Path = path; }
         public PropertyPath(object parameter) { var dp = parameter as DependencyProperty; Path = dp != null ? dp.Name : (string)parameter; Property = dp; }
         public string Path { get; private set; }
-        internal object[] PathParameters;
         internal DependencyProperty Property;
     }
 }
@@ -37,7 +36,6 @@ namespace System.Windows.Data
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
         public string ElementName { get; set; }
         public RelativeSource RelativeSource { get; set; }
@@ -55,7 +53,6 @@ namespace System.Windows.Data
 
         internal BindingExpression(DependencyObject target, DependencyProperty dp, Binding b) { this.target = target; this.dp = dp; ParentBinding = b; }
         public Binding ParentBinding { get; private set; }
-        public object DataItem { get; private set; }
 
         bool UsesDataContext { get { return ParentBinding.Source == null && ParentBinding.ElementName == null && ParentBinding.RelativeSource == null; } }
 
@@ -97,7 +94,7 @@ namespace System.Windows.Data
         {
             Unhook();
             object o = Root();
-            DataItem = o; leaf = null; leafName = null;
+            leaf = null; leafName = null;
             string path = ParentBinding.Path == null ? "" : ParentBinding.Path.Path.Trim();
             value = o;
             if (path == "" || path == ".") return o != null || ParentBinding.Source != null;
@@ -148,7 +145,7 @@ namespace System.Windows.Data
             if (!Resolve(out v)) v = DependencyProperty.UnsetValue;
             else
             {
-                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, b.ConverterParameter, CultureInfo.CurrentCulture);
+                if (b.Converter != null) v = b.Converter.Convert(v, dp.PropertyType, null, CultureInfo.CurrentCulture);
                 v = ConvertTo(v, dp.PropertyType);
             }
             if (b.Mode == BindingMode.OneTime) Unhook();
@@ -183,7 +180,7 @@ namespace System.Windows.Data
             var p = d != null ? DependencyProperty.Find(leaf.GetType(), leafName) : null;
             var pi = p == null ? leaf.GetType().GetProperty(leafName) : null;
             Type t = p != null ? p.PropertyType : pi != null ? pi.PropertyType : typeof(object);
-            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, b.ConverterParameter, CultureInfo.CurrentCulture);
+            if (b.Converter != null) v = b.Converter.ConvertBack(v, t, null, CultureInfo.CurrentCulture);
             v = ConvertTo(v, t);
             if (v == DependencyProperty.UnsetValue) return;
             Updating = true;

@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's System.Windows.Media: brushes, image sources (no pixels), transforms, caches, geometry.
+// Stand-in for Silverlight's System.Windows.Media (brushes, image sources without pixels, cache modes, geometry) and the shapes Shape and Path.
 using System;
 using System.Windows.Markup;
 
@@ -38,12 +38,7 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Imaging
 {
-
-    public abstract class BitmapSource : ImageSource
-    {
-    }
-
-    public sealed class BitmapImage : BitmapSource
+    public sealed class BitmapImage : ImageSource
     {
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
