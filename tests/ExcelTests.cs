@@ -123,14 +123,14 @@ namespace MyUnits.Tests
                 "worksheets/sheet1.xml", "<worksheet><sheetData>" +
                     "<row r='1'><c r='A1' t='s'><v>0</v></c><c r='B1' t='inlineStr'><is><t>inline</t></is></c><c r='C1'><v>42</v></c>" +
                     "<c r='D1' t='b'><v>1</v></c><c r='E1' t='e'><v>#N/A</v></c></row>" +
-                    "<row r='3'><c r='A3' s='1'><v>41035</v></c><c r='B3' s='2'><v>0.125</v></c><c r='C3' s='3' t='s'><v>1</v></c><c r='G3' s='3'/></row>" +
-                    "<row r='5'><c r='A5'><f t='shared' ref='A5:B5' si='0'>C1*2</f><v>84</v></c><c r='B5'><f t='shared' si='0'/></c></row>" +
+                    "<row r='3'><c r='A3' s='1'><v>41035</v></c><c r='B3' s='2'><v>0.125</v></c><c r='C3' s='3' t='s'><v>1</v></c><c r='D3' s='4'><v>3.7</v></c><c r='G3' s='3'/></row>" +
+                    "<row r='5'><c r='A5'><f t='shared' ref='A5:B5' si='0'>C1*2</f><v>84</v></c><c r='B5'><f t='shared' si='0'/></c><c r='C5'><f>B2*2</f><v></v></c></row>" +
                     "</sheetData></worksheet>",
                 "worksheets/sheet2.xml", "<worksheet><sheetData/></worksheet>",
                 "styles.xml", "<styleSheet xmlns='" + NS.NamespaceName + "'><numFmts count='1'><numFmt numFmtId='164' formatCode='yyyy\\-mm\\-dd'/></numFmts>" +
                     "<fills><fill><patternFill patternType='none'/></fill><fill><patternFill patternType='gray125'/></fill>" +
                     "<fill><patternFill patternType='solid'><fgColor rgb='FF00FF00'/></patternFill></fill></fills>" +
-                    "<cellXfs><xf numFmtId='0' fillId='0'/><xf numFmtId='164' fillId='0'/><xf numFmtId='10' fillId='0'/><xf numFmtId='0' fillId='2'/></cellXfs></styleSheet>");
+                    "<cellXfs><xf numFmtId='0' fillId='0'/><xf numFmtId='164' fillId='0'/><xf numFmtId='10' fillId='0'/><xf numFmtId='0' fillId='2'/><xf numFmtId='1' fillId='0'/></cellXfs></styleSheet>");
 
             Assert.Equal(2, book.Sheets.Count);
             Assert.Same(book.Sheets[1], book.Sheets["second"]);
@@ -147,10 +147,37 @@ namespace MyUnits.Tests
             Assert.Equal("12.50%", sheet.GetFormattedText(2, 1));
             Assert.Equal("Rich text", sheet.GetCell(2, 2).Text);
             Assert.Equal(Color.FromArgb(255, 0, 255, 0), sheet.GetCell(2, 2).Style.BackColor);
+            Assert.Equal("4", sheet.GetFormattedText(2, 3));
             Assert.Equal(7, sheet.Columns.Count);
             Assert.Equal("", sheet.GetCell(2, 6).Text);
             Assert.Equal("84", sheet.GetCell(4, 0).Text);
             Assert.Equal("D1*2", sheet.GetCell(4, 1).Formula);
+            Assert.Equal("B2*2", sheet.GetCell(4, 2).Formula);
+            Assert.Null(sheet.GetCell(4, 2).Value);
+        }
+
+        [Fact]
+        public void Load_SheetBySheet_GivesTheCellsOfAWholeLoad()
+        {
+            C1XLBook book = new C1XLBook();
+            book.Sheets[0][1, 2].Value = "a";
+            XLSheet second = book.Sheets.Add("Second");
+            second[0, 0].Value = 2.5;
+            second[0, 1].Formula = "Sheet1!C2&A1";
+            MemoryStream ms = Save(book);
+
+            C1XLBook loaded = new C1XLBook();
+            loaded.Load(ms, false);
+            Assert.Equal("Second", loaded.Sheets[1].Name);
+            Assert.Null(loaded.Sheets[1].GetCell(0, 0));
+            loaded.Sheets[0].Load(ms, false);
+            loaded.Sheets[1].Load(ms, true);
+            Assert.Throws<FormatException>(() => loaded.Sheets[0].Load(ms, true));
+            MemoryStream whole = Save(RoundTrip(book)), bySheet = Save(loaded);
+            for (int i = 1; i <= 2; i++)
+            {
+                Assert.Equal(Part(whole, "xl/worksheets/sheet" + i + ".xml").ToString(), Part(bySheet, "xl/worksheets/sheet" + i + ".xml").ToString());
+            }
         }
 
         // job 24

@@ -57,14 +57,24 @@ namespace C1.Phone.Excel
         /// </summary>
         public void Load(Stream stream)
         {
+            Load(stream, true);
+        }
+        /// <summary>
+        /// Loads the book from an .xlsx stream; without fillSheets only its sheet list, each sheet then by <see cref="XLSheet.Load(Stream, bool)"/>.
+        /// </summary>
+        public void Load(Stream stream, bool fillSheets)
+        {
             _loading = true;
             try
             {
-                new OpenXmlReader(this).Load(stream);
+                new OpenXmlReader(this).Load(stream, fillSheets);
             }
             finally
             {
-                FinishLoad();
+                if (fillSheets)
+                {
+                    FinishLoad();
+                }
             }
         }
         /// <summary>

@@ -31,8 +31,8 @@ namespace C1.Phone.Excel
         }
 
         #region ** entry points
-        // loads every sheet of the package into the book
-        internal void Load(Stream stream)
+        // loads the list of sheets of the package into the book, and with fill every sheet's contents
+        internal void Load(Stream stream, bool fill)
         {
             using (Open(stream))
             {
@@ -42,7 +42,7 @@ namespace C1.Phone.Excel
                     XLSheet sheet = _book.Sheets.Add((string)_sheets[i].Attribute("name"));
                     string state = (string)_sheets[i].Attribute("state");
                     sheet._hidden = state == "veryHidden" ? (byte)2 : state == "hidden" ? (byte)1 : (byte)0;
-                    ReadSheet(sheet, i);
+                    if (fill) ReadSheet(sheet, i);
                 }
             }
         }
@@ -313,7 +313,8 @@ namespace C1.Phone.Excel
                 XElement text = x.Element(NS + "is");
                 return text == null ? null : InlineText(text);
             }
-            if (v == null)
+            // other programs leave the value of a formula they did not compute empty
+            if (string.IsNullOrEmpty(v))
             {
                 return null;
             }

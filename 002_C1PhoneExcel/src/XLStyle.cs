@@ -172,8 +172,8 @@ namespace C1.Phone.Excel
                     i += n - 1;
                 }
             }
-            // a single character would be read as a standard .NET format
-            return sb.Length == 1 ? "%" + sb : sb.ToString();
+            // a single character of a date format would be read as a standard .NET format; for numbers % is the percent sign
+            return date && sb.Length == 1 ? "%" + sb : sb.ToString();
         }
         #endregion
 
