@@ -460,7 +460,7 @@ namespace C1.Phone.Excel
         {
             get
             {
-                if (_tabColor.A != 0)
+                if (_tabColor != Color.FromArgb(0, 0, 0, 0))
                 {
                     return _tabColor;
                 }
@@ -729,8 +729,8 @@ namespace C1.Phone.Excel
             using (StreamReader rdr = new StreamReader(stream))
             {
                 int lineNo = 0;
-                // The culture's list separator is used only if the first line has no usual separator
-                // (, ; | or tab) to detect.
+                // The culture's list separator is used only if the first line has no , or ; to detect a
+                // separator from.
                 string separator = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
                 while (rdr.Peek() >= 0)
@@ -753,9 +753,9 @@ namespace C1.Phone.Excel
                                 quote_open = !quote_open;
                             if (!quote_open)
                             {
-                                // only the usual separators count: '.', '-', '/' and ':' also
-                                // stand inside numbers, dates and times
-                                if (ch == ',' || ch == ';' || ch == '\t' || ch == '|')
+                                // only , and ; count: '.', '-', '/' and ':' also stand inside
+                                // numbers, dates and times
+                                if (ch == ',' || ch == ';')
                                 {
                                     if (!ht.ContainsKey(ch))
                                         ht.Add(ch, 1);
