@@ -67,7 +67,7 @@ namespace MyUnits.Tests
             p.Do("appbar celsius");
             p = Start(false);
             Assert.Contains("appbar: [fahrenheit]", p.Do("type searchText London,GB"));
-            p.Do("tap searchButton");
+            p.Do("tap \">\"");
             Near(c, Temps(Until(p, s => Temps(s).Length == 28)));
         }
 
@@ -101,7 +101,7 @@ namespace MyUnits.Tests
             Phone p = Start(true);
             p.Do("type searchText Nowhere");
             p.Answer("ok");
-            p.Do("tap searchButton");
+            p.Do("tap \">\"");
             Until(p, s => p.Printed.Contains("[message box] Error\n  Could not get the weather forecast"));
         }
 
@@ -115,8 +115,10 @@ namespace MyUnits.Tests
             public Service(int code, string body)
             {
                 WebStandIn.Start();
-                RestHelper.cancelAll(); // commands an earlier test left (a town search of its hint timer) end first
-                Thread.Sleep(500);
+                // Commands an earlier test left (a town search of its hint timer) answer first: one queued after them waits for them.
+                bool drained = false;
+                RestHelper.searchTownByName("x", (c, r) => drained = true);
+                Assert.True(SpinWait.SpinUntil(() => drained, 20000));
                 old = WebRequest.DefaultWebProxy;
                 listener.Start();
                 WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
@@ -168,6 +170,7 @@ namespace MyUnits.Tests
         }
 
         [Theory]
+        [InlineData(404, 4)]
         [InlineData(503, 4)]
         [InlineData(500, 1)]
         public void NotFoundOrUnavailableIsTriedFourTimesOthersOnce(int status, int tries)
@@ -192,12 +195,10 @@ namespace MyUnits.Tests
                     RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
                 RestHelper.cancelAll();
                 Assert.True(SpinWait.SpinUntil(() => s.Hits == 1, 20000)); // the first was sent at once
-                Thread.Sleep(500);
+                bool next = false;
+                RestHelper.searchTownByName("x", (c, r) => next = true);
+                Assert.True(SpinWait.SpinUntil(() => next && s.Hits == 2, 20000)); // queued ones would have answered before it
                 Assert.Equal(0, answered);
-                Assert.Equal(1, s.Hits);
-                RestHelper.searchTownByName("x", (c, r) => Interlocked.Increment(ref answered));
-                Assert.True(SpinWait.SpinUntil(() => answered == 1, 20000));
-                Assert.Equal(2, s.Hits);
             }
         }
     }
