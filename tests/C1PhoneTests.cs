@@ -267,7 +267,7 @@ namespace MyUnits.Tests
         [Fact]
         public void ListsFollowTheCulturesDateOrderAndNames()
         {
-            Func<C1DateSelector, string> order = d => string.Join(",", new[] { "YearsList", "MonthsList", "DaysList" }.OrderBy(n => Grid.GetColumn(Part<C1LoopingList>(d, n))));
+            Func<C1DateSelector, string> order = d => string.Join(",", new[] { "YearsList", "MonthsList", "DaysList" }.OrderBy(n => (int)Part<C1LoopingList>(d, n).GetValue(Grid.ColumnProperty)));
             var de = Show(DateSelector("de-DE", new DateTime(2024, 2, 5)));
             Assert.Equal("DaysList,MonthsList,YearsList", order(de));
             Assert.Equal("2024 02 Februar 05 Montag", Text(de));

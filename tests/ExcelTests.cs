@@ -186,7 +186,7 @@ namespace MyUnits.Tests
             s.ShowGridLines = false;
             s.ShowHeaders = false;
             s.Scale = 150;
-            s.TabColor = Colors.Blue;
+            s.TabColor = Colors.Red;
             s.Locked = true;
             s.OutlinesBelow = false;
             s.Rows.Frozen = 1;
@@ -217,7 +217,7 @@ namespace MyUnits.Tests
             Assert.False(l.ShowGridLines);
             Assert.False(l.ShowHeaders);
             Assert.Equal(150, l.Scale);
-            Assert.Equal(Colors.Blue, l.TabColor);
+            Assert.Equal(Colors.Red, l.TabColor);
             Assert.True(l.Locked);
             Assert.False(l.OutlinesBelow);
             Assert.True(l.OutlinesRight);

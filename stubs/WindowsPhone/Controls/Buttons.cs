@@ -10,7 +10,7 @@ namespace System.Windows.Controls.Primitives
     {
         public event RoutedEventHandler Click;
 
-        protected virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
+        protected virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs()); }
 
         // A press takes the focus, so a TextBox being edited loses it first.
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) { if (IsEnabled) Focus(); }
@@ -64,7 +64,7 @@ namespace System.Windows.Controls
         void TextUpdated()
         {
             SelectionStart = Math.Min(SelectionStart, Text.Length); SelectionLength = Math.Min(SelectionLength, Text.Length - SelectionStart);
-            if (TextChanged != null) TextChanged(this, new TextChangedEventArgs { OriginalSource = this });
+            if (TextChanged != null) TextChanged(this, new TextChangedEventArgs());
         }
 
         // What the device's keyboard does: replaces the text as typing would (read-only boxes refuse).

@@ -121,7 +121,6 @@ namespace System.Windows.Controls
                 case InputKind.LostFocus: OnLostFocus(e); break;
                 case InputKind.ManipulationStarted: OnManipulationStarted((ManipulationStartedEventArgs)e); break;
                 case InputKind.ManipulationDelta: OnManipulationDelta((ManipulationDeltaEventArgs)e); break;
-                case InputKind.ManipulationCompleted: OnManipulationCompleted((ManipulationCompletedEventArgs)e); break;
             }
         }
 
@@ -133,7 +132,6 @@ namespace System.Windows.Controls
         protected virtual void OnLostFocus(RoutedEventArgs e) { }
         protected virtual void OnManipulationStarted(ManipulationStartedEventArgs e) { }
         protected virtual void OnManipulationDelta(ManipulationDeltaEventArgs e) { }
-        protected virtual void OnManipulationCompleted(ManipulationCompletedEventArgs e) { }
     }
 
     [ContentProperty("Content")]

@@ -39,7 +39,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).SourceChanged((IEnumerable)e.OldValue, (IEnumerable)e.NewValue)));
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register("ItemTemplate", typeof(DataTemplate), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).Regenerate()));
         public static readonly DependencyProperty ItemsPanelProperty = DependencyProperty.Register("ItemsPanel", typeof(ItemsPanelTemplate), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).NewPanel()));
-        public static readonly DependencyProperty ItemContainerStyleProperty = DependencyProperty.Register("ItemContainerStyle", typeof(Style), typeof(ItemsControl), new PropertyMetadata((d, e) => ((ItemsControl)d).Regenerate()));
 
         readonly ItemCollection items = new ItemCollection();
         internal readonly List<DependencyObject> Containers = new List<DependencyObject>();
@@ -53,7 +52,6 @@ namespace System.Windows.Controls
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
         public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
         public ItemsPanelTemplate ItemsPanel { get { return (ItemsPanelTemplate)GetValue(ItemsPanelProperty); } set { SetValue(ItemsPanelProperty, value); } }
-        public Style ItemContainerStyle { get { return (Style)GetValue(ItemContainerStyleProperty); } set { SetValue(ItemContainerStyleProperty, value); } }
         public ItemContainerGenerator ItemContainerGenerator { get { return generator ?? (generator = new ItemContainerGenerator(this)); } }
 
         public static ItemsControl ItemsControlFromItemContainer(DependencyObject container)
@@ -87,8 +85,6 @@ namespace System.Windows.Controls
             if (element == item) return;
             if (cc != null) { cc.ContentTemplate = ItemTemplate; cc.Content = item; }
             else if (cp != null) { cp.ContentTemplate = ItemTemplate; cp.Content = item; }
-            var fe = element as FrameworkElement;
-            if (fe != null && ItemContainerStyle != null && fe.ReadLocalValue(StyleProperty) == DependencyProperty.UnsetValue) fe.Style = ItemContainerStyle;
         }
 
         protected virtual void ClearContainerForItemOverride(DependencyObject element, object item)
@@ -123,7 +119,6 @@ namespace System.Windows.Controls
             Presenter.ClearVisualChildren();
             Host = ItemsPanel != null && ItemsPanel.Factory != null ? ItemsPanel.Factory(null) as Panel : null;
             if (Host == null) Host = new StackPanel();
-            Host.IsItemsHost = true;
             Presenter.AddVisualChild(Host);
             Regenerate();
         }
@@ -253,7 +248,7 @@ namespace System.Windows.Controls.Primitives
             if (!Equals(old, item))
             {
                 lastItem = item;
-                OnSelectionChanged(new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }) { OriginalSource = this });
+                OnSelectionChanged(new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }));
             }
         }
 

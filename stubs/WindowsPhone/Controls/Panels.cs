@@ -36,7 +36,6 @@ namespace System.Windows.Controls
         protected Panel() { children = new UIElementCollection(this); }
         public UIElementCollection Children { get { return children; } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
-        public bool IsItemsHost { get; internal set; }
     }
 
     public partial class StackPanel : Panel
@@ -75,32 +74,20 @@ namespace System.Windows.Controls
     {
         internal double Size, Offset;
         internal abstract GridLength Length { get; }
-        internal abstract double Min { get; }
-        internal abstract double Max { get; }
     }
 
     public sealed class RowDefinition : DefinitionBase
     {
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(GridLength), typeof(RowDefinition), new PropertyMetadata(new GridLength(1, GridUnitType.Star)));
         public GridLength Height { get { return (GridLength)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
-        public double MinHeight { get; set; }
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
-        public double ActualHeight { get { return Size; } }
         internal override GridLength Length { get { return Height; } }
-        internal override double Min { get { return MinHeight; } }
-        internal override double Max { get { return MaxHeight; } }
     }
 
     public sealed class ColumnDefinition : DefinitionBase
     {
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(GridLength), typeof(ColumnDefinition), new PropertyMetadata(new GridLength(1, GridUnitType.Star)));
         public GridLength Width { get { return (GridLength)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
-        public double MinWidth { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
-        public double ActualWidth { get { return Size; } }
         internal override GridLength Length { get { return Width; } }
-        internal override double Min { get { return MinWidth; } }
-        internal override double Max { get { return MaxWidth; } }
     }
 
     public sealed class RowDefinitionCollection : Collection<RowDefinition> { }
@@ -110,12 +97,8 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
-        public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static void SetRow(FrameworkElement e, int v) { e.SetValue(RowProperty, v); }
-        public static int GetColumn(FrameworkElement e) { return (int)e.GetValue(ColumnProperty); }
         public static void SetColumn(FrameworkElement e, int v) { e.SetValue(ColumnProperty, v); }
-        public static void SetColumnSpan(FrameworkElement e, int v) { e.SetValue(ColumnSpanProperty, v); }
 
         readonly RowDefinitionCollection rows = new RowDefinitionCollection();
         readonly ColumnDefinitionCollection cols = new ColumnDefinitionCollection();
@@ -133,7 +116,7 @@ namespace System.Windows.Controls
         static void Span(UIElement e, bool x, int n, out int start, out int count)
         {
             start = Math.Max(0, Math.Min(n - 1, (int)e.GetValue(x ? ColumnProperty : RowProperty)));
-            count = Math.Max(1, Math.Min(n - start, (int)e.GetValue(x ? ColumnSpanProperty : RowSpanProperty)));
+            count = Math.Max(1, Math.Min(n - start, x ? (int)e.GetValue(ColumnSpanProperty) : 1));
         }
 
         // Sizes one dimension's definitions: pixels, then autos from their children, then stars share what is left.
@@ -151,7 +134,7 @@ namespace System.Windows.Controls
                 var l = defs[i].Length;
                 bool star = l.IsStar && !(fromContent && double.IsInfinity(available));
                 if (star) { stars += l.Value; continue; }
-                defs[i].Size = Math.Max(defs[i].Min, Math.Min(defs[i].Max, l.IsAbsolute ? l.Value : need[i]));
+                defs[i].Size = l.IsAbsolute ? l.Value : need[i];
                 used += defs[i].Size;
             }
             double left = Math.Max(0, available - used);
@@ -160,7 +143,7 @@ namespace System.Windows.Controls
                 var l = defs[i].Length;
                 if (!l.IsStar || fromContent && double.IsInfinity(available)) continue;
                 double share = stars > 0 ? left * l.Value / stars : 0;
-                defs[i].Size = Math.Max(defs[i].Min, Math.Min(defs[i].Max, fromContent ? Math.Min(share, need[i]) : share));
+                defs[i].Size = fromContent ? Math.Min(share, need[i]) : share;
             }
             double at = 0;
             foreach (var d in defs) { d.Offset = at; at += d.Size; }

@@ -60,7 +60,6 @@ namespace System.Windows
             return new DependencyProperty(name, propertyType, ownerType, defaultMetadata, true);
         }
 
-        public PropertyMetadata GetMetadata(Type forType) { return Metadata; }
         internal object DefaultValue { get { return defaultValue; } }
 
         // Finds a registered property by name on a type or its bases (bindings and the XAML loader use it).
@@ -98,7 +97,6 @@ namespace System.Windows
         internal event Action<DependencyObject, DependencyProperty> PropertyChangedInternal;
 
         public Dispatcher Dispatcher { get { return Dispatcher.Main; } }
-        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
 
         public object GetValue(DependencyProperty dp)
         {

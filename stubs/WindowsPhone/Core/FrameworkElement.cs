@@ -19,10 +19,6 @@ namespace System.Windows
         public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
-        public static readonly DependencyProperty MinWidthProperty = DependencyProperty.Register("MinWidth", typeof(double), typeof(FrameworkElement), null);
-        public static readonly DependencyProperty MinHeightProperty = DependencyProperty.Register("MinHeight", typeof(double), typeof(FrameworkElement), null);
-        public static readonly DependencyProperty MaxWidthProperty = DependencyProperty.Register("MaxWidth", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.PositiveInfinity));
-        public static readonly DependencyProperty MaxHeightProperty = DependencyProperty.Register("MaxHeight", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.PositiveInfinity));
         public static readonly DependencyProperty MarginProperty = DependencyProperty.Register("Margin", typeof(Thickness), typeof(FrameworkElement), null);
         public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
         public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
@@ -44,16 +40,11 @@ namespace System.Windows
         public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
-        public double MinWidth { get { return (double)GetValue(MinWidthProperty); } set { SetValue(MinWidthProperty, value); } }
-        public double MinHeight { get { return (double)GetValue(MinHeightProperty); } set { SetValue(MinHeightProperty, value); } }
-        public double MaxWidth { get { return (double)GetValue(MaxWidthProperty); } set { SetValue(MaxWidthProperty, value); } }
-        public double MaxHeight { get { return (double)GetValue(MaxHeightProperty); } set { SetValue(MaxHeightProperty, value); } }
         public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
         public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
         public double ActualWidth { get { return (double)GetValue(ActualWidthProperty); } }
         public double ActualHeight { get { return (double)GetValue(ActualHeightProperty); } }
-        public DependencyObject Parent { get { return parent; } }
 
         public ResourceDictionary Resources
         {
@@ -64,13 +55,13 @@ namespace System.Windows
         public event RoutedEventHandler Loaded, Unloaded;
         public event SizeChangedEventHandler SizeChanged;
 
-        internal void RaiseLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this }); }
+        internal void RaiseLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs()); }
+        internal void RaiseUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs()); }
         internal void RaiseSizeChanged()
         {
             SetLocal(ActualWidthProperty, RenderSize.Width);
             SetLocal(ActualHeightProperty, RenderSize.Height);
-            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs { OriginalSource = this });
+            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs());
         }
 
         // Logical parent: set by the content, child and children properties that take this element.
@@ -139,7 +130,7 @@ namespace System.Windows
             }
         }
 
-        // ---- layout: size, min/max, margin and alignment around MeasureOverride/ArrangeOverride ----
+        // ---- layout: size, margin and alignment around MeasureOverride/ArrangeOverride ----
         protected virtual Size MeasureOverride(Size availableSize) { return base.MeasureCore(availableSize); }
 
         protected virtual Size ArrangeOverride(Size finalSize)
@@ -153,10 +144,10 @@ namespace System.Windows
         void Limits(out double minW, out double maxW, out double minH, out double maxH)
         {
             double w = Width, h = Height;
-            maxW = Math.Max(MinWidth, Math.Min(double.IsNaN(w) ? double.PositiveInfinity : w, MaxWidth));
-            minW = Math.Max(MinWidth, Math.Min(double.IsNaN(w) ? 0 : w, MaxWidth));
-            maxH = Math.Max(MinHeight, Math.Min(double.IsNaN(h) ? double.PositiveInfinity : h, MaxHeight));
-            minH = Math.Max(MinHeight, Math.Min(double.IsNaN(h) ? 0 : h, MaxHeight));
+            maxW = double.IsNaN(w) ? double.PositiveInfinity : w;
+            minW = double.IsNaN(w) ? 0 : w;
+            maxH = double.IsNaN(h) ? double.PositiveInfinity : h;
+            minH = double.IsNaN(h) ? 0 : h;
         }
 
         internal override Size MeasureCore(Size available)

@@ -100,7 +100,5 @@ namespace WindowsPhone.Host
     {
         public static void Show(UIElement root) { LayoutManager.Show(root); }
         public static void Hide(UIElement root) { LayoutManager.Hide(root); }
-        public static IList<UIElement> Roots { get { return LayoutManager.Roots.AsReadOnly(); } }
-        public static Size Size { get { return LayoutManager.Screen; } set { LayoutManager.Screen = value; LayoutManager.Invalidate(); } }
     }
 }

@@ -10,7 +10,6 @@ namespace System.Windows
     public sealed class Setter : SetterBase
     {
         public Setter() { }
-        public Setter(DependencyProperty property, object value) { Property = property; Value = value; }
         public DependencyProperty Property { get; set; }
         public object Value { get; set; }
     }
@@ -21,7 +20,6 @@ namespace System.Windows
     {
         readonly SetterBaseCollection setters = new SetterBaseCollection();
         public Style() { }
-        public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; set; }
         public Style BasedOn { get; set; }
         public SetterBaseCollection Setters { get { return setters; } }
@@ -34,8 +32,6 @@ namespace System.Windows
             get { object v; return TryGetValue(key, out v) ? v : null; }
             set { base[key] = value; }
         }
-
-        public bool Contains(object key) { return ContainsKey(key); }
     }
 
     public abstract class FrameworkTemplate : DependencyObject

@@ -8,10 +8,7 @@ namespace System.Windows
 {
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
-    public class RoutedEventArgs : EventArgs
-    {
-        public object OriginalSource { get; internal set; }
-    }
+    public class RoutedEventArgs : EventArgs { }
 
     public partial class UIElement : DependencyObject
     {
@@ -139,11 +136,10 @@ namespace System.Windows
 
         // ---- input ----
         public event MouseButtonEventHandler MouseLeftButtonDown, MouseLeftButtonUp;
-        public event EventHandler<GestureEventArgs> Tap, DoubleTap, Hold;
-        public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
+        public event EventHandler<GestureEventArgs> Tap;
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
-        public event KeyEventHandler KeyDown, KeyUp;
+        public event KeyEventHandler KeyUp;
         public event RoutedEventHandler GotFocus, LostFocus;
 
         internal virtual void OnInput(InputKind kind, RoutedEventArgs e) { }
@@ -151,7 +147,6 @@ namespace System.Windows
         // Raises an input event here and on the visual parents, as Silverlight routes it.
         internal void RaiseInput(InputKind kind, RoutedEventArgs e)
         {
-            e.OriginalSource = this;
             var handled = e as IHandled;
             for (var el = this; el != null; el = el.VisualParent)
             {
@@ -169,12 +164,8 @@ namespace System.Windows
                 case InputKind.MouseLeftButtonDown: if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, (MouseButtonEventArgs)e); break;
                 case InputKind.MouseLeftButtonUp: if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, (MouseButtonEventArgs)e); break;
                 case InputKind.Tap: if (Tap != null) Tap(this, (GestureEventArgs)e); break;
-                case InputKind.DoubleTap: if (DoubleTap != null) DoubleTap(this, (GestureEventArgs)e); break;
-                case InputKind.Hold: if (Hold != null) Hold(this, (GestureEventArgs)e); break;
-                case InputKind.ManipulationStarted: if (ManipulationStarted != null) ManipulationStarted(this, (ManipulationStartedEventArgs)e); break;
                 case InputKind.ManipulationDelta: if (ManipulationDelta != null) ManipulationDelta(this, (ManipulationDeltaEventArgs)e); break;
                 case InputKind.ManipulationCompleted: if (ManipulationCompleted != null) ManipulationCompleted(this, (ManipulationCompletedEventArgs)e); break;
-                case InputKind.KeyDown: if (KeyDown != null) KeyDown(this, (KeyEventArgs)e); break;
                 case InputKind.KeyUp: if (KeyUp != null) KeyUp(this, (KeyEventArgs)e); break;
                 case InputKind.GotFocus: if (GotFocus != null) GotFocus(this, e); break;
                 case InputKind.LostFocus: if (LostFocus != null) LostFocus(this, e); break;

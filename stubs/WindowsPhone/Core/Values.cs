@@ -7,7 +7,7 @@ namespace System.Windows
     public enum Visibility { Visible, Collapsed }
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
-    public enum TextAlignment { Center, Left, Right, Justify }
+    public enum TextAlignment { Center, Left, Right }
     public enum TextWrapping { NoWrap = 1, Wrap }
     public enum GridUnitType { Auto, Pixel, Star }
     public enum DurationType { Automatic, TimeSpan, Forever }
@@ -57,7 +57,6 @@ namespace System.Windows
     public struct Rect
     {
         public Rect(double x, double y, double width, double height) : this() { X = x; Y = y; Width = width; Height = height; }
-        public Rect(Point location, Size size) : this(location.X, location.Y, size.Width, size.Height) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Width { get; set; }
@@ -68,7 +67,6 @@ namespace System.Windows
         public double Bottom { get { return Y + Height; } }
         public static Rect Empty { get { return new Rect { X = double.PositiveInfinity, Y = double.PositiveInfinity, Width = double.NegativeInfinity, Height = double.NegativeInfinity }; } }
         public bool IsEmpty { get { return Width < 0; } }
-        public bool Contains(Point p) { return !IsEmpty && p.X >= X && p.X <= X + Width && p.Y >= Y && p.Y <= Y + Height; }
     }
 
     public struct Duration
@@ -92,11 +90,11 @@ namespace System.Windows.Media
         public override string ToString() { return Source; }
     }
 
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { None, Fill, Uniform }
 }
 
 namespace System.Windows.Controls
 {
     public enum Orientation { Vertical, Horizontal }
-    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+    public enum ScrollBarVisibility { Disabled, Auto, Visible }
 }

@@ -26,9 +26,6 @@ namespace System.Windows.Data
         object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
     }
 
-    public class RelativeSource { public RelativeSourceMode Mode { get; set; } public RelativeSource() { } public RelativeSource(RelativeSourceMode mode) { Mode = mode; } }
-    public enum RelativeSourceMode { TemplatedParent = 1, Self = 2 }
-
     public class Binding
     {
         public Binding() { Mode = BindingMode.OneWay; }
@@ -37,8 +34,6 @@ namespace System.Windows.Data
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
         public object Source { get; set; }
-        public string ElementName { get; set; }
-        public RelativeSource RelativeSource { get; set; }
     }
 
     public class BindingExpressionBase { }
@@ -54,11 +49,11 @@ namespace System.Windows.Data
         internal BindingExpression(DependencyObject target, DependencyProperty dp, Binding b) { this.target = target; this.dp = dp; ParentBinding = b; }
         public Binding ParentBinding { get; private set; }
 
-        bool UsesDataContext { get { return ParentBinding.Source == null && ParentBinding.ElementName == null && ParentBinding.RelativeSource == null; } }
+        bool UsesDataContext { get { return ParentBinding.Source == null; } }
 
         internal void Attach()
         {
-            if (UsesDataContext || ParentBinding.ElementName != null) target.PropertyChangedInternal += OnTargetChanged;
+            if (UsesDataContext) target.PropertyChangedInternal += OnTargetChanged;
             Refresh();
         }
 
@@ -83,8 +78,6 @@ namespace System.Windows.Data
             var b = ParentBinding;
             if (b.Source != null) return b.Source;
             var fe = target as FrameworkElement;
-            if (b.ElementName != null) return fe != null ? fe.FindName(b.ElementName) : null;
-            if (b.RelativeSource != null) return b.RelativeSource.Mode == RelativeSourceMode.Self ? target : (fe != null ? fe.TemplatedParent : null);
             if (dp == FrameworkElement.DataContextProperty) { var p = fe != null ? fe.InheritanceParent : null; return p != null ? p.GetValue(dp) : null; }
             return target.GetValue(FrameworkElement.DataContextProperty);
         }

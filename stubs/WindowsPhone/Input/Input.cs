@@ -42,8 +42,6 @@ namespace System.Windows.Input
     public sealed class ManipulationStartedEventArgs : RoutedEventArgs, IHandled
     {
         public bool Handled { get; set; }
-        public UIElement ManipulationContainer { get; internal set; }
-        public Point ManipulationOrigin { get; internal set; }
     }
 
     public sealed class ManipulationDeltaEventArgs : RoutedEventArgs, IHandled
@@ -63,14 +61,7 @@ namespace System.Windows.Input
         public ManipulationDelta TotalManipulation { get; internal set; }
     }
 
-    public enum Key
-    {
-        None = 0, Back = 1, Tab = 2, Enter = 3, Shift = 4, Ctrl = 5, Alt = 6, CapsLock = 7, Escape = 8, Space = 9,
-        PageUp = 10, PageDown = 11, End = 12, Home = 13, Left = 14, Up = 15, Right = 16, Down = 17, Insert = 18, Delete = 19,
-        D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        A = 30, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Unknown = 255
-    }
+    public enum Key { Enter = 3 }
 
     public sealed class KeyEventArgs : RoutedEventArgs, IHandled
     {
@@ -93,16 +84,11 @@ namespace System.Windows.Input
         }
     }
 
-    public enum InputScopeNameValue
-    {
-        Default = 0, Url = 1, EmailSmtpAddress = 5, PersonalFullName = 7, CurrencyAmountAndSymbol = 20, CurrencyAmount = 21,
-        Date = 22, Time = 23, Digits = 28, Number = 29, TelephoneNumber = 32, Text = 49, Chat = 50, Search = 51, NameOrPhoneNumber = 52, Maps = 53
-    }
+    public enum InputScopeNameValue { Number = 29 }
 
     public sealed class InputScopeName
     {
         public InputScopeName() { }
-        public InputScopeName(InputScopeNameValue nameValue) { NameValue = nameValue; }
         public InputScopeNameValue NameValue { get; set; }
     }
 
@@ -138,7 +124,7 @@ namespace System.Windows.Input
             var b = e.ScreenBounds();
             var p = at ?? Center(e);
             p = new Point(p.X - b.X, p.Y - b.Y);   // the origin is relative to the container
-            Raise(e, InputKind.ManipulationStarted, new ManipulationStartedEventArgs { ManipulationContainer = e, ManipulationOrigin = p });
+            Raise(e, InputKind.ManipulationStarted, new ManipulationStartedEventArgs());
             var d = new ManipulationDelta { Scale = new Point(scale, scale), Translation = translation };
             Raise(e, InputKind.ManipulationDelta, new ManipulationDeltaEventArgs { ManipulationContainer = e, ManipulationOrigin = p, DeltaManipulation = d, CumulativeManipulation = d });
             Raise(e, InputKind.ManipulationCompleted, new ManipulationCompletedEventArgs { ManipulationContainer = e, ManipulationOrigin = p, TotalManipulation = d });

@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 namespace Microsoft.Live.Controls
 {
-    public enum BrandingType { Windows, Hotmail, Messenger, Skydrive }
+    public enum BrandingType { Skydrive }
 
     // Once loaded it reports that no one is signed in; a tap then signs in.
     public partial class SignInButton : Control

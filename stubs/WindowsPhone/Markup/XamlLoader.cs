@@ -250,7 +250,7 @@ namespace System.Windows.Markup
             return dp;
         }
 
-        // Markup extensions: {StaticResource K}, {Binding ...}, {TemplateBinding P}, {RelativeSource M}, {x:Null}.
+        // Markup extensions: {StaticResource K}, {Binding ...}, {TemplateBinding P}.
         object Value(string v, XElement e)
         {
             if (v.StartsWith("{}")) return v.Substring(2);
@@ -294,8 +294,6 @@ namespace System.Windows.Markup
             switch (name.Substring(name.IndexOf(':') + 1))
             {
                 case "StaticResource": return Lookup(first ?? args[0].Value, e);
-                case "Null": return null;
-                case "RelativeSource": return new RelativeSource((RelativeSourceMode)Enum.Parse(typeof(RelativeSourceMode), (string)(first ?? args[0].Value)));
                 case "Binding":
                 case "TemplateBinding":
                     var b = first != null ? new Binding((string)first) : new Binding();

@@ -11,7 +11,7 @@ using System.Windows.Threading;
 namespace System.Windows.Media.Animation
 {
     public enum ClockState { Active, Filling, Stopped }
-    public enum EasingMode { EaseOut, EaseIn, EaseInOut }
+    public enum EasingMode { EaseIn }
 
     // Animations end at once, so an easing function is only kept.
     public interface IEasingFunction { }

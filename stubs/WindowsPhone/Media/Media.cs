@@ -4,10 +4,7 @@ using System.Windows.Markup;
 
 namespace System.Windows.Media
 {
-    public abstract class Brush : DependencyObject
-    {
-        public double Opacity { get; set; } = 1.0;
-    }
+    public abstract class Brush : DependencyObject { }
 
     public sealed class SolidColorBrush : Brush
     {

@@ -13,7 +13,7 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh }
+    public enum NavigationMode { New, Back }
 
     public sealed class JournalEntry
     {
@@ -43,7 +43,6 @@ namespace System.Windows.Navigation
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
-        public bool CanGoBack { get { return frame.CanGoBack; } }
         public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
         public JournalEntry RemoveBackEntry() { return frame.RemoveBackEntry(); }
     }
@@ -66,9 +65,9 @@ namespace System.Windows.Controls
 
 namespace Microsoft.Phone.Controls
 {
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
+    public enum SupportedPageOrientation { Portrait = 1 }
 
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
+    public enum PageOrientation { Portrait = 1 }
 
     public partial class PhoneApplicationPage : Page
     {

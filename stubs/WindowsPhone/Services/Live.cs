@@ -9,7 +9,7 @@ using WindowsPhone.Host;
 
 namespace Microsoft.Live
 {
-    public enum LiveConnectSessionStatus { Unknown, Connected, NotConnected }
+    public enum LiveConnectSessionStatus { Unknown, Connected }
 
     public partial class LiveConnectSession { }
 
@@ -25,7 +25,7 @@ namespace Microsoft.Live
         public LiveConnectSession Session { get; private set; }
     }
 
-    public enum OverwriteOption { DoNotOverwrite, Overwrite, Rename }
+    public enum OverwriteOption { Overwrite }
 
     public partial class LiveOperationCompletedEventArgs : AsyncCompletedEventArgs
     {
@@ -80,10 +80,6 @@ namespace Microsoft.Live
             Run(() => UploadCompleted, userState, () =>
             {
                 string dir = Folder(path.TrimStart('/')), file = Path.Combine(dir, fileName);
-                if (File.Exists(file) && option == OverwriteOption.DoNotOverwrite)
-                    throw new IOException("resource_already_exists: " + fileName);
-                for (int n = 1; File.Exists(file) && option == OverwriteOption.Rename; n++)
-                    file = Path.Combine(dir, Path.GetFileNameWithoutExtension(fileName) + " (" + n + ")" + Path.GetExtension(fileName));
                 using (FileStream s = File.Create(file)) inputStream.CopyTo(s);
                 return Item(file, "file");
             });

@@ -1,15 +1,8 @@
-// Stand-in for Microsoft.Phone.Marketplace.LicenseInformation: the app is unpaid (trial); only a test may say otherwise.
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("MyUnits.Tests")]
-
+// Stand-in for Microsoft.Phone.Marketplace.LicenseInformation: the app is unpaid (trial).
 namespace Microsoft.Phone.Marketplace
 {
     public sealed partial class LicenseInformation
     {
-        // Only a test's own call may set it.
-        internal static bool Trial = true;
-
-        public bool IsTrial() { return Trial; }
+        public bool IsTrial() { return true; }
     }
 }

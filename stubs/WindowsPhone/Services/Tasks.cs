@@ -7,14 +7,7 @@ using WindowsPhone.Host;
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum TaskResult { None, OK, Cancel }
-
-    public class TaskEventArgs : EventArgs
-    {
-        public TaskResult TaskResult { get; internal set; }
-    }
-
-    public partial class PhotoResult : TaskEventArgs
+    public partial class PhotoResult : EventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
     }
@@ -27,12 +20,9 @@ namespace Microsoft.Phone.Tasks
         public void Show()
         {
             string path = PhoneHost.Device.ChoosePhoto();
-            PhotoResult result = new PhotoResult { TaskResult = TaskResult.Cancel };
+            PhotoResult result = new PhotoResult();
             if (path != null && File.Exists(path))
-            {
-                result.TaskResult = TaskResult.OK;
                 result.ChosenPhoto = new MemoryStream(File.ReadAllBytes(path));
-            }
             PhoneHost.Post(() => { if (Completed != null) Completed(this, result); });
         }
     }

@@ -20,7 +20,6 @@ namespace System.Windows.Threading
         public bool CheckAccess() { return thread == null || thread == Thread.CurrentThread; }
 
         public DispatcherOperation BeginInvoke(Action a) { Post(a); return new DispatcherOperation(); }
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args) { Post(() => d.DynamicInvoke(args)); return new DispatcherOperation(); }
 
         internal void Post(Action a)
         {
@@ -104,14 +103,5 @@ namespace System.Windows.Threading
         public void Start() { IsEnabled = true; Dispatcher.Main.AddTimer(this); }
         public void Stop() { IsEnabled = false; Dispatcher.Main.RemoveTimer(this); }
         internal void Fire() { if (Tick != null) Tick(this, EventArgs.Empty); }
-    }
-}
-
-namespace System.Windows
-{
-    public partial class Deployment : DependencyObject
-    {
-        static readonly Deployment current = new Deployment();
-        public static Deployment Current { get { return current; } }
     }
 }

@@ -75,7 +75,7 @@ namespace Microsoft.Phone.Controls
         {
             for (var p = VisualParent; p != null; p = p.VisualParent)
                 if (p is ContextMenu) { ((ContextMenu)p).IsOpen = false; break; }
-            if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
+            if (Click != null) Click(this, new RoutedEventArgs());
         }
     }
 
