@@ -12,6 +12,9 @@ namespace C1.Phone
     {
         private static readonly ConditionalWeakTable<DependencyObject, C1GestureListener> _listeners = new ConditionalWeakTable<DependencyObject, C1GestureListener>();
 
+        /// <summary>
+        /// Gets the gesture listener of an element, made on first use.
+        /// </summary>
         public static C1GestureListener GetGestureListener(DependencyObject obj)
         {
             return _listeners.GetValue(obj, o => new C1GestureListener(o as UIElement));
@@ -27,8 +30,17 @@ namespace C1.Phone
         private Point _origin;
         private UIElement _container;
 
+        /// <summary>
+        /// Occurs when a manipulation starts to scale.
+        /// </summary>
         public event EventHandler<C1PinchStartedGestureEventArgs> PinchStarted;
+        /// <summary>
+        /// Occurs when the scale of a pinch changes.
+        /// </summary>
         public event EventHandler<C1PinchGestureEventArgs> PinchDelta;
+        /// <summary>
+        /// Occurs when a pinch ends.
+        /// </summary>
         public event EventHandler<C1PinchGestureEventArgs> PinchCompleted;
 
         internal C1GestureListener(UIElement element)

@@ -42,8 +42,14 @@ namespace C1.Phone
         }
     }
 
+    /// <summary>
+    /// Moves controls between their visual states.
+    /// </summary>
     internal static class VisualStateHelper
     {
+        /// <summary>
+        /// Moves the control to the state; returns whether its template has that state.
+        /// </summary>
         public static bool GoToState(Control control, string stateName, bool useTransitions)
         {
             return VisualStateManager.GoToState(control, stateName, useTransitions);

@@ -13,8 +13,14 @@ namespace C1.Phone
     /// </summary>
     public class C1ItemsControl : ItemsControl
     {
+        /// <summary>
+        /// Identifies the ItemStyle dependency property.
+        /// </summary>
         public static readonly DependencyProperty ItemStyleProperty = DependencyProperty.Register("ItemStyle", typeof(Style), typeof(C1ItemsControl), null);
 
+        /// <summary>
+        /// Identifies the ItemTemplateSelector dependency property.
+        /// </summary>
         public static readonly DependencyProperty ItemTemplateSelectorProperty = DependencyProperty.Register("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(C1ItemsControl), null);
 
         private readonly Stack<DependencyObject> _recycled = new Stack<DependencyObject>();

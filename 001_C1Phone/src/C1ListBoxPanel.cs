@@ -13,6 +13,9 @@ namespace C1.Phone
     public struct C1ZoomUnit
     {
         public C1ZoomUnit(double value) : this() { Value = value; }
+        /// <summary>
+        /// Gets the zoom factor.
+        /// </summary>
         public double Value { get; private set; }
         public override string ToString() { return Value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
     }
@@ -35,6 +38,9 @@ namespace C1.Phone
     /// </summary>
     public class C1ListBoxPanel : VirtualizingPanel
     {
+        /// <summary>
+        /// Identifies the Zoom dependency property.
+        /// </summary>
         public static readonly DependencyProperty ZoomProperty = DependencyProperty.Register("Zoom", typeof(C1ZoomUnit), typeof(C1ListBoxPanel),
             new PropertyMetadata(new C1ZoomUnit(1d), (d, e) => ((C1ListBoxPanel)d).InvalidateMeasure()));
 
@@ -43,6 +49,9 @@ namespace C1.Phone
         private double _fillZoom = double.NaN;
         private Size _viewport;
 
+        /// <summary>
+        /// Gets or sets the zoom the list asks for.
+        /// </summary>
         public C1ZoomUnit Zoom
         {
             get { return (C1ZoomUnit)GetValue(ZoomProperty); }
@@ -150,17 +159,26 @@ namespace C1.Phone
             return ItemSize;
         }
 
+        /// <summary>
+        /// Converts a point in pixels to layout units.
+        /// </summary>
         public Point ConvertToLayoutCoordinates(Point point)
         {
             var zoom = ActualZoom;
             return new Point(point.X / zoom, point.Y / zoom);
         }
 
+        /// <summary>
+        /// Converts a length in pixels to layout units.
+        /// </summary>
         public double ConvertToLayoutCoordinates(double value)
         {
             return value / ActualZoom;
         }
 
+        /// <summary>
+        /// Converts a rectangle in layout units to pixels.
+        /// </summary>
         public Rect ConvertFromLayoutCoordinates(Rect rect)
         {
             var zoom = ActualZoom;
@@ -178,12 +196,18 @@ namespace C1.Phone
             InvalidateMeasure();
         }
 
+        /// <summary>
+        /// Measures the item size again at the next layout.
+        /// </summary>
         public void InvalidateOneItemZoom()
         {
             _itemSize = Size.Empty;
             InvalidateMeasure();
         }
 
+        /// <summary>
+        /// Computes FillZoom again when it is next read.
+        /// </summary>
         public void InvalidateFillZoom()
         {
             _fillZoom = double.NaN;

@@ -12,6 +12,9 @@ namespace C1.Phone
     /// </summary>
     public interface ILoopingListGroupOwner
     {
+        /// <summary>
+        /// Gets the lists of the group.
+        /// </summary>
         IList<C1LoopingList> Group { get; }
     }
 
@@ -48,9 +51,15 @@ namespace C1.Phone
         internal const string ItemsHostElementName = "ItemsHost";
         private const int WindowSize = 5;
 
+        /// <summary>
+        /// Identifies the SelectedIndex dependency property.
+        /// </summary>
         public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(C1LoopingList),
             new PropertyMetadata(-1, (d, e) => ((C1LoopingList)d).OnSelectedIndexChanged()));
 
+        /// <summary>
+        /// Identifies the IsExpanded dependency property.
+        /// </summary>
         public static readonly DependencyProperty IsExpandedProperty = DependencyProperty.Register("IsExpanded", typeof(bool), typeof(C1LoopingList),
             new PropertyMetadata(false, (d, e) => ((C1LoopingList)d).Refresh()));
 
@@ -64,6 +73,9 @@ namespace C1.Phone
             DefaultStyleKey = typeof(C1LoopingList);
         }
 
+        /// <summary>
+        /// Occurs when the selected item changes.
+        /// </summary>
         public event SelectionChangedEventHandler SelectionChanged;
 
         /// <summary>
@@ -71,19 +83,31 @@ namespace C1.Phone
         /// </summary>
         public bool IsVirtualizing { get; set; }
 
+        /// <summary>
+        /// Gets or sets the control whose group the list belongs to.
+        /// </summary>
         public ILoopingListGroupOwner GroupOwner { get; set; }
 
+        /// <summary>
+        /// Gets or sets the index of the selected item, or -1.
+        /// </summary>
         public int SelectedIndex
         {
             get { return (int)GetValue(SelectedIndexProperty); }
             set { SetValue(SelectedIndexProperty, value); }
         }
 
+        /// <summary>
+        /// Gets the selected item, or null.
+        /// </summary>
         public object SelectedItem
         {
             get { return SelectedIndex >= 0 && SelectedIndex < Items.Count ? Items[SelectedIndex] : null; }
         }
 
+        /// <summary>
+        /// Gets or sets whether the list shows the neighbours of the selected item.
+        /// </summary>
         public bool IsExpanded
         {
             get { return (bool)GetValue(IsExpandedProperty); }
