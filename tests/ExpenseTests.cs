@@ -172,6 +172,7 @@ namespace MyUnits.Tests
         public void ExportFindsExistingFoldersAndCreatesOnlyWhatIsMissing()
         {
             Directory.CreateDirectory(Path.Combine(drive, "TravelExpenses", "Other"));
+            Directory.CreateDirectory(Path.Combine(drive, "Rome")); // named like the list, but in the root: not the list's folder
             var phone = TestPhone.Start(3);
             NewList(phone, "Rome");
             Add(phone, "Receipt #4", 0, "1", true);
@@ -180,7 +181,7 @@ namespace MyUnits.Tests
             phone.Do("select mainPivot 3");
             Assert.Contains("exported", Export(phone)); // both folders exist now: found, files overwritten
             Assert.Equal(new[] { "Other", "Rome" }, Directory.GetDirectories(Path.Combine(drive, "TravelExpenses")).Select(Path.GetFileName).OrderBy(f => f));
-            Assert.Equal(new[] { "TravelExpenses" }, Directory.GetDirectories(drive).Select(Path.GetFileName));
+            Assert.Equal(new[] { "Rome", "TravelExpenses" }, Directory.GetDirectories(drive).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal(new[] { "Receipt_N4.jpg", "export.xlsx" }, Directory.GetFiles(Path.Combine(drive, "TravelExpenses", "Rome")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
         }
 

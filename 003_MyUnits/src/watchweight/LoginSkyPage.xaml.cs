@@ -105,7 +105,7 @@ namespace watchweight
                     Ncontent.Name = (string)content["name"];
                     if (Ncontent.Name == SKY_FOLDER) 
                     { albumID = (string)content["id"]; }
-                    if (Ncontent.Name == GlobalVars.curExpList.name) 
+                    if (!Check && Ncontent.Name == GlobalVars.curExpList.name) 
                     { albumID2 = (string)content["id"]; }
                 }
 
