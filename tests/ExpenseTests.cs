@@ -180,6 +180,11 @@ namespace MyUnits.Tests
             Assert.Contains("exported", Export(phone));
             phone.Do("select mainPivot 3");
             Assert.Contains("exported", Export(phone)); // both folders exist now: found, files overwritten
+            phone.Do("back"); // to the export page, still signed in: a tap signs out, the next signs in and exports again
+            Assert.Contains("statusText TextBlock \"Sign in to SkyDrive", phone.Do("tap signInButton1"));
+            phone.Answer("ok");
+            phone.Answer("cancel");
+            Assert.Contains("exported", phone.Do("tap signInButton1"));
             Assert.Equal(new[] { "Other", "Rome" }, Directory.GetDirectories(Path.Combine(drive, "TravelExpenses")).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal(new[] { "Rome", "TravelExpenses" }, Directory.GetDirectories(drive).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal(new[] { "Receipt_N4.jpg", "export.xlsx" }, Directory.GetFiles(Path.Combine(drive, "TravelExpenses", "Rome")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));

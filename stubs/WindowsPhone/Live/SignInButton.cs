@@ -1,4 +1,4 @@
-// Stand-in for the Live SDK's Microsoft.Live.Controls.SignInButton: a tap signs in at once with a Connected session.
+// Stand-in for the Live SDK's Microsoft.Live.Controls.SignInButton: a tap signs in at once with a Connected session; signed in, a tap signs out.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,7 +8,7 @@ namespace Microsoft.Live.Controls
 {
     public enum BrandingType { Windows, Hotmail, Messenger, Skydrive }
 
-    // Once loaded it reports that no one is signed in; a tap then signs in.
+    // Once loaded it reports that no one is signed in; a tap then signs in, the next signs out (no session).
     public partial class SignInButton : Control
     {
         public static readonly DependencyProperty ClientIdProperty = DependencyProperty.Register("ClientId", typeof(string), typeof(SignInButton), null);
@@ -16,6 +16,7 @@ namespace Microsoft.Live.Controls
         public static readonly DependencyProperty BrandingProperty = DependencyProperty.Register("Branding", typeof(BrandingType), typeof(SignInButton), null);
         bool started;
         TextBlock label;
+        LiveConnectSession session;
 
         public SignInButton()
         {
@@ -36,8 +37,9 @@ namespace Microsoft.Live.Controls
 
         protected override void OnTap(GestureEventArgs e)
         {
-            if (label != null) label.Text = "Sign out";
-            Raise(LiveConnectSessionStatus.Connected, new LiveConnectSession());
+            session = session == null ? new LiveConnectSession() : null;
+            if (label != null) label.Text = session == null ? "Sign in" : "Sign out";
+            Raise(session == null ? LiveConnectSessionStatus.Unknown : LiveConnectSessionStatus.Connected, session);
         }
 
         void Raise(LiveConnectSessionStatus status, LiveConnectSession session)
