@@ -200,5 +200,30 @@ namespace MyUnits.Tests
                 Assert.Equal(2, s.Hits);
             }
         }
+
+        [Fact]
+        public void CancelAllOfOneCallbackDropsItsAnswerInFlightAndKeepsTheOthers()
+        {
+            using (var s = new Service(200, "{\"list\":[]}"))
+            using (var held = new TcpClient())
+            {
+                // The service answers one connection at a time: while it waits on this one, the first search stays in flight.
+                Uri proxy = ((WebProxy)WebRequest.DefaultWebProxy).Address;
+                held.Connect(proxy.Host, proxy.Port);
+                int a = 0, b = 0, hitsAtB = 0;
+                RestHelper.MicrosoftMulitplayerCommandResultParser ca = (c, r) => Interlocked.Increment(ref a), cb = (c, r) => { hitsAtB = s.Hits; Interlocked.Increment(ref b); };
+                RestHelper.searchTownByName("A", ca);
+                RestHelper.searchTownByName("B", cb);
+                RestHelper.searchTownByName("C", ca);
+                RestHelper.cancelAll(ca);
+                held.GetStream().Write(new byte[] { 13, 10 });
+                Assert.True(SpinWait.SpinUntil(() => b == 1, 20000));
+                Assert.Equal(3, hitsAtB); // the held connection, A, then B: B got its own answer
+                RestHelper.searchTownByName("D", cb); // C was removed, so D is sent next
+                Assert.True(SpinWait.SpinUntil(() => b == 2, 20000));
+                Assert.Equal(0, a);
+                Assert.Equal(4, s.Hits);
+            }
+        }
     }
 }

@@ -399,25 +399,27 @@ namespace LocationManager.Utils
         private MicrosoftMulitplayerCommandResultParser toCancelResult;
 
         /// <summary>
-        /// Removes only the requests using this callback and keeps the rest in order. It also
-        /// remembers the callback so processCmd can drop a response meant for it.
+        /// Removes only the requests using this callback and keeps the rest in order. The request
+        /// in flight stays at the head until its response comes, and the callback is remembered so
+        /// processCmd can drop that response if it is meant for it.
         /// </summary>
         public static void cancelAll(MicrosoftMulitplayerCommandResultParser result)
         {
             lock (instance.cmdQueue)
             {
                 Queue<MPCommand> newCmdQueue = new Queue<MPCommand>();
+                bool inFlight = instance.cmdStatus == STATUS_BUSY;
 
                 while (instance.cmdQueue.Count > 0)
                 {
                     MPCommand cmd = instance.cmdQueue.Dequeue();
-                    if (cmd.cmdCallBack != result)
+                    if (cmd.cmdCallBack != result || inFlight)
                         newCmdQueue.Enqueue(cmd);
+                    inFlight = false;
                 }
 
                 instance.cmdQueue = newCmdQueue;
-                instance.cmdStatus = STATUS_IDLE;
-                instance.toCancelResult = result;
+                instance.toCancelResult = instance.cmdStatus == STATUS_BUSY ? result : null;
             }
         }
 
@@ -490,11 +492,14 @@ namespace LocationManager.Utils
                         return;
 
                     MPCommand cmd = cmdQueue.Peek();
-                    // The head uses the callback passed to cancelAll(result), so its response is
-                    // discarded. toCancelResult is cleared after any one response.
-                    if (toCancelResult != null && cmd.cmdCallBack == toCancelResult)
+                    // The head was in flight when cancelAll(result) was called with its callback,
+                    // so it is dequeued and its response discarded. toCancelResult is cleared by
+                    // any one response, before a callback could set it again.
+                    bool cancelled = toCancelResult != null && cmd.cmdCallBack == toCancelResult;
+                    toCancelResult = null;
+                    if (cancelled)
                     {
-                        
+                        cmdQueue.Dequeue();
                     }
                     else
                     {
@@ -536,7 +541,6 @@ namespace LocationManager.Utils
                     }
                     // Runs even when the parser or the error handler threw, so the queue keeps
                     // moving.
-                    toCancelResult = null;
                     cmdStatus = STATUS_IDLE;
                     runCmd();
                 }
