@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -166,7 +167,7 @@ namespace System.Windows.Markup
             DependencyProperty dp = DependencyProperty.Find(t, n);
             if (b != null && dp != null) { ((FrameworkElement)obj).SetBinding(dp, b); return; }
             PropertyInfo p = Prop(t, n);
-            if (p != null && p.CanWrite) p.SetValue(obj, Convert(value, p.PropertyType, e));
+            if (p != null && p.CanWrite) p.SetValue(obj, Convert(value, p.PropertyType, e, p));
             else if (dp != null) ((DependencyObject)obj).SetValue(dp, Convert(value, dp.PropertyType, e));
             else throw new XamlParseException(Where(e) + t.Name + " has no settable property " + n);
         }
@@ -351,8 +352,11 @@ namespace System.Windows.Markup
             return t;
         }
 
-        object Convert(object value, Type type, XElement e)
+        // Text goes through the TypeConverter that the property, else its type, names; else FromString.
+        object Convert(object value, Type type, XElement e, PropertyInfo p = null)
         {
+            var tc = (p == null ? null : p.GetCustomAttribute<TypeConverterAttribute>()) ?? type.GetCustomAttribute<TypeConverterAttribute>();
+            if (value is string && tc != null) return ((TypeConverter)Activator.CreateInstance(Type.GetType(tc.ConverterTypeName, true))).ConvertFromInvariantString((string)value);
             return value is string && type != typeof(object) ? FromString((string)value, type, e) : value;
         }
 
