@@ -216,23 +216,22 @@ namespace Emulator
             if (enter) { InputHost.KeyDown(e, Key.Enter); InputHost.KeyUp(e, Key.Enter); }
         }
 
+        // An index outside the items is refused.
         static void Select(UIElement e, int index)
         {
             object ds = Screen.P(e, "DataSource");
+            IList items = ds == null ? Screen.Items(e) : (Screen.P(ds, "Items") as IEnumerable)?.Cast<object>().ToList();
+            if (items != null && (index < 0 || index >= items.Count)) throw new UsageException("no item " + index + ": the list has " + items.Count + " items");
             if (ds != null)
             {
                 // A looping selector: the index-th of the data source's Items when it has them, else index steps on.
-                var items = Screen.P(ds, "Items") as IEnumerable;
-                object item = Screen.P(ds, "SelectedItem");
-                if (items != null) item = items.Cast<object>().ElementAt(index);
                 if (items == null) PhoneUI.Spin((LoopingSelector)e, index);
-                else ds.GetType().GetProperty("SelectedItem").SetValue(ds, item);
+                else ds.GetType().GetProperty("SelectedItem").SetValue(ds, items[index]);
                 return;
             }
             PropertyInfo p = e.GetType().GetProperty("SelectedIndex");
             if (p != null && p.CanWrite) { p.SetValue(e, index); return; }
-            IList list = Screen.Items(e);
-            e.GetType().GetProperty("SelectedItem").SetValue(e, list[index]);
+            e.GetType().GetProperty("SelectedItem").SetValue(e, items[index]);
         }
 
         static void Scroll(UIElement e, double offset)

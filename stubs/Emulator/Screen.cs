@@ -110,7 +110,8 @@ namespace Emulator
                 string name = seg; int index = -1;
                 int b = seg.IndexOf('[');
                 if (b >= 0) { name = seg.Substring(0, b); index = int.Parse(seg.Substring(b + 1).TrimEnd(']')); }
-                DependencyObject e = name == "" ? scope : ByName(scope, name);
+                // A name on the page finds only a shown element; inside a list item or control, any.
+                DependencyObject e = name == "" ? scope : scope == root ? Shown(root).FirstOrDefault(o => o != root && Name(o) == name) : ByName(scope, name);
                 if (e == null) throw new UsageException("no element named " + name);
                 if (index >= 0)
                 {
