@@ -1,13 +1,15 @@
+using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using DorbeTro;
+using Emulator;
 using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Job 32: the star rating control with its default template from the program's Themes/generic.xaml.
+    // Job 32: the star rating on the country page (default template from the program's Themes/generic.xaml).
     public class StarRatingTests
     {
         static Path Star(DependencyObject e, string name)
@@ -22,15 +24,28 @@ namespace MyUnits.Tests
             return null;
         }
 
-        [Fact]
-        public void TapOnStarSetsRating()
-        {
-            var control = new StarRatingControl();
-            Assert.True(control.ApplyTemplate());
-            Assert.Equal(0.0, control.Rating);
+        static double Rating(Phone phone) { return ((StarRatingControl)phone.Find("starRatingControl_HumanDevelIndex")).Rating; }
 
-            InputHost.Touch(Star(control, "Star4"));
-            Assert.Equal(4.0, control.Rating);
+        [Fact]
+        public void TappedStarIsSavedAsTheCountrysIndexAndShownAgain()
+        {
+            var phone = TestPhone.Start();
+            Assert.All(GlobalVars.countryList, c => Assert.InRange(c.HumanDevelIndex, 0m, 5m));
+            phone.Do("menu InfoListBox[2] edit");
+            Assert.Equal(5.0, Rating(phone));
+            phone.Do("tap starRatingControl_HumanDevelIndex/Star4");
+            phone.Answer("ok");
+            phone.Do("appbar save");
+
+            Action<Phone> reopened = p =>
+            {
+                p.Do("tap InfoListBox[2]");
+                Assert.Equal("France", GlobalVars.currentCountry.Name);
+                Assert.Equal(4m, GlobalVars.currentCountry.HumanDevelIndex);
+                Assert.Equal(4.0, Rating(p));
+            };
+            reopened(phone);
+            reopened(TestPhone.Start(reset: false));
         }
 
         [Fact]

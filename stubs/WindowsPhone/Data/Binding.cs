@@ -162,7 +162,7 @@ namespace System.Windows.Data
             {
                 if (t.IsEnum) return v is string ? Enum.Parse(t, (string)v) : Enum.ToObject(t, v);
                 var u = Nullable.GetUnderlyingType(t) ?? t;
-                if (v is IConvertible && u.IsPrimitive) return System.Convert.ChangeType(v, u, CultureInfo.CurrentCulture);
+                if (v is IConvertible && typeof(IConvertible).IsAssignableFrom(u)) return System.Convert.ChangeType(v, u, CultureInfo.CurrentCulture);
                 var tc = TypeDescriptor.GetConverter(u);
                 if (tc != null && tc.CanConvertFrom(v.GetType())) return tc.ConvertFrom(null, CultureInfo.CurrentCulture, v);
             }
