@@ -124,6 +124,7 @@ namespace Microsoft.Phone.Controls
             if (old != null && back == null) journal.Insert(0, new JournalEntry { Source = CurrentSource, Page = old });
             page.NavigationService = service ?? (service = new NavigationService(this));
             CurrentSource = uri;
+            System.Windows.Input.FocusManager.SetFocus(null);   // the focused element leaves the screen with its page
             Content = page;
             var e = new NavigationEventArgs(page, uri, mode);
             if (old != null) old.NavigatedFrom(e);
