@@ -219,6 +219,17 @@ namespace MyUnits.Tests
             Assert.Equal("13 05", Text(de));
             Drag(Part<C1LoopingList>(de, "MinutesList"), -10);
             Assert.Equal(new TimeSpan(13, 55, 0), de.SelectedTime);
+
+            // A language changed while the selector is off screen: shown again, it has the new clock's hours.
+            Screen.Hide(de);
+            de.Language = XmlLanguage.GetLanguage("en-US");
+            Show(de);
+            Assert.Equal(12, Part<C1LoopingList>(de, "HoursList").Items.Count);
+            Assert.Equal("1 PM", Text(Part<C1LoopingList>(de, "HoursList")) + " " + Text(Part<C1LoopingList>(de, "AMPMList")));
+            Assert.Equal(new TimeSpan(13, 55, 0), de.SelectedTime);
+
+            // A tag the platform has no culture for falls back to en-US.
+            Assert.Equal("1 05 PM", Text(Show(TimeSelector("verylongname", new TimeSpan(13, 5, 0)))));
         }
 
         [Fact]

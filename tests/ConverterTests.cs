@@ -171,6 +171,10 @@ namespace MyUnits.Tests
             Assert.EndsWith("=" + F(0.5), phone.Text("toText"));
             Keys("C 5 +/- . 5 =");
             Assert.EndsWith("=" + F(-5.5), phone.Text("toText"));
+            Keys("C . =");
+            Assert.EndsWith("=" + F(0), phone.Text("toText"));
+            Keys("C 2 + . =");
+            Assert.EndsWith("=" + F(2), phone.Text("toText"));
             Keys("C 1 Tax del");
             Assert.Equal("1", phone.Text("toText"));
             Assert.Contains("[vibrate]", Keys("Tax 7"));

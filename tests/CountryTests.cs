@@ -56,6 +56,12 @@ namespace MyUnits.Tests
 
             Assert.Contains("[launch] Maps: 28.6", phone.Do("tap coordBox"));
             Assert.Contains("[launch] Browser: https://en.wikipedia.org/wiki/India", phone.Do("tap externalLinkBox"));
+
+            var time = (TextBox)phone.Find("CurrentTime");
+            phone.Do("back");
+            time.Text = "";
+            phone.Do("wait 2");
+            Assert.Equal("", time.Text); // the page left: its clock stopped
         }
 
         [Fact]

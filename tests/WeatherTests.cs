@@ -69,6 +69,9 @@ namespace MyUnits.Tests
             Assert.Contains("appbar: [fahrenheit]", p.Do("type searchText London,GB"));
             p.Do("tap \">\"");
             Near(c, Temps(Until(p, s => Temps(s).Length == 28)));
+            Until(p, s => s.Contains("[0] \"London (GB)\""));
+            p.Do("type searchText Nowhere");
+            Until(p, s => !s.Contains("hintList")); // no town found: the old hints go
         }
 
         [Fact]
@@ -182,6 +185,20 @@ namespace MyUnits.Tests
                 Assert.Equal(CMD.CMD_ERROR, code);
                 Assert.Equal((HttpStatusCode)status, r[0]);
                 Assert.Equal(tries, s.Hits);
+            }
+        }
+
+        [Fact]
+        public void AnAnswerWithoutItsKeyReachesTheCallbackAsAnError()
+        {
+            using (var s = new Service(200, "{}"))
+            {
+                object[] res = null;
+                CMD code = CMD.CMD_GET_HINT;
+                RestHelper.getSearchHint(new GeoCoordinate(51.51, -0.13), 5000, "Har", (c, r) => { code = c; res = r; });
+                Assert.True(SpinWait.SpinUntil(() => res != null, 20000));
+                Assert.Equal(CMD.CMD_ERROR, code);
+                Assert.Equal(1, s.Hits);
             }
         }
 

@@ -82,7 +82,7 @@ namespace C1.Phone
                     {
                         culture = new CultureInfo(xmlLanguage.IetfLanguageTag);
                     }
-                    catch (InvalidOperationException)
+                    catch (ArgumentException)
                     {
                         culture = new CultureInfo("en-us");
                     }
@@ -102,8 +102,10 @@ namespace C1.Phone
             if (this._isLoaded && !this.Culture.Equals(this._lastCulture) && this.Visibility == System.Windows.Visibility.Visible)
             {
                 // Stored before rebuilding so a change raised during the rebuild does not trigger
-                // it again.
+                // it again. The hours and AM/PM items follow the new culture's clock.
                 this._lastCulture = this.Culture;
+                this.UpdateHours();
+                this.UpdateAMPM();
                 this.OnAfterApplyTemplate();
             }
         }
@@ -270,7 +272,7 @@ namespace C1.Phone
         private void OnAfterApplyTemplate()
         {
             // Hides the AM/PM list for 24-hour cultures; the hours list itself is rebuilt only in
-            // the part initializers.
+            // the part initializers and on a culture change.
             this._elementAMPMList.Visibility = this.UsesTwentyFourHourClock ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             this.UpdateSelectionInLists();
         }

@@ -41,13 +41,15 @@ namespace MyUnits
 
         SelectionChangedEventHandler selectionChanged;
         /// <summary>
-        /// Each assignment also subscribes the new handler to selectorMain's event.
+        /// Each assignment also subscribes the new handler to selectorMain's event, in place of the
+        /// previous one.
         /// </summary>
         public SelectionChangedEventHandler SelectionChanged
         {
             get { return selectionChanged; }
             set
             {
+                this.selectorMain.SelectionChanged -= selectionChanged;
                 selectionChanged = value;
                 this.selectorMain.SelectionChanged += selectionChanged;
             }

@@ -43,10 +43,10 @@ namespace MyUnits
                 }
 
                 // The saved index is applied after hidden pivots are removed, so it counts only
-                // the remaining items; with no saved value it is 0.
+                // the remaining items (a larger one selects the last); with no saved value it is 0.
                 int lastPivotNum;
                 Voyager.Utils.AppSettings.TryGetSetting<int>(GlobalVars.SETTINGS_LAST_PIVOT_NUM, out lastPivotNum, 0);
-                mainPivot.SelectedIndex = lastPivotNum;
+                mainPivot.SelectedIndex = Math.Min(lastPivotNum, mainPivot.Items.Count - 1);
 
                 // Set the data context of the page to the view model
                 DataContext = App.ViewModel;

@@ -59,7 +59,8 @@ namespace MyUnits
             {
                 C1XLBook book = new C1XLBook();
                 StreamResourceInfo sri = App.GetResourceStream(new Uri(GlobalVars.AppName+"component/xlsx/countries.xlsx", UriKind.Relative));
-                book.Load(sri.Stream);
+                using (sri.Stream)
+                    book.Load(sri.Stream);
 
                 XLSheet sheet = book.Sheets[0];
                 _countryList = new List<Info.Country>();
@@ -287,7 +288,8 @@ namespace MyUnits
                 bEmptyDB = true;
                 C1XLBook book = new C1XLBook();
                 StreamResourceInfo sri = App.GetResourceStream(new Uri(deaultXlsName, UriKind.Relative));
-                book.Load(sri.Stream);
+                using (sri.Stream)
+                    book.Load(sri.Stream);
                 res = new DBClass();
                 foreach (XLSheet sheet in book.Sheets)
                 {

@@ -203,6 +203,8 @@ namespace watchweight
         /// </summary>
         private void uploadClient_UploadCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
+            // A photo's upload carries its file stream, which is closed now that it is done.
+            if (e.UserState != null) ((IDisposable)e.UserState).Dispose();
             if (e.Error == null)
             {
                 while (curExportLine < GlobalVars.curExpList.items.Count)
@@ -215,15 +217,16 @@ namespace watchweight
                     {
                         try
                         {
-                            IsolatedStorageFile ssf = IsolatedStorageFile.GetUserStoreForApplication();
-                            IsolatedStorageFileStream isfs = ssf.OpenFile(GlobalVars.curExpList.items[curExportLine].photoURL, FileMode.Open, FileAccess.Read);
+                            IsolatedStorageFileStream isfs;
+                            using (IsolatedStorageFile ssf = IsolatedStorageFile.GetUserStoreForApplication())
+                                isfs = ssf.OpenFile(GlobalVars.curExpList.items[curExportLine].photoURL, FileMode.Open, FileAccess.Read);
                             if (isfs != null)
                             {
                                 LiveConnectClient client = new LiveConnectClient(Session);
                                 client.UploadCompleted += new EventHandler<LiveOperationCompletedEventArgs>(uploadClient_UploadCompleted);
                                 string name = GlobalVars.curExpList.items[curExportLine].name.Replace(".", "").Replace(",", "").Replace(":", "").Replace(";", "").Replace(" ", "_").Replace("$", "").Replace("#", "N") + ".jpg";
                                 stream.Seek(0, SeekOrigin.Begin);
-                                client.UploadAsync(albumID2, name, isfs, OverwriteOption.Overwrite, null);
+                                client.UploadAsync(albumID2, name, isfs, OverwriteOption.Overwrite, isfs);
                                 // The chain continues in this handler when this upload completes.
                                 // Success is reported only after the last item is passed.
                                 return;

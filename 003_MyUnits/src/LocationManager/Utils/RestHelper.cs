@@ -195,8 +195,8 @@ namespace LocationManager.Utils
             object[] results = new object[1];
             List<string> list = new List<string>();
             string jsonResult = reader.ReadToEnd();
-            // The cast assumes a JSON object. A body without "predictions" throws, processCmd's
-            // catch absorbs it, and the callback is not called.
+            // The cast assumes a JSON object. A body without "predictions" throws, and processCmd
+            // passes the error to the callback.
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
             var results1 = jObject["predictions"].Children();
             foreach (var r in results1)
@@ -297,7 +297,7 @@ namespace LocationManager.Utils
             List<LocationGeneral> list = new List<LocationGeneral>();
             string jsonResult = reader.ReadToEnd();
             // Unlike the town and forecast parsers, a body without "results" throws here, and the
-            // callback is not called.
+            // callback gets an error.
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
             var geom = jObject["results"].Children()["geometry"];
             var results1 = jObject["results"].Children();
@@ -475,7 +475,9 @@ namespace LocationManager.Utils
                 }
                 catch (Exception e)
                 {
-                    
+                    // A request that cannot start is answered as unavailable: it is tried again,
+                    // then its error goes to the callback, and the queue moves on.
+                    processCmd(null, HttpStatusCode.ServiceUnavailable, e.Message, null);
                 }
             }
         }
@@ -537,6 +539,15 @@ namespace LocationManager.Utils
                         }
                         catch (Exception e)
                         {
+                            // An answer its parser cannot read, such as a body without the
+                            // expected key, reaches the callback as an error.
+                            try
+                            {
+                                processCmdError(null, resultCode, e.Message, cmd);
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
                     }
                     // Runs even when the parser or the error handler threw, so the queue keeps

@@ -234,7 +234,7 @@ namespace MyUnits.CurrencyConverter
                 if (isOper)
                     curExpr += " " + tag + " ";
                 else if (tag == ".")
-                    curExpr += dot;
+                    curExpr += (curExpr.Length == 0 || curExpr.EndsWith(" ") ? "0" : "") + dot;
                 else
                     curExpr += tag;
             }

@@ -47,7 +47,7 @@ namespace MyUnits.CurrencyConverter
         public int Compare(CurrencyConverter x, CurrencyConverter y)
         {
             if (y == null)
-                return -1;
+                return x == null ? 0 : -1;
             if (x == null)
                 return 1;
             return (x.fromUnitShort + x.toUnitShort).CompareTo(y.fromUnitShort + y.toUnitShort);

@@ -43,9 +43,9 @@ namespace MyUnits.Expenses
             // The user left the chooser without picking, so the current photo stays.
             if (e.ChosenPhoto == null) return;
 
-            // A new item that already got a photo during this visit gets a new one, so the earlier
-            // file is deleted first.
-            if (GlobalVars.curMode == GlobalVars.PageMode.PM_NEW && GlobalVars.curExpItem.photoURL != null) Helpers.deleteFile(GlobalVars.curExpItem.photoURL);
+            // An item that already got a photo during this visit (any photo of a new item) gets a
+            // new one, so the earlier file is deleted first.
+            if ((GlobalVars.curMode == GlobalVars.PageMode.PM_NEW || isPhotoChanged) && GlobalVars.curExpItem.photoURL != null) Helpers.deleteFile(GlobalVars.curExpItem.photoURL);
 
             // The tick count makes each name unique per pick, e.g. i634912345678901234.jpg.
             String name = 'i' + DateTime.Now.Ticks.ToString() +".jpg";
@@ -125,8 +125,9 @@ namespace MyUnits.Expenses
             }
             catch (Exception exc)
             {
-                // On failure the error is only logged, and the page still goes back.
+                // On failure the error is logged and shown, and the page still goes back.
                 D.e(exc);
+                MessageBox.Show(App.rm.GetString("ID62"));
             }
             NavigationService.GoBack();
             return;

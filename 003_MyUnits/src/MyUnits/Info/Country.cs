@@ -132,11 +132,12 @@ namespace MyUnits.Info
         /// </summary>
         public void LoadInitialInfoData()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-
-            if (!store.FileExists("info.xml"))
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                this.fillInitialInfoData();
+                if (!store.FileExists("info.xml"))
+                {
+                    this.fillInitialInfoData();
+                }
             }
         }
 
@@ -170,19 +171,21 @@ namespace MyUnits.Info
         public Object loadDataFromXML(string filename)
         {
             SharpSerializer serializer = new SharpSerializer();
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             Object data;
 
-            if (store.FileExists(filename))
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream stream = store.OpenFile(filename, FileMode.Open, FileAccess.ReadWrite))
+                if (store.FileExists(filename))
                 {
-                    data = serializer.Deserialize(stream);
+                    using (IsolatedStorageFileStream stream = store.OpenFile(filename, FileMode.Open, FileAccess.ReadWrite))
+                    {
+                        data = serializer.Deserialize(stream);
+                    }
                 }
-            }
-            else
-            {
-                return null;
+                else
+                {
+                    return null;
+                }
             }
             return data;
         }

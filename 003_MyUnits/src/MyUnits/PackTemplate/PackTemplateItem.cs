@@ -22,12 +22,14 @@ namespace MyUnits.PackTemplate
             IsChecked = false;
 
 
-            IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
-            if (!isoFile.FileExists("packlist.xml"))
+            using (IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                var catalog = new Pack.PackCatalog(false);
-                App.ViewInfo.saveDataToXML(catalog, "packlist.xml");
-                CurrentPackCatalog = (Pack.PackCatalog)App.ViewInfo.loadDataFromXML("packlist.xml");
+                if (!isoFile.FileExists("packlist.xml"))
+                {
+                    var catalog = new Pack.PackCatalog(false);
+                    App.ViewInfo.saveDataToXML(catalog, "packlist.xml");
+                    CurrentPackCatalog = (Pack.PackCatalog)App.ViewInfo.loadDataFromXML("packlist.xml");
+                }
             }
             
         }

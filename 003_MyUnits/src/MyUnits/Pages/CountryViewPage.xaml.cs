@@ -17,16 +17,20 @@ using MyUnits.Utils;
 namespace MyUnits.Pages {
     public partial class CountryViewPage : PhoneApplicationPage {
 
+        DispatcherTimer timer;
+
         public CountryViewPage() {
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(CountryViewPage_Loaded);
+            this.Unloaded += (s, e) => timer.Stop();
         }
 
         private void CountryViewPage_Loaded(object sender, RoutedEventArgs e) {
             FillCountryData();
             // The timer ticks once a second so the shown local time stays current, even though
-            // only hours and minutes are displayed.
-            DispatcherTimer timer = new DispatcherTimer();
+            // only hours and minutes are displayed. Each load starts one, and the page's unload
+            // stops it.
+            timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();

@@ -164,7 +164,8 @@ namespace MyUnits.UnitConverter
             }
             catch (Exception ee)
             {
-
+                // No number, no result: the old one is not left showing.
+                outputText.Text = outputText2.Text = "";
             }
         }
 
@@ -237,7 +238,7 @@ namespace MyUnits.UnitConverter
             /// </summary>
             public int Compare(SimpleConverter x, SimpleConverter y)
             {
-                if (y == null) return -1;
+                if (y == null) return x == null ? 0 : -1;
                 if (x == null) return 1;
 
                 return string.Concat(x.fromUnit, x.toUnit)

@@ -37,9 +37,8 @@ namespace MyUnits.Weather {
         }
 
         /// <summary>
-        /// Runs when the debounced town search completes. On an empty result, hints is emptied but
-        /// the list keeps its old entries, so picking one then finds index -1 and the forecast
-        /// falls back to the typed name.
+        /// Runs when the debounced town search completes. On an empty result, hints is emptied and
+        /// the list is cleared and hidden; towns keeps the last found towns.
         /// </summary>
         public void searchTownResulParser(RestHelper.CMD_TYPE code, object[] results) {
                 if (code == RestHelper.CMD_TYPE.CMD_ERROR) {
@@ -56,19 +55,19 @@ namespace MyUnits.Weather {
                             // to map a hint to its town.
                             hints.Add(t.Name + " (" + t.Country + ")");
                         }
-                        
-                        // Updates the controls through the Dispatcher because this callback may
-                        // not run on the UI thread.
-                        Dispatcher.BeginInvoke(() => {
-                            hintList.ItemsSource = hints;
-                            if (hints.Count > 0) {
-                                hintList.Visibility = System.Windows.Visibility.Visible;
-                            }
-                            else {
-                                hintList.Visibility = System.Windows.Visibility.Collapsed;
-                            }
-                        });
                     }
+                        
+                    // Updates the controls through the Dispatcher because this callback may
+                    // not run on the UI thread.
+                    Dispatcher.BeginInvoke(() => {
+                        hintList.ItemsSource = hints;
+                        if (hints.Count > 0) {
+                            hintList.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        else {
+                            hintList.Visibility = System.Windows.Visibility.Collapsed;
+                        }
+                    });
                 }
                    
                 catch (Exception ex) {
@@ -151,6 +150,7 @@ namespace MyUnits.Weather {
            }
          catch (Exception ex) {
                 D.e(ex);
+                this.Dispatcher.BeginInvoke(() => { MessageBox.Show(App.rm.GetString("ID64"), App.rm.GetString("ID65"), MessageBoxButton.OK); });
             }
         }
 
@@ -182,10 +182,16 @@ namespace MyUnits.Weather {
             }
             else {
                 foreach (WeatherGeneral w in weather) {
-                    w.tempDay = Double.Parse(w.tempDay,CultureInfo.InvariantCulture).ToString("F");
-                    w.tempNight = Double.Parse(w.tempNight, CultureInfo.InvariantCulture).ToString("F");
-                    w.tempEvening = Double.Parse(w.tempEvening, CultureInfo.InvariantCulture).ToString("F");
-                    w.tempMorning = Double.Parse(w.tempMorning, CultureInfo.InvariantCulture).ToString("F");
+                    // As in Fahrenheit, a value that fails to parse is kept; here the entry's later
+                    // values then stay as they came.
+                    try {
+                        w.tempDay = Double.Parse(w.tempDay,CultureInfo.InvariantCulture).ToString("F");
+                        w.tempNight = Double.Parse(w.tempNight, CultureInfo.InvariantCulture).ToString("F");
+                        w.tempEvening = Double.Parse(w.tempEvening, CultureInfo.InvariantCulture).ToString("F");
+                        w.tempMorning = Double.Parse(w.tempMorning, CultureInfo.InvariantCulture).ToString("F");
+                    }
+                    catch (Exception) {
+                    }
                 }
 
             }
