@@ -150,7 +150,8 @@ namespace MyUnits.Weather {
            }
          catch (Exception ex) {
                 D.e(ex);
-                this.Dispatcher.BeginInvoke(() => { MessageBox.Show(App.rm.GetString("ID64"), App.rm.GetString("ID65"), MessageBoxButton.OK); });
+                // An answer that cannot be read ends as an error code does.
+                forecastResulParser(RestHelper.CMD_TYPE.CMD_ERROR, null);
             }
         }
 
