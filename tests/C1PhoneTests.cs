@@ -14,7 +14,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Jobs 27-31: the C1.Phone controls with their default templates from the program's Themes/generic.xaml, shown on the screen.
+    // The C1.Phone controls with their default templates from the program's Themes/generic.xaml, shown on the screen.
     public class C1PhoneTests : IDisposable
     {
         readonly List<UIElement> shown = new List<UIElement>();

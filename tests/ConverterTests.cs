@@ -12,7 +12,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Jobs 15-18: the unit converter, the currency converter with downloaded rates, the calculator, tax and tip.
+    // The unit converter, the currency converter with downloaded rates, the calculator, tax and tip.
     public class ConverterTests
     {
         Phone phone;

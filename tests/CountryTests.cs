@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Jobs 2-5: the countries on the info pivot and CountryViewPage, driven through the device.
+    // The countries on the info pivot and CountryViewPage, driven through the device.
     public class CountryTests
     {
         static List<Country> Shown(Phone phone) { return (List<Country>)((ListBox)phone.Find("InfoListBox")).ItemsSource; }

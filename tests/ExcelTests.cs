@@ -84,7 +84,6 @@ namespace MyUnits.Tests
             return new MemoryStream(Encoding.UTF8.GetBytes(text));
         }
 
-        // job 22
         [Fact]
         public void NewBook_WritesValuesAndBackColour_ToXlsx()
         {
@@ -113,7 +112,6 @@ namespace MyUnits.Tests
             Assert.Equal("3.5", (string)Cell(ms, "B2").Element(NS + "v"));
         }
 
-        // job 23
         [Fact]
         public void Load_ReadsCellTextAndFormattedText()
         {
@@ -179,7 +177,6 @@ namespace MyUnits.Tests
             }
         }
 
-        // job 24
         [Fact]
         public void Csv_LoadsAndSaves()
         {
@@ -194,7 +191,6 @@ namespace MyUnits.Tests
                 Encoding.UTF8.GetString(ms.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None));
         }
 
-        // job 25
         [Fact]
         public void SheetSettings_AreKeptThroughSaveAndLoad()
         {
@@ -259,7 +255,6 @@ namespace MyUnits.Tests
             Assert.Equal(2, c.Columns.Frozen);
         }
 
-        // job 26
         [Fact]
         public void Formulas_AreCopiedAndKept()
         {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Jobs 11-14: expense lists, expenses with photos and the export to the SkyDrive stand-in, driven through the device.
+    // Expense lists, expenses with photos and the export to the SkyDrive stand-in, driven through the device.
     public class ExpenseTests : IDisposable
     {
         readonly string drive = Path.Combine(Path.GetTempPath(), "ExpenseTests-" + Guid.NewGuid().ToString("N"));

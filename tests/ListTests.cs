@@ -4,7 +4,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Jobs 6-10: the pack and to-do lists, driven through the device.
+    // The pack and to-do lists, driven through the device.
     public class ListTests
     {
         const string Lists = "packList/groupListViewer/selectorMain", Items = "groupListViewer/selectorMain";

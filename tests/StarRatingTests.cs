@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Job 32: the star rating on the country page (default template from the program's Themes/generic.xaml).
+    // The star rating on the country page (default template from the program's Themes/generic.xaml).
     public class StarRatingTests
     {
         static Path Star(DependencyObject e, string name)

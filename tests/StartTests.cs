@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MyUnits.Tests
 {
-    // Job 1 (start: trial prompt, the eight pivots, the last pivot remembered) and job 20 (about links).
+    // The start (trial prompt, the eight pivots, the last pivot remembered) and the about page's links.
     public class StartTests
     {
         [Fact]

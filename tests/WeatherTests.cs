@@ -16,7 +16,7 @@ using CMD = LocationManager.Utils.RestHelper.CMD_TYPE;
 
 namespace MyUnits.Tests
 {
-    // Jobs 19 and 21: the weather forecast in the device, RestHelper's look-ups through the web stand-in.
+    // The weather forecast in the device, and RestHelper's look-ups through the web stand-in.
     public class WeatherTests
     {
         static Phone Start(bool reset)
@@ -49,7 +49,7 @@ namespace MyUnits.Tests
         }
 
         [Fact]
-        public void Job19_TownHintsForecastAndUnits()
+        public void TownHintsForecastAndUnits()
         {
             Phone p = Start(true);
             p.Do("type searchText Lon");
@@ -75,7 +75,7 @@ namespace MyUnits.Tests
         }
 
         [Fact]
-        public void Job21_LookUpsAnswerOneAfterAnotherInOrder()
+        public void LookUpsAnswerOneAfterAnotherInOrder()
         {
             WebStandIn.Start();
             var got = new List<(CMD code, object result)>();

@@ -34,10 +34,10 @@ namespace Emulator
         // Everything the device and the app printed since the start.
         public string Printed { get { return printed.ToString(); } }
 
-        // Creates the app's App in the phone's culture, shows its frame on the manifest's start page and prints the screen.
         // Without input (a test), dialogs take the queued answers (Answer) and throw when there is none.
         public Phone(TextReader input = null) { this.input = input; echo = input != null && Console.IsInputRedirected; }
 
+        // Creates the app's App in the phone's culture, shows its frame on the manifest's start page and prints the screen.
         public string Start(Assembly app, string culture = "en-US", bool reset = false)
         {
             var ci = new CultureInfo(culture);

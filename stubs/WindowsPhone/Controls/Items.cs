@@ -232,7 +232,6 @@ namespace System.Windows.Controls.Primitives
             if (index < 0 || index >= Items.Count) index = -1;
             object item = index >= 0 ? Items[index] : null;
             object old = lastItem;
-            bool changed = !Equals(old, item) || (int)GetValue(SelectedIndexProperty) != index;
             selecting = true;
             try
             {
