@@ -79,7 +79,7 @@ namespace MyUnits.Tests
         {
             WebStandIn.Start();
             var got = new List<(CMD code, object result)>();
-            RestHelper.MicrosoftMulitplayerCommandResultParser cb = (c, r) => { lock (got) got.Add((c, r[0])); };
+            RestHelper.CommandResultCallback cb = (c, r) => { lock (got) got.Add((c, r[0])); };
             var london = new GeoCoordinate(51.51, -0.13);
             RestHelper.getLocation(london, cb);
             RestHelper.searchLocation(london, 1000, cb);
@@ -229,7 +229,7 @@ namespace MyUnits.Tests
                 Uri proxy = ((WebProxy)WebRequest.DefaultWebProxy).Address;
                 held.Connect(proxy.Host, proxy.Port);
                 int a = 0, b = 0, hitsAtB = 0;
-                RestHelper.MicrosoftMulitplayerCommandResultParser ca = (c, r) => Interlocked.Increment(ref a), cb = (c, r) => { hitsAtB = s.Hits; Interlocked.Increment(ref b); };
+                RestHelper.CommandResultCallback ca = (c, r) => Interlocked.Increment(ref a), cb = (c, r) => { hitsAtB = s.Hits; Interlocked.Increment(ref b); };
                 RestHelper.searchTownByName("A", ca);
                 RestHelper.searchTownByName("B", cb);
                 RestHelper.searchTownByName("C", ca);

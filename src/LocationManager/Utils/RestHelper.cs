@@ -14,12 +14,12 @@ using Newtonsoft.Json.Linq;
 
 namespace LocationManager.Utils
 {
+    /// <summary>
+    /// One static instance and one queue carry every request. At most one request is in flight,
+    /// and later ones wait at the back of the queue until the current one answers.
+    /// </summary>
     public class RestHelper
     {
-        /// <summary>
-        /// One static instance and one queue carry every request. At most one request is in flight,
-        /// and later ones wait at the back of the queue until the current one answers.
-        /// </summary>
         public static string BingMapsKey = "YOUR_BING_MAPS_KEY";
         public static string GoogleMapsKey = "YOUR_GOOGLE_MAPS_KEY";
         public static string BASE_URL = "";
@@ -53,25 +53,25 @@ namespace LocationManager.Utils
         /// results[0] holds the parsed data. On CMD_ERROR it holds the status code, and results[1]
         /// holds the details.
         /// </summary>
-        public delegate void MicrosoftMulitplayerCommandResultParser(CMD_TYPE code, object[] results);
+        public delegate void CommandResultCallback(CMD_TYPE code, object[] results);
 
         /// <summary>
         /// One queued request: its response parser, the caller's callback and the number of retries
         /// used so far.
         /// </summary>
-        private class MPCommand
+        private class RestCommand
         {
             public CMD_TYPE cmdType;
             public object[] cmdParams;
-            public MicrosoftMulitplayerCommandResultParser cmdCallBack;
+            public CommandResultCallback cmdCallBack;
             public AsyncCallback cmdPrepareData;
-            public delegate void CommandResultParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd);
+            public delegate void CommandResultParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd);
             public CommandResultParser cmdParcer;
             public RESTRequest request;
             public int tryCounter;
 
             
-            public MPCommand(CommandResultParser _cmdParcer) {
+            public RestCommand(CommandResultParser _cmdParcer) {
                 this.cmdParcer = _cmdParcer;
                 this.tryCounter = 0;
             }
@@ -96,82 +96,82 @@ namespace LocationManager.Utils
             return "key=" + RestHelper.GoogleMapsKey;
         }
 
-        public static void getLocation(GeoCoordinate point, MicrosoftMulitplayerCommandResultParser result)
+        public static void getLocation(GeoCoordinate point, CommandResultCallback callback)
         {
             // cmdType keeps its default, CMD_GET_LOCATIONS, which is also the code
             // getLocationParser reports.
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(getLocationParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(getLocationParser));
             string url = LOCATION_URL + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "?inclnb=1&maxResult=20&" + getBingKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void searchLocation(GeoCoordinate point, int radius, MicrosoftMulitplayerCommandResultParser result)
+        public static void searchLocation(GeoCoordinate point, int radius, CommandResultCallback callback)
         {
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(searchLocationParser));
             cmd.cmdType = CMD_TYPE.CMD_GET_LOCATIONS;
             string url = PLACES_URL + "nearbysearch/json?location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void searchTownByName(string term, MicrosoftMulitplayerCommandResultParser result)
+        public static void searchTownByName(string term, CommandResultCallback callback)
         {
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchTownParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(searchTownParser));
             cmd.cmdType = CMD_TYPE.CMD_SEARCH_TOWN;
             // Spaces become plus signs in the query string, e.g. "New York" becomes "New+York".
             term = term.Replace(" ", "+");
             string url = "http://api.openweathermap.org/data/2.5/find?q=" + term + "&units=metric&mode=json&type=like";
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void forecastByTownName(string name, MicrosoftMulitplayerCommandResultParser result)
+        public static void forecastByTownName(string name, CommandResultCallback callback)
         {
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(forecastParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(forecastParser));
             cmd.cmdType = CMD_TYPE.CMD_FORECATS_TOWNID;
             // cnt=7 asks for seven daily entries, and units=metric gives temperatures in Celsius.
             string url = "http://api.openweathermap.org/data/2.5/forecast/daily?q=" + name + "&mode=json&units=metric&cnt=7";
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void forecastByTownId(string id, MicrosoftMulitplayerCommandResultParser result)
+        public static void forecastByTownId(string id, CommandResultCallback callback)
         {
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(forecastParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(forecastParser));
             cmd.cmdType = CMD_TYPE.CMD_FORECATS_TOWNID;
             string url = "http://api.openweathermap.org/data/2.5/forecast/daily?id=" + id + "&mode=json&units=metric&cnt=7";
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void searchLocationByTerm(GeoCoordinate point, int radius, string term, MicrosoftMulitplayerCommandResultParser result)
+        public static void searchLocationByTerm(GeoCoordinate point, int radius, string term, CommandResultCallback callback)
         {
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(searchLocationParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(searchLocationParser));
             cmd.cmdType = CMD_TYPE.CMD_SEARCH;
             term = term.Replace(" ", "+");
             string url = PLACES_URL + "textsearch/json?query= " + term + "&location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
-        public static void getSearchHint(GeoCoordinate point, int radius, string term, MicrosoftMulitplayerCommandResultParser result)
+        public static void getSearchHint(GeoCoordinate point, int radius, string term, CommandResultCallback callback)
         {
             // cmdType keeps its default; getSearchHintParser reports CMD_GET_HINT itself.
-            MPCommand cmd = new MPCommand(new MPCommand.CommandResultParser(getSearchHintParser));
+            RestCommand cmd = new RestCommand(new RestCommand.CommandResultParser(getSearchHintParser));
             term = term.Replace(" ", "+");
             string url = PLACES_URL + "autocomplete/json?input=" + term + "&location="
                 + floatToStr(point.Latitude) + "," + floatToStr(point.Longitude) + "&radius=" + radius + "&sensor=true&" + getKeyParam();
             cmd.request = new RESTRequest(url, RESTRequest.RestMethod.RestGet, null);
-            cmd.cmdCallBack = result;
+            cmd.cmdCallBack = callback;
             instance.sendCmd(cmd);
         }
 
@@ -180,7 +180,7 @@ namespace LocationManager.Utils
             return d.ToString(cultureForDouble);
         }   
 
-        static private void getLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        static private void getLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd)
         {
 
             object[] results = new object[1];
@@ -190,7 +190,7 @@ namespace LocationManager.Utils
             cmd.cmdCallBack(CMD_TYPE.CMD_GET_LOCATIONS, results);
         }
 
-        static private void getSearchHintParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        static private void getSearchHintParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd)
         {
             object[] results = new object[1];
             List<string> list = new List<string>();
@@ -198,15 +198,13 @@ namespace LocationManager.Utils
             // The cast assumes a JSON object. A body without "predictions" throws, and processCmd
             // passes the error to the callback.
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
-            var results1 = jObject["predictions"].Children();
-            foreach (var r in results1)
+            foreach (var r in jObject["predictions"].Children())
             {
                 // An entry without a readable description is skipped, and the rest are still
                 // returned.
                 try
                 {
-                    string description = r.Value<string>("description");
-                    list.Add(description);
+                    list.Add(r.Value<string>("description"));
                 }
                 catch (Exception e)
                 { }
@@ -215,42 +213,40 @@ namespace LocationManager.Utils
             cmd.cmdCallBack(CMD_TYPE.CMD_GET_HINT, results);
         }
 
-        static private void forecastParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd) {
+        static private void forecastParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd) {
             object[] results = new object[1];
             List<WeatherGeneral> list = new List<WeatherGeneral>();
             string jsonResult = reader.ReadToEnd();
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
             // Without a "list" key the callback still runs, with an empty list.
             if (jObject["list"] != null) {
-                var results1 = jObject["list"].Children();
-                foreach (var r in results1)
+                foreach (var r in jObject["list"].Children())
                 {
                     // An entry missing any field, such as an empty weather array, throws and is
                     // dropped while the other days are kept.
                     try
                     {
-                        WeatherGeneral lg = new WeatherGeneral();
-                        JToken jtemp = r;
-                        lg.date = jtemp.Value<string>("dt");
-                        lg.tempDay = jtemp.Value<JToken>("temp").Value<string>("day");
-                        lg.tempNight = jtemp.Value<JToken>("temp").Value<string>("night");
-                        lg.tempEvening = jtemp.Value<JToken>("temp").Value<string>("eve");
-                        lg.tempMorning = jtemp.Value<JToken>("temp").Value<string>("morn");
-                        lg.tempMin = jtemp.Value<JToken>("temp").Value<string>("min");
-                        lg.tempMax = jtemp.Value<JToken>("temp").Value<string>("max");
-                        lg.pressure = jtemp.Value<string>("pressure");
-                        lg.humidity = jtemp.Value<string>("humidity");
-                        lg.weatherDescr = jtemp.Value<JToken>("weather")[0].Value<string>("description");
-                        lg.weatherIcon = jtemp.Value<JToken>("weather")[0].Value<string>("icon");
-                        lg.speed = jtemp.Value<string>("speed");
+                        WeatherGeneral day = new WeatherGeneral();
+                        day.date = r.Value<string>("dt");
+                        day.tempDay = r.Value<JToken>("temp").Value<string>("day");
+                        day.tempNight = r.Value<JToken>("temp").Value<string>("night");
+                        day.tempEvening = r.Value<JToken>("temp").Value<string>("eve");
+                        day.tempMorning = r.Value<JToken>("temp").Value<string>("morn");
+                        day.tempMin = r.Value<JToken>("temp").Value<string>("min");
+                        day.tempMax = r.Value<JToken>("temp").Value<string>("max");
+                        day.pressure = r.Value<string>("pressure");
+                        day.humidity = r.Value<string>("humidity");
+                        day.weatherDescr = r.Value<JToken>("weather")[0].Value<string>("description");
+                        day.weatherIcon = r.Value<JToken>("weather")[0].Value<string>("icon");
+                        day.speed = r.Value<string>("speed");
                         // dt is Unix seconds, e.g. 86400 gives 2 January 1970 00:00. The value is
                         // UTC and is not converted to local time.
-                        DateTime updated = new DateTime(1970, 1, 1) + TimeSpan.FromSeconds(long.Parse(lg.date));
-                        lg.date = updated.ToString("f") != null ? updated.ToString("f") : "";
+                        DateTime updated = new DateTime(1970, 1, 1) + TimeSpan.FromSeconds(long.Parse(day.date));
+                        day.date = updated.ToString("f") != null ? updated.ToString("f") : "";
                         // Turns the icon code into an app path, e.g. "x" becomes
                         // "/Images/Weather/x.png".
-                        lg.weatherIcon = "/Images/Weather/" + lg.weatherIcon + ".png";
-                        list.Add(lg);
+                        day.weatherIcon = "/Images/Weather/" + day.weatherIcon + ".png";
+                        list.Add(day);
                     }
                     catch (Exception e) {
                     }
@@ -261,7 +257,7 @@ namespace LocationManager.Utils
             cmd.cmdCallBack(cmd.cmdType, results);
         }
 
-        static private void searchTownParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        static private void searchTownParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd)
         {
             object[] results = new object[1];
             List<TownGeneral> list = new List<TownGeneral>();
@@ -269,18 +265,16 @@ namespace LocationManager.Utils
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
             if (jObject["list"] != null)
             {
-                var results1 = jObject["list"].Children();
-                foreach (var r in results1)
+                foreach (var r in jObject["list"].Children())
                 {
                     try
                     {
-                        TownGeneral lg = new TownGeneral();
-                        JToken jtemp = r;
-                        lg.Name = jtemp.Value<string>("name");
-                        lg.Id = jtemp.Value<string>("id");
+                        TownGeneral town = new TownGeneral();
+                        town.Name = r.Value<string>("name");
+                        town.Id = r.Value<string>("id");
                         // A town without a "sys" object throws here and is left out.
-                        lg.Country = jtemp.Value<JToken>("sys").Value<string>("country");
-                        list.Add(lg);
+                        town.Country = r.Value<JToken>("sys").Value<string>("country");
+                        list.Add(town);
                     }
                     catch (Exception e)
                     { }
@@ -291,7 +285,7 @@ namespace LocationManager.Utils
             cmd.cmdCallBack(cmd.cmdType, results);
         }
 
-        private static void searchLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        private static void searchLocationParser(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd)
         {
             object[] results = new object[1];
             List<LocationGeneral> list = new List<LocationGeneral>();
@@ -299,27 +293,24 @@ namespace LocationManager.Utils
             // Unlike the town and forecast parsers, a body without "results" throws here, and the
             // callback gets an error.
             JObject jObject = (JObject)JsonConvert.DeserializeObject(jsonResult);
-            var geom = jObject["results"].Children()["geometry"];
-            var results1 = jObject["results"].Children();
-            foreach (var r in results1)
+            foreach (var r in jObject["results"].Children())
             {
                 try
                 {
-                    LocationGeneral lg = new LocationGeneral();
-                    JToken jtemp = r;
-                    lg.Name = jtemp.Value<string>("name");
-                    string address = jtemp.Value<string>("vicinity");
+                    LocationGeneral place = new LocationGeneral();
+                    place.Name = r.Value<string>("name");
+                    string address = r.Value<string>("vicinity");
                     // Nearby search results carry "vicinity". Text search results carry
                     // "formatted_address", so that is the fallback.
                     if (address == null)
-                        address = jtemp.Value<string>("formatted_address");
-                    lg.Address = address;
-                    lg.Icon = jtemp.Value<string>("icon");
-                    lg.Type = jtemp["types"] != null ? jtemp.Value<JToken>("types").ToString() : "";
-                    JToken jsonGeometry = jtemp.Value<JToken>("geometry");
+                        address = r.Value<string>("formatted_address");
+                    place.Address = address;
+                    place.Icon = r.Value<string>("icon");
+                    place.Type = r["types"] != null ? r.Value<JToken>("types").ToString() : "";
+                    JToken jsonGeometry = r.Value<JToken>("geometry");
                     JToken loc = jsonGeometry.Value<JToken>("location");
-                    lg.Location = new GeoCoordinate(loc.Value<double>("lat"), loc.Value<double>("lng"));
-                    list.Add(lg);
+                    place.Location = new GeoCoordinate(loc.Value<double>("lat"), loc.Value<double>("lng"));
+                    list.Add(place);
                 }
                 catch (Exception e)
                 { 
@@ -331,8 +322,7 @@ namespace LocationManager.Utils
 
         public static string encodeTo64(byte[] buf)
         {
-            string returnValue = System.Convert.ToBase64String(buf);
-            return returnValue;
+            return System.Convert.ToBase64String(buf);
         }
 
         /// <summary>
@@ -346,15 +336,12 @@ namespace LocationManager.Utils
             {
                 buf[i] = (byte)_buf[i];
             }
-            string returnValue = System.Convert.ToBase64String(buf);
-            return returnValue;
+            return System.Convert.ToBase64String(buf);
         }
 
         public static string encodeTo64(string toEncode)
         {
-            byte[] toEncodeAsBytes = new UTF8Encoding().GetBytes(toEncode);
-            string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(new UTF8Encoding().GetBytes(toEncode));
         }
 
         /// <summary>
@@ -373,16 +360,14 @@ namespace LocationManager.Utils
 
         public static byte[] decodeFrom64Bytes(string encodedData)
         {
-            byte[] buf = System.Convert.FromBase64String(encodedData);
-            return buf;
+            return System.Convert.FromBase64String(encodedData);
         }
 
         
     public static T deseriallizeThis<T>(StreamReader reader)  
         {
-            DataContractJsonSerializer m_serializer = new DataContractJsonSerializer(typeof(T));
-            T result1 = (T)m_serializer.ReadObject(reader.BaseStream);
-            return result1;
+            DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+            return (T)serializer.ReadObject(reader.BaseStream);
         }
 
         public static void cancelAll()
@@ -396,38 +381,38 @@ namespace LocationManager.Utils
             }
         }
 
-        private MicrosoftMulitplayerCommandResultParser toCancelResult;
+        private CommandResultCallback toCancelResult;
 
         /// <summary>
         /// Removes only the requests using this callback and keeps the rest in order. The request
         /// in flight stays at the head until its response comes, and the callback is remembered so
         /// processCmd can drop that response if it is meant for it.
         /// </summary>
-        public static void cancelAll(MicrosoftMulitplayerCommandResultParser result)
+        public static void cancelAll(CommandResultCallback callback)
         {
             lock (instance.cmdQueue)
             {
-                Queue<MPCommand> newCmdQueue = new Queue<MPCommand>();
+                Queue<RestCommand> newCmdQueue = new Queue<RestCommand>();
                 bool inFlight = instance.cmdStatus == STATUS_BUSY;
 
                 while (instance.cmdQueue.Count > 0)
                 {
-                    MPCommand cmd = instance.cmdQueue.Dequeue();
-                    if (cmd.cmdCallBack != result || inFlight)
+                    RestCommand cmd = instance.cmdQueue.Dequeue();
+                    if (cmd.cmdCallBack != callback || inFlight)
                         newCmdQueue.Enqueue(cmd);
                     inFlight = false;
                 }
 
                 instance.cmdQueue = newCmdQueue;
-                instance.toCancelResult = instance.cmdStatus == STATUS_BUSY ? result : null;
+                instance.toCancelResult = instance.cmdStatus == STATUS_BUSY ? callback : null;
             }
         }
 
-        Queue<MPCommand> cmdQueue = new Queue<MPCommand>();
-        int cmdStatus = 0;
+        Queue<RestCommand> cmdQueue = new Queue<RestCommand>();
+        int cmdStatus = STATUS_IDLE;
         public static AsyncCallback cmdErrorParser = null;
 
-        void sendCmd(MPCommand cmd)
+        void sendCmd(RestCommand cmd)
         {
             lock (cmdQueue)
             {
@@ -457,12 +442,12 @@ namespace LocationManager.Utils
 
                    
                     // otherwise, run the first command
-                    MPCommand cmd = cmdQueue.Peek();
+                    RestCommand cmd = cmdQueue.Peek();
 
                     // first, call presending hook, if one is installed
                     // (e.g., to encrypt the request)
                     if (cmd.cmdPrepareData != null)
-                        cmd.cmdPrepareData((IAsyncResult)null);
+                        cmd.cmdPrepareData(null);
 
 
                     // Busy stays set until processCmd handles the response, which keeps requests
@@ -493,8 +478,8 @@ namespace LocationManager.Utils
                     if (instance.cmdQueue.Count == 0)
                         return;
 
-                    MPCommand cmd = cmdQueue.Peek();
-                    // The head was in flight when cancelAll(result) was called with its callback,
+                    RestCommand cmd = cmdQueue.Peek();
+                    // The head was in flight when cancelAll(callback) was called with its callback,
                     // so it is dequeued and its response discarded. toCancelResult is cleared by
                     // any one response, before a callback could set it again.
                     bool cancelled = toCancelResult != null && cmd.cmdCallBack == toCancelResult;
@@ -562,7 +547,7 @@ namespace LocationManager.Utils
             }
         }
 
-        void processCmdError(StreamReader reader, HttpStatusCode resultCode, string resultDetails, MPCommand cmd)
+        void processCmdError(StreamReader reader, HttpStatusCode resultCode, string resultDetails, RestCommand cmd)
         {
             object[] results = new object[2];
             results[0] = resultCode;
