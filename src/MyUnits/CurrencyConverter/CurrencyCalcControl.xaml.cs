@@ -110,17 +110,17 @@ namespace MyUnits.CurrencyConverter
                     }
                     // Only the last space-separated token changes sign, and only when the
                     // expression doesn't end with an operator.
-                    var tmp = curExpr.Split(' ');
+                    var words = curExpr.Split(' ');
                     var lastIsOper=operators.FirstOrDefault(o=>curExpr.Trim().EndsWith(o.Trim()))!=null;
                     if (!lastIsOper)
                     {
-                        var lastWord = tmp[tmp.Length - 1];
+                        var lastWord = words[words.Length - 1];
                         if (lastWord[0] == '-')
                             lastWord = lastWord.Substring(1);
                         else
                             lastWord = "-" + lastWord;
-                        tmp[tmp.Length - 1] = lastWord;
-                        curExpr = string.Join(" ", tmp);
+                        words[words.Length - 1] = lastWord;
+                        curExpr = string.Join(" ", words);
 
                     }
 
@@ -260,25 +260,25 @@ namespace MyUnits.CurrencyConverter
             // Tokens alternate number, operator, number. This pass folds * and / from left to
             // right, then the next pass folds + and -. For example, "2 + 3 * 4" becomes
             // ["2","+","12"], which becomes ["14"].
-            var digits = curExpr.Split(' ');
+            var tokens = curExpr.Split(' ');
             int i = 0;
             do
             {
-                if (operators.Contains(digits[i]))
+                if (operators.Contains(tokens[i]))
                 {
-                    if (digits[i] == "*" || digits[i] == "/")
+                    if (tokens[i] == "*" || tokens[i] == "/")
                     {
-                        double p1 = double.Parse(digits[i - 1]);
-                        double p2 = double.Parse(digits[i + 1]);
+                        double p1 = double.Parse(tokens[i - 1]);
+                        double p2 = double.Parse(tokens[i + 1]);
                         double res;
-                        if (digits[i] == "*")
+                        if (tokens[i] == "*")
                             res = p1 * p2;
                         else
                             res = p1 / p2;
-                        digits[i - 1] = res.ToString();
+                        tokens[i - 1] = res.ToString();
                         // i is not advanced, so the folded value meets the next operator: "8 / 2 *
                         // 3" gives 12.
-                        digits = arrayRemove(digits, i, 2);
+                        tokens = arrayRemove(tokens, i, 2);
 
                     }
                     else
@@ -287,23 +287,23 @@ namespace MyUnits.CurrencyConverter
                 else
                     i++;
             }
-            while (i < digits.Length);
+            while (i < tokens.Length);
             i = 0;
             do
             {
-                if (operators.Contains(digits[i]))
+                if (operators.Contains(tokens[i]))
                 {
-                    if (digits[i] == "+" || digits[i] == "-")
+                    if (tokens[i] == "+" || tokens[i] == "-")
                     {
-                        double p1 = double.Parse(digits[i - 1]);
-                        double p2 = double.Parse(digits[i + 1]);
+                        double p1 = double.Parse(tokens[i - 1]);
+                        double p2 = double.Parse(tokens[i + 1]);
                         double res;
-                        if (digits[i] == "+")
+                        if (tokens[i] == "+")
                             res = p1 + p2;
                         else
                             res = p1 - p2;
-                        digits[i - 1] = res.ToString();
-                        digits = arrayRemove(digits, i, 2);
+                        tokens[i - 1] = res.ToString();
+                        tokens = arrayRemove(tokens, i, 2);
 
                     }
                     else
@@ -312,28 +312,25 @@ namespace MyUnits.CurrencyConverter
                 else
                     i++;
             }
-            while (i < digits.Length);
+            while (i < tokens.Length);
             // Only a tax or tip step can leave three tokens: a number, +Tax or +Tip, and "p%". 100
             // with 7.5% gives 100 * 1.075 = 107.5.
-            if (digits.Length > 2)
+            if (tokens.Length > 2)
             {
-                double p1 = double.Parse(digits[0]);
-                double p2 = double.Parse(digits[2].Replace("%", ""));
+                double p1 = double.Parse(tokens[0]);
+                double p2 = double.Parse(tokens[2].Replace("%", ""));
                 double res = p1 * (1 + (p2 / 100));
-                digits[0] = res.ToString();
-                digits = arrayRemove(digits, 1, 2);
+                tokens[0] = res.ToString();
+                tokens = arrayRemove(tokens, 1, 2);
             }
             // The result is shown in fixed-point format. lastRes keeps the same text.
-            curExpr += (" =" + double.Parse(digits[0]).ToString("F"));
+            curExpr += (" =" + double.Parse(tokens[0]).ToString("F"));
 
             toText.Text = curExpr;
-            var toCurrConv = GlobalVars.currentToCurrency;
-            var fromCurrConv = GlobalVars.currentCurrency;
+            var converted = CurrencyConverterControl.convert(double.Parse(tokens[0]), GlobalVars.currentToCurrency, GlobalVars.currentCurrency);
 
-            var curRate = CurrencyConverterControl.convert(double.Parse(digits[0]), toCurrConv, fromCurrConv);
-
-            fromText.Text = "=" + curRate.ToString("F");
-            lastRes = double.Parse(digits[0]).ToString("F");
+            fromText.Text = "=" + converted.ToString("F");
+            lastRes = double.Parse(tokens[0]).ToString("F");
 
         }
 

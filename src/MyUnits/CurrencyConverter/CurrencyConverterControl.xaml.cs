@@ -135,15 +135,11 @@ namespace MyUnits.CurrencyConverter
         {
             try
             {
-                string result = e.Result;
-
-                XmlReader reader = XmlReader.Create(new StringReader(result));
+                XmlReader reader = XmlReader.Create(new StringReader(e.Result));
                 XDocument xmlDoc = XDocument.Load(reader);
 
-                var query = from a in xmlDoc.Descendants()
-                            select a;
                 string time = "";
-                foreach (var a in query)
+                foreach (var a in xmlDoc.Descendants())
                 {
                     if (a.Name.LocalName == "Cube")
                     {
@@ -274,33 +270,33 @@ namespace MyUnits.CurrencyConverter
         }
 
         /// <summary>
-        /// Converts through euro: ConvertBack with the `to` entry, then Convert with the `from`
-        /// entry. First() throws if either code is missing from GlobalVars.currencies.
+        /// Converts val, given in the source currency, through euro to the target currency:
+        /// ConvertBack with the source entry, then Convert with the target entry. First() throws if
+        /// either code is missing from GlobalVars.currencies.
         /// </summary>
-        public static double convert(double val, string from, string to)
+        public static double convert(double val, string target, string source)
         {
-            SimpleConverter c1 = GlobalVars.currencies.Where(c => c.toUnitShort == from).First();
-            SimpleConverter c2 = GlobalVars.currencies.Where(c => c.toUnitShort == to).First();
+            SimpleConverter c1 = GlobalVars.currencies.Where(c => c.toUnitShort == target).First();
+            SimpleConverter c2 = GlobalVars.currencies.Where(c => c.toUnitShort == source).First();
 
-            double result = val;
             double ret = 0.0;
 
             
-            if (from != "EUR(€)")
+            if (target != "EUR(€)")
             {
-                if (c1.toUnitShort == "EUR(€)") //from is EUR
+                if (c1.toUnitShort == "EUR(€)") //target is EUR
                 {
-                    ret = (double)c2.ConvertBack(result, null, null, null);
+                    ret = (double)c2.ConvertBack(val, null, null, null);
                 }
                 else
                 {
-                    ret = (double)c2.ConvertBack(result, null, null, null);
+                    ret = (double)c2.ConvertBack(val, null, null, null);
                     ret = (double)c1.Convert(ret, null, null, null);
                 }
             }
             else
             {
-                ret = (double)c2.ConvertBack(result, null, null, null);
+                ret = (double)c2.ConvertBack(val, null, null, null);
                 ret = (double)c1.Convert(ret, null, null, null);
             }
             return ret;
@@ -322,11 +318,7 @@ namespace MyUnits.CurrencyConverter
         {
             try
             {
-                double d = double.Parse(inputText.Text);
-
-                double o = convert(d);
-
-                outputText.Text = o.ToString("F");
+                outputText.Text = convert(double.Parse(inputText.Text)).ToString("F");
             }
             catch (Exception)
             {

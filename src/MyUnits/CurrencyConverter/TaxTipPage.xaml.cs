@@ -128,8 +128,7 @@ namespace MyUnits.CurrencyConverter
         {
             try
             {
-                double val = double.Parse((sender as TextBox).Text);
-                curTax = val;
+                curTax = double.Parse((sender as TextBox).Text);
             }catch(Exception){}
         }
 
@@ -137,8 +136,7 @@ namespace MyUnits.CurrencyConverter
         {
             try
             {
-                double val = double.Parse((sender as TextBox).Text);
-                curTip = val;
+                curTip = double.Parse((sender as TextBox).Text);
             }
             catch (Exception) { }
         }

@@ -72,19 +72,12 @@ namespace MyUnits.UnitConverter
             // conversions. value must be a boxed double; other types fail the cast.
             convertDelegat = (object v, Type t, object p, System.Globalization.CultureInfo c) =>
             {
-                var resDbl = (double)v;
-                var res = resDbl * k;
-                return res;
-
+                return (double)v * k;
             };
 
             convertBackDelegat = (object v, Type t, object p, System.Globalization.CultureInfo c) =>
             {
-                var resDbl = (double)v;
-                var res = resDbl / k;
-                return res;
-
-
+                return (double)v / k;
             };
 
         }

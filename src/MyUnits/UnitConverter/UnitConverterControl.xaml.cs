@@ -115,7 +115,7 @@ namespace MyUnits.UnitConverter
         {
             double value = 0;
             
-            // Any parse or cast failure is swallowed, leaving the previous output text unchanged.
+            // A parse or cast failure clears the outputs.
             try
             {
                 SimpleConverter c = (SimpleConverter)fromSelector.DataSource.SelectedItem;
@@ -123,23 +123,23 @@ namespace MyUnits.UnitConverter
                 {
                     if (isInverseDirection)
                     {
-                        // Feet must be a whole number here; "5.5" fails to parse and nothing is
-                        // written.
-                        int m1 = int.Parse(inputText.Text, System.Globalization.NumberStyles.Number);
-                        double m2 = double.Parse(inputText2.Text);
+                        // Feet must be a whole number here; "5.5" fails to parse and the outputs
+                        // are cleared.
+                        int feet = int.Parse(inputText.Text, System.Globalization.NumberStyles.Number);
+                        double inches = double.Parse(inputText2.Text);
                         // ConvertBack receives {int, double}, and Convert is expected to return
                         // the same shape, read below.
-                        double metry = (double)c.ConvertBack(new object[] { m1, m2 }, null, null, null);
-                        outputText.Text = metry.ToString("F");
+                        double meters = (double)c.ConvertBack(new object[] { feet, inches }, null, null, null);
+                        outputText.Text = meters.ToString("F");
                     }
                     else
                     {
                         value = double.Parse(inputText.Text);
-                        object[] stopy = (object[])c.Convert(value, null, null, null);
-                        int mm1 = (int)stopy[0];
-                        double mm2 = (double)stopy[1];
-                        outputText.Text = mm1.ToString();
-                        outputText2.Text = mm2.ToString("F");
+                        object[] feetInches = (object[])c.Convert(value, null, null, null);
+                        int feet = (int)feetInches[0];
+                        double inches = (double)feetInches[1];
+                        outputText.Text = feet.ToString();
+                        outputText2.Text = inches.ToString("F");
                     }
                 }
                 else
@@ -148,16 +148,16 @@ namespace MyUnits.UnitConverter
                         // double.Parse uses the current culture, so the accepted decimal separator
                         // depends on the phone's region.
                         value = double.Parse(inputText.Text);
-                        double vall = 0;
+                        double result = 0;
                         if (isInverseDirection)
                         {
-                            vall = (double)c.ConvertBack(value, null, null, null);
+                            result = (double)c.ConvertBack(value, null, null, null);
                         }
                         else
                         {
-                            vall = (double)c.Convert(value, null, null, null);
+                            result = (double)c.Convert(value, null, null, null);
                         }
-                        outputText.Text = vall.ToString("F");
+                        outputText.Text = result.ToString("F");
 
                     
                 }
@@ -222,8 +222,7 @@ namespace MyUnits.UnitConverter
                 double parsed;
                 if (double.TryParse(ss, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed))
                 {
-                    var ss2 = parsed.ToString("F");
-                    inputText.Text = ss2;
+                    inputText.Text = parsed.ToString("F");
                 }
             }
         }

@@ -175,10 +175,10 @@ namespace MyUnits.Weather {
         public void convertWeatherListInit() {
             if (!GlobalVars.isWeatherCelsium) {
                 foreach (WeatherGeneral w in weather) {
-                    w.tempDay = toImperial0(w.tempDay);
-                    w.tempNight = toImperial0(w.tempNight);
-                    w.tempEvening = toImperial0(w.tempEvening);
-                    w.tempMorning = toImperial0(w.tempMorning);
+                    w.tempDay = invariantToImperial(w.tempDay);
+                    w.tempNight = invariantToImperial(w.tempNight);
+                    w.tempEvening = invariantToImperial(w.tempEvening);
+                    w.tempMorning = invariantToImperial(w.tempMorning);
                 }
             }
             else {
@@ -234,7 +234,7 @@ namespace MyUnits.Weather {
         /// Parses the invariant-culture source text. A value that fails to parse is returned
         /// unchanged.
         /// </summary>
-        private string toImperial0(string p) {
+        private string invariantToImperial(string p) {
             try {
                 double value = double.Parse(p, CultureInfo.InvariantCulture);
                 p = (32 + 1.8 * value).ToString("F");
