@@ -84,7 +84,7 @@ namespace DorbeTro {
             // renaming a Path in the style stops its tap from changing Rating.
             Path star = sender as Path;
 
-            // Set the rating to the star that was selected.
+            // Set the rating to the star that was selected. An unmatched name leaves Rating unchanged.
             switch (star.Name) {
                 case "Star1":
                     Rating = 1;
@@ -98,7 +98,6 @@ namespace DorbeTro {
                 case "Star4":
                     Rating = 4;
                     break;
-                // An unmatched name leaves Rating unchanged.
                 case "Star5":
                     Rating = 5;
                     break;

@@ -21,10 +21,10 @@ namespace MyUnits
     {
         public enum PageMode { PM_VIEW, PM_EDIT, PM_NEW, PM_CATALOG };
 
+        public static MyUnits.Info.Country currentCountry;
         /// <summary>
         /// Stays null until StorageHelper.loadCountries runs.
         /// </summary>
-        public static MyUnits.Info.Country currentCountry;
         public static List<MyUnits.Info.Country> countryList = null;
 
         public static DataModel.DBClass todoDB;

@@ -37,7 +37,7 @@ namespace MyUnits
                     ItemList il = (ItemList)((GroupedListBox.GroupedListItem)e.AddedItems[0]).Item;
                     if (il != null)
                     {
-                        GlobalVars.curList = (ItemList)il;
+                        GlobalVars.curList = il;
                         GlobalVars.curDB = this.db;
                         GlobalVars.curMode = GlobalVars.PageMode.PM_VIEW;
                         ((PhoneApplicationFrame)Application.Current.RootVisual).Navigate(new Uri("/ShowListPage.xaml", UriKind.Relative));
@@ -93,11 +93,11 @@ namespace MyUnits
 
             Microsoft.Phone.Controls.MenuItem mi = sender as Microsoft.Phone.Controls.MenuItem;
 
-            String msg = mi.Header.ToString();
+            String header = mi.Header.ToString();
             ItemList il = (ItemList)((GroupedListBox.GroupedListItem)(sender as FrameworkElement).DataContext).Item;
             
             // Menu actions are told apart only by their localized header text.
-            if (msg == App.rm.GetString("ID67"))
+            if (header == App.rm.GetString("ID67"))
             {
                 if (MessageBox.Show("", App.rm.GetString("ID60"), MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
@@ -115,7 +115,7 @@ namespace MyUnits
                 }
             }
 
-            if (msg == App.rm.GetString("ID66"))
+            if (header == App.rm.GetString("ID66"))
             {
                 // Edit opens the same page as viewing, with PM_EDIT instead of PM_VIEW.
                 GlobalVars.curList = il;

@@ -113,7 +113,7 @@ namespace MyUnits
             if (GetGroupNameFunc == null) return;
 
             this.itemsCollection = new ObservableCollection<GroupedListItem>();
-            var created = new Dictionary<string, List<Object>>();
+            var itemsByGroup = new Dictionary<string, List<Object>>();
             var groupNames = new List<string>();
 
             foreach (var item in ItemsSource)
@@ -121,9 +121,9 @@ namespace MyUnits
                 // Group names must not be null, because they are used as dictionary keys.
                 string groupName = GetGroupNameFunc(item);
 
-                if (!created.ContainsKey(groupName)) created.Add(groupName, new List<Object>());
+                if (!itemsByGroup.ContainsKey(groupName)) itemsByGroup.Add(groupName, new List<Object>());
 
-                created[groupName].Add(item);
+                itemsByGroup[groupName].Add(item);
 
                 // groupNames keeps groups in first-seen order, which the dictionary does not
                 // guarantee.
@@ -136,7 +136,7 @@ namespace MyUnits
             {
                 string header = groupName;
                 // The format function receives the group's items, e.g. to append their count.
-                if (formatGroupNameFunc != null) header = formatGroupNameFunc(header, created[groupName]);
+                if (formatGroupNameFunc != null) header = formatGroupNameFunc(header, itemsByGroup[groupName]);
 
                 itemsCollection.Add(new GroupedListItem()
                 {
@@ -145,7 +145,7 @@ namespace MyUnits
                     owner = this
                 });
 
-                foreach (var item in created[groupName])
+                foreach (var item in itemsByGroup[groupName])
                     itemsCollection.Add(new GroupedListItem()
                     {
                         IsGroup = false,
@@ -171,7 +171,6 @@ namespace MyUnits
             set
             {
                 this.headerTemplate = value;
-                var x = this.selectorMain.ItemTemplate;
 
             }
         }

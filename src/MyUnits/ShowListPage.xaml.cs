@@ -198,8 +198,7 @@ namespace MyUnits {
                             GlobalVars.curList.items.Add(item.clone());
                     }
                 }
-                var content = GlobalVars.curList.items.OrderBy((i) => i.category + "    " + i.name);
-                GlobalVars.curList.items = content.ToList();
+                GlobalVars.curList.items = GlobalVars.curList.items.OrderBy((i) => i.category + "    " + i.name).ToList();
                 GlobalVars.curDB.save();
                 NavigationService.GoBack();
             } catch (Exception excep) {

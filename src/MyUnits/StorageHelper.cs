@@ -103,7 +103,7 @@ namespace MyUnits
                     c.Iso3166           = sheet.GetCell(row, i++).Text.Trim();
                     c.TimeZone          = sheet.GetCell(row, i++).Text.Trim();
                     
-                    // When the fourth character is a space, the first three are replaced with
+                    // When the fourth character is a space, the first four are replaced with
                     // "UTC". For example, "GMT +2" becomes "UTC+2". Length > 4 keeps the remainder
                     // non-empty.
                     if (c.TimeZone != "" && c.TimeZone.Length > 4 && c.TimeZone[3] == ' ')
@@ -146,8 +146,7 @@ namespace MyUnits
             }
             // The key is weight plus name. For example, "1" + "France" gives "1France", which
             // sorts before any "2..." (Asia) key; within one continent, countries sort by name.
-            IOrderedEnumerable<Info.Country> sortedList = _countryList.OrderBy(x => ContinentWeight(x.Continent) + x.Name);
-            _countryList = sortedList.ToList();
+            _countryList = _countryList.OrderBy(x => ContinentWeight(x.Continent) + x.Name).ToList();
             // Drops headers saved by a previous run, so they are not inserted twice.
             for (int i=0;i<_countryList.Count;) 
             {

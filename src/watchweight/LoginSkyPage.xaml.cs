@@ -23,16 +23,16 @@ namespace watchweight
 {
     public partial class LoginSkyPage : PhoneApplicationPage
     {
+        private ResourceManager rm;
         /// <summary>
         /// Session is static, so a sign-in on one instance of this page is still available to later
         /// instances.
         /// </summary>
-        private ResourceManager rm;
         public static LiveConnectSession Session;
         private MemoryStream stream;
         private string SKY_FOLDER = "TravelExpenses";
         private string albumID = "";
-        private string albumID2 = "";
+        private string listAlbumID = "";
 
         private string CHECK_ALBUM_ERROR = "CHECK_ALBUM_ERROR";string CHECK_ALBUM_STATUS = "CHECK_ALBUM_STATUS";
         private string UPLOAD_ERROR = "UPLOAD_ERROR";string CREATE_FOLDER_STATUS = "CREATE_FOLDER_STATUS";
@@ -95,29 +95,29 @@ namespace watchweight
 
                 // Captured before the loop, which may set albumID: true means this listing was of
                 // the root, not the main folder.
-                bool Check = true;
+                bool isRootListing = true;
 
-                if (albumID != "") Check = false;
+                if (albumID != "") isRootListing = false;
 
                 foreach (IDictionary<string, object> content in data)
                 {
-                    SkyDriveContent Ncontent = new SkyDriveContent();
-                    Ncontent.Name = (string)content["name"];
-                    if (Ncontent.Name == SKY_FOLDER) 
+                    SkyDriveContent entry = new SkyDriveContent();
+                    entry.Name = (string)content["name"];
+                    if (entry.Name == SKY_FOLDER) 
                     { albumID = (string)content["id"]; }
-                    if (!Check && Ncontent.Name == GlobalVars.curExpList.name) 
-                    { albumID2 = (string)content["id"]; }
+                    if (!isRootListing && entry.Name == GlobalVars.curExpList.name) 
+                    { listAlbumID = (string)content["id"]; }
                 }
 
                 // The list folder is looked up inside the main folder. If only the main folder was
                 // found in a root listing, list it next. If a main-folder listing lacks the list
                 // folder, create it.
-                if ((albumID == "") || (albumID2 == ""))
+                if ((albumID == "") || (listAlbumID == ""))
                 {
                     if (albumID == "") { CreateFolder(); }
                     else
                     {
-                        if (Check)
+                        if (isRootListing)
                         {
                             CheckAlbum();
                         }
@@ -194,7 +194,7 @@ namespace watchweight
             // from the end of the stream.
             stream.Seek(0, SeekOrigin.Begin);
             // Overwrite lets a repeated export replace the earlier spreadsheet in the list folder.
-            client.UploadAsync(albumID2, "export.xlsx", stream, OverwriteOption.Overwrite, null);
+            client.UploadAsync(listAlbumID, "export.xlsx", stream, OverwriteOption.Overwrite, null);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace watchweight
                                 client.UploadCompleted += new EventHandler<LiveOperationCompletedEventArgs>(uploadClient_UploadCompleted);
                                 string name = GlobalVars.curExpList.items[curExportLine].name.Replace(".", "").Replace(",", "").Replace(":", "").Replace(";", "").Replace(" ", "_").Replace("$", "").Replace("#", "N") + ".jpg";
                                 stream.Seek(0, SeekOrigin.Begin);
-                                client.UploadAsync(albumID2, name, isfs, OverwriteOption.Overwrite, isfs);
+                                client.UploadAsync(listAlbumID, name, isfs, OverwriteOption.Overwrite, isfs);
                                 // The chain continues in this handler when this upload completes.
                                 // Success is reported only after the last item is passed.
                                 return;
@@ -295,7 +295,7 @@ namespace watchweight
                 }
                 else
                 {
-                    albumID2 = (string)result["id"];
+                    listAlbumID = (string)result["id"];
                     MakeExport();
                 }
 

@@ -84,11 +84,9 @@ namespace MyUnits.DataModel
         /// </summary>
         public void refreshListHeaders() 
         {
-            int cnt = 0;
             foreach (ItemList l in lists) 
             {
-                cnt = 0;
-                cnt = l.items.Count(i => i.isChecked);
+                int cnt = l.items.Count(i => i.isChecked);
                 l.nameFormatted = l.name + " (" + cnt + "/" + l.items.Count + ")";
                 
             }

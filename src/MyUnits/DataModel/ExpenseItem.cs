@@ -26,26 +26,25 @@ namespace MyUnits.DataModel
         /// </summary>
         public ExpenseItem clone() 
         {
-            ExpenseItem res = new ExpenseItem() 
+            return new ExpenseItem() 
             { 
                 name = this.name, category = this.category, date = this.date, 
                 value = this.value, currency = this.currency, photoURL = this.photoURL
             };
-            return res;
         }
 
         /// <summary>
         /// Overwrites this instance's fields in place, so references already held elsewhere see the
         /// new values.
         /// </summary>
-        public void set(ExpenseItem res) 
+        public void set(ExpenseItem source) 
         {
-            this.name = res.name;
-            this.category = res.category;
-            this.date = res.date;
-            this.value = res.value;
-            this.currency = res.currency;
-            this.photoURL = res.photoURL;
+            this.name = source.name;
+            this.category = source.category;
+            this.date = source.date;
+            this.value = source.value;
+            this.currency = source.currency;
+            this.photoURL = source.photoURL;
         }
 
         public string name{ get; set; }

@@ -26,7 +26,7 @@ namespace MyUnits.Pack
         /// <summary>
         /// Parent should be the category whose PackItems holds this item.
         /// </summary>
-        public PackItem(string p, PackCategory cat): this(p)
+        public PackItem(string name, PackCategory cat): this(name)
         {
             this.Parent = cat;
         }

@@ -44,7 +44,7 @@ namespace MyUnits.PackTemplate
         /// <summary>
         /// Parent is a back-reference to the category holding this template.
         /// </summary>
-        public PackTemplateItem(string p, PackTemplateCategory cat): this(p)
+        public PackTemplateItem(string name, PackTemplateCategory cat): this(name)
         {
             
             this.Parent = cat;

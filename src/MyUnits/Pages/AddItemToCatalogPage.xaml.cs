@@ -26,8 +26,7 @@ namespace MyUnits.Pages {
             // Sorting on category, then spaces, then name keeps each category's entries together,
             // with names in order inside it. Grouped lists rely on this order.
             GlobalVars.curDB.librarry.Add(GlobalVars.curItem);
-            var content = GlobalVars.curDB.librarry.OrderBy((i) => i.category + "    " + i.name);
-            GlobalVars.curDB.librarry = content.ToList();
+            GlobalVars.curDB.librarry = GlobalVars.curDB.librarry.OrderBy((i) => i.category + "    " + i.name).ToList();
             GlobalVars.curDB.save();
             NavigationService.GoBack();
         }

@@ -106,8 +106,8 @@ namespace MyUnits.Pages {
                         header = GlobalVars.countryList[0];
                         currentCountry.Continent = header.Continent;
                     }
-                    int currentIndex = GlobalVars.countryList.IndexOf(header);
-                    GlobalVars.countryList.Insert(currentIndex + 1, currentCountry);
+                    int headerIndex = GlobalVars.countryList.IndexOf(header);
+                    GlobalVars.countryList.Insert(headerIndex + 1, currentCountry);
                 }
                 StorageHelper.saveCountries();
                 MessageBox.Show(App.rm.GetString("ID61"));
@@ -153,8 +153,7 @@ namespace MyUnits.Pages {
                         } catch (Exception) {
                         }
                         BingMapsTask bingMaps = new BingMapsTask();
-                        GeoCoordinate loc = new GeoCoordinate(lat, lon);
-                        bingMaps.Center = loc;
+                        bingMaps.Center = new GeoCoordinate(lat, lon);
                         bingMaps.ZoomLevel = 12;
                         bingMaps.Show();
                     }
