@@ -5,12 +5,12 @@ namespace C1.Phone.Excel
     internal class SharedStringTable
     {
         internal int _total;
-        private Dictionary<string, int> _ht;
+        private Dictionary<string, int> _indexes;
         private List<string> _list;
         private C1XLBook _book;
         private SharedStringTable()
         {
-            _ht = new Dictionary<string, int>();
+            _indexes = new Dictionary<string, int>();
             _list = new List<string>();
             _total = 0;
         }
@@ -34,24 +34,23 @@ namespace C1.Phone.Excel
         {
             _total = 0;
             _list.Clear();
-            _ht.Clear();
+            _indexes.Clear();
         }
         public void Add(string value)
         {
             _total++;
             // Total counts every Add, including duplicates, while Count counts only distinct
             // strings. Each distinct string keeps the index of its first addition.
-            if (!_ht.ContainsKey(value))
+            if (!_indexes.ContainsKey(value))
             {
-                _ht.Add(value, Count);
+                _indexes.Add(value, Count);
                 _list.Add(value);
             }
         }
         public int IndexOf(string value)
         {
             // This throws for a string that was never added.
-            int index = _ht[value];
-            return index;
+            return _indexes[value];
         }
     }
 }

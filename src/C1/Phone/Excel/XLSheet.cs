@@ -79,8 +79,7 @@ namespace C1.Phone.Excel
             _tableFormulas = new TableFormulaCollection(this);
             // A new sheet always starts with a single selection at cell A1, so SelectedCells is
             // never empty right after construction.
-            XLCellRange selection = new XLCellRange(this, 0, 0, 0, 0);
-            _selected.Add(selection);
+            _selected.Add(new XLCellRange(this, 0, 0, 0, 0));
         }
         #endregion
 
@@ -219,7 +218,7 @@ namespace C1.Phone.Excel
             get
             {
                 // The stored width is in 1/256-character units. For example, with the initial 2355
-                // and TwipsPerChar 256, the result is round(2355 * 256 / 256) = 2355.
+                // and TwipsPerChar 105, the result is round(2355 * 105 / 256) = 966.
                 return (int)Math.Round(_defColWidth * Book.TwipsPerChar / CHAR_WIDTH, 0);
             }
             set
@@ -745,7 +744,7 @@ namespace C1.Phone.Excel
                     {
                         int max = 0;
                         bool quote_open = false;
-                        Dictionary<char, int> ht = new Dictionary<char, int>();
+                        Dictionary<char, int> counts = new Dictionary<char, int>();
 
                         foreach (char ch in line)
                         {
@@ -757,20 +756,20 @@ namespace C1.Phone.Excel
                                 // numbers, dates and times
                                 if (ch == ',' || ch == ';')
                                 {
-                                    if (!ht.ContainsKey(ch))
-                                        ht.Add(ch, 1);
+                                    if (!counts.ContainsKey(ch))
+                                        counts.Add(ch, 1);
                                     else
-                                        ht[ch]++;
+                                        counts[ch]++;
                                 }
                             }
                         }
                         // When counts are tied, the key found first during the loop wins.
-                        foreach (char ch in ht.Keys)
+                        foreach (char ch in counts.Keys)
                         {
-                            if (ht[ch] > max)
+                            if (counts[ch] > max)
                             {
                                 separator = ch.ToString();
-                                max = ht[ch];
+                                max = counts[ch];
                             }
                         }
                     }
@@ -868,7 +867,7 @@ namespace C1.Phone.Excel
             // Output always uses the culture's list separator, even when a file was loaded with a
             // separator detected from its contents.
             string separator = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-            using (StreamWriter write = new StreamWriter(stream))
+            using (StreamWriter writer = new StreamWriter(stream))
             {
                 for (int r = 0; r < Rows.Count; r++)
                 {
@@ -876,26 +875,26 @@ namespace C1.Phone.Excel
                     // last row.
                     if (r > 0)
                     {
-                        write.WriteLine();
+                        writer.WriteLine();
                     }
                     for (int c = 0; c < Columns.Count; c++)
                     {
                         if (c > 0)
                         {
-                            write.Write(separator);
+                            writer.Write(separator);
                         }
                         string text = GetFormattedText(r, c);
                         // Fields that contain the separator or a quote are wrapped in quotes with
                         // inner quotes doubled. For example, a"b becomes "a""b".
                         if ((text.Contains(separator)) || (text.Contains("\"")))
                         {
-                            write.Write('"');
-                            write.Write(text.Replace("\"", "\"\""));
-                            write.Write('"');
+                            writer.Write('"');
+                            writer.Write(text.Replace("\"", "\"\""));
+                            writer.Write('"');
                         }
                         else
                         {
-                            write.Write(text);
+                            writer.Write(text);
                         }
                     }
                 }
@@ -1062,7 +1061,7 @@ namespace C1.Phone.Excel
             }
             // The offset is scaled against a 1024-unit column span, and 0.5 is added before
             // rounding.
-            return (ushort)(Math.Round((float)dx * (float)w / (float)(0x400) + 0.5f));
+            return (ushort)(Math.Round((float)dx * w / 0x400 + 0.5f));
         }
         internal ushort GetFromDeltaY(int row, int dy)
         {
@@ -1076,7 +1075,7 @@ namespace C1.Phone.Excel
                 h = DefaultRowHeight;
             }
             // The offset is scaled against a 256-unit row span, and 0.5 is added before rounding.
-            return (ushort)Math.Round((float)dy * (float)h / (float)(0x100) + 0.5f);
+            return (ushort)Math.Round((float)dy * h / 0x100 + 0.5f);
         }
         internal ushort GetToDeltaX(int col, int dx)
         {
@@ -1090,7 +1089,7 @@ namespace C1.Phone.Excel
                 w = DefaultColumnWidth;
             }
             // This reverses GetFromDeltaX by subtracting the 0.5 before scaling back.
-            return (ushort)Math.Round((dx - 0.5f) * (float)(0x400) / (float)w);
+            return (ushort)Math.Round((dx - 0.5f) * 0x400 / w);
         }
         internal ushort GetToDeltaY(int row, int dy)
         {
@@ -1104,7 +1103,7 @@ namespace C1.Phone.Excel
                 h = DefaultRowHeight;
             }
             // This reverses GetFromDeltaY by subtracting the 0.5 before scaling back.
-            return (ushort)Math.Round((dy - .5f) * (float)(0x100) / (float)h);
+            return (ushort)Math.Round((dy - .5f) * 0x100 / h);
         }
 
         /// <summary>
@@ -1218,8 +1217,7 @@ namespace C1.Phone.Excel
         }
         internal PaneEnum GetPane(XLCellRange cr)
         {
-            PaneEnum ret = GetPane(cr.RowFrom, cr.ColumnFrom);
-            return ret;
+            return GetPane(cr.RowFrom, cr.ColumnFrom);
         }
 
         // gets the first visible frozen row
