@@ -121,23 +121,23 @@ namespace C1.Phone
 		#region Static methods & Callbacks
 		private static void OnSelectedDatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var Sender = d as C1DateSelector;
+			var selector = d as C1DateSelector;
 			DateTime oldValue = (DateTime)e.OldValue;
-			Sender.OnSelectedDateChanged(oldValue);
+			selector.OnSelectedDateChanged(oldValue);
 		}
 
 		private static void OnFirstYearPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var Sender = d as C1DateSelector;
+			var selector = d as C1DateSelector;
 			int oldValue = (int)e.OldValue;
-			Sender.OnFirstYearChanged(oldValue);
+			selector.OnFirstYearChanged(oldValue);
 		}
 
 		private static void OnLastYearPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var Sender = d as C1DateSelector;
+			var selector = d as C1DateSelector;
 			int oldValue = (int)e.OldValue;
-			Sender.OnLastYearChanged(oldValue);
+			selector.OnLastYearChanged(oldValue);
 		}
 		#endregion
 		#region Set default values
@@ -239,7 +239,7 @@ namespace C1.Phone
 
 		private void InitializeDaysListPart()
 		{
-			ManageInput(_elementDaysList);
+			AddToGroup(_elementDaysList);
 			_elementDaysList.IsVirtualizing = true;
 			_elementDaysList.ItemsSource = _daysSource;
 			_elementDaysList.SelectionChanged += new SelectionChangedEventHandler(OnDaysListSelectionChanged);
@@ -248,7 +248,7 @@ namespace C1.Phone
 
 		private void InitializeMonthsListPart()
 		{
-			ManageInput(_elementMonthsList);
+			AddToGroup(_elementMonthsList);
 			// ItemsSource is assigned before UpdateMonths because UpdateMonthNames walks the
 			// list's Items, not _monthSource directly.
 			_elementMonthsList.ItemsSource = _monthSource;
@@ -258,7 +258,7 @@ namespace C1.Phone
 
 		private void InitializeYearsListPart()
 		{
-			ManageInput(_elementYearsList);
+			AddToGroup(_elementYearsList);
 			_elementYearsList.IsVirtualizing = true;
 			UpdateYears();
 			_elementYearsList.SelectionChanged += new SelectionChangedEventHandler(OnYearsListSelectionChanged);
@@ -459,7 +459,7 @@ namespace C1.Phone
 			}
 		}
 
-		private void ManageInput(C1LoopingList list)
+		private void AddToGroup(C1LoopingList list)
 		{
 			// Every list passed here joins the group returned by Group and gets this control as
 			// its owner.

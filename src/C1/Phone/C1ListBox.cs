@@ -191,7 +191,7 @@ namespace C1.Phone
                  new PropertyMetadata(ScrollBarVisibility.Auto));
 
         private BitmapCache _resizeableCache = new BitmapCache();
-        private BitmapCache _cache = new BitmapCache();
+        private BitmapCache _fixedCache = new BitmapCache();
         private Storyboard _moveStoryboard = new Storyboard();
         private DoubleAnimation _moveAnimation = new DoubleAnimation();
         /// <summary>
@@ -435,7 +435,7 @@ namespace C1.Phone
         /// cached item bitmaps are rendered at the current zoom.
         /// </summary>
         internal BitmapCache ResizableCache { get { return _resizeableCache; } }
-        internal BitmapCache FixedCache { get { return _cache; } }
+        internal BitmapCache FixedCache { get { return _fixedCache; } }
 
         #region dependency properties
 
@@ -1031,12 +1031,6 @@ namespace C1.Phone
             {
                 var zoom = ActualZoom;
                 var anchoredScreenPosition = e.GetPosition(this);
-                // This point is computed but not used; BeginMoveStoryboard works only from the
-                // screen position.
-                var anchoredPosition = e.GetPosition(Panel);
-
-                // Translating to pure layout units
-                anchoredPosition = new Point(anchoredPosition.X / zoom, anchoredPosition.Y / zoom);
 
                 var fillZoom = Panel.FillZoom;
                 var finalZoom = Math.Round(zoom, 3) != Math.Round(fillZoom, 3) ? fillZoom : zoom / 0.5;

@@ -66,7 +66,7 @@ namespace C1.Phone
                     // The root visual counts only when it exists and has its own language set;
                     // otherwise the current culture is returned unchanged.
                     if ((Application.Current.RootVisual == null) ||
-                        (((UIElement)Application.Current.RootVisual).ReadLocalValue(FrameworkElement.LanguageProperty) ==
+                        (Application.Current.RootVisual.ReadLocalValue(FrameworkElement.LanguageProperty) ==
                         DependencyProperty.UnsetValue))
                     {
                         return culture;
@@ -294,10 +294,10 @@ namespace C1.Phone
         /// </summary>
         private void InitializeAMPMListPart()
         {
-            this.ManageInput(this._elementAMPMList);
-            // Handler is attached after the items are set below? No: it is attached first, but the
-            // guard flag keeps early selection events harmless.
-            this._elementAMPMList.SelectionChanged += new SelectionChangedEventHandler(this.OnDaysListSelectionChanged);
+            this.AddToGroup(this._elementAMPMList);
+            // Attached before the items are set; filling them leaves the index at -1, so no
+            // selection change is raised.
+            this._elementAMPMList.SelectionChanged += new SelectionChangedEventHandler(this.OnAMPMListSelectionChanged);
             this.UpdateAMPM();
         }
 
@@ -306,7 +306,7 @@ namespace C1.Phone
         /// </summary>
         private void InitializeMinutesListPart()
         {
-            this.ManageInput(this._elementMinutesList);
+            this.AddToGroup(this._elementMinutesList);
             // The hours and minutes lists turn on virtualizing; the two-item AM/PM list does not.
             this._elementMinutesList.IsVirtualizing = true;
             this.UpdateMinutes();
@@ -320,7 +320,7 @@ namespace C1.Phone
         /// </summary>
         private void InitializeHoursListPart()
         {
-            this.ManageInput(this._elementHoursList);
+            this.AddToGroup(this._elementHoursList);
             this._elementHoursList.IsVirtualizing = true;
             this.UpdateHours();
             this._elementHoursList.SelectionChanged += new SelectionChangedEventHandler(this.OnHoursListSelectionChanged);
@@ -366,7 +366,7 @@ namespace C1.Phone
         /// </summary>
         /// <param name="sender">The source of this event.</param>
         /// <param name="e">Event data associated with this event.</param>
-        private void OnDaysListSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void OnAMPMListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (this._updatingSelection)
             {
@@ -476,10 +476,10 @@ namespace C1.Phone
         }
 
         /// <summary>
-        /// Manages the specified list.
+        /// Adds the specified list to the group.
         /// </summary>
-        /// <param name="list">The list to manage.</param>
-        private void ManageInput(C1LoopingList list)
+        /// <param name="list">The list to add.</param>
+        private void AddToGroup(C1LoopingList list)
         {
             // Each list joins the group and points back to this control as its owner.
             this._lists.Add(list);

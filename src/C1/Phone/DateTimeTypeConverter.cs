@@ -45,7 +45,7 @@ namespace C1.Phone
             // A DateTime passes through as is, before any null or string handling.
             if (value is DateTime)
             {
-                return (DateTime)value;
+                return value;
             }
 
             if (value == null)
@@ -83,7 +83,7 @@ namespace C1.Phone
             DateTime? date = (DateTime?)value;
             if ((destinationType == typeof(string)))
             {
-                if (date.HasValue && date.HasValue)
+                if (date.HasValue)
                 {
                     // "d" with the invariant culture gives month/day/year, such as "03/14/2012",
                     // which the parse above reads back.

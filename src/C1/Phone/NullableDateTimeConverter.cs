@@ -39,10 +39,10 @@ namespace C1.Phone
         /// <returns>An object that represents the converted value.</returns>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
-            // A DateTime is wrapped as a nullable value rather than returned unchanged.
+            // A DateTime passes through as is.
             if (value is DateTime)
             {
-                return (DateTime?)value;
+                return value;
             }
 
             string stringValue = value as string;
@@ -52,11 +52,11 @@ namespace C1.Phone
             {
                 if (string.IsNullOrEmpty(stringValue))
                 {
-                    return (DateTime?)null;
+                    return null;
                 }
 
                 // Parsed with the invariant culture so markup gives the same date on every device.
-                return new DateTime?(DateTime.Parse(stringValue, CultureInfo.InvariantCulture));
+                return DateTime.Parse(stringValue, CultureInfo.InvariantCulture);
             }
 
             if (value == null)
@@ -85,7 +85,6 @@ namespace C1.Phone
             // the base converter.
             DateTime? date = (DateTime?)value;
             if ((destinationType == typeof(string)) && 
-                date.HasValue && 
                 date.HasValue)
                 return (date.Value).ToString("d", CultureInfo.InvariantCulture);
 
