@@ -171,7 +171,7 @@ namespace C1.Phone
 
         /// <summary>
         /// When overridden in a derived class, is invoked whenever application code or internal
-        /// processes (such as a rebuilding layout pass) call <see cref="M:System.Windows.Control.ApplyTemplate(System.Windows.Control)"/>. 
+        /// processes (such as a rebuilding layout pass) call <see cref="M:System.Windows.Controls.Control.ApplyTemplate"/>. 
         /// In simplest terms, this means the method 
         /// is called just before a UI element displays in an application. For more information, see Remarks.
         /// </summary>
@@ -327,7 +327,7 @@ namespace C1.Phone
         }
 
         /// <summary>
-        /// Raised when the <see cref="E:System.Windows.Controls.Control.SelectionChanged"/> property 
+        /// Raised when the <see cref="E:C1.Phone.C1LoopingList.SelectionChanged"/> property 
         /// of the Hours list has changed.
         /// </summary>
         /// <param name="sender">The source of this event.</param>
@@ -345,7 +345,7 @@ namespace C1.Phone
         }
         
         /// <summary>
-        /// Raised when the <see cref="E:System.Windows.Controls.Control.SelectionChanged"/> property 
+        /// Raised when the <see cref="E:C1.Phone.C1LoopingList.SelectionChanged"/> property 
         /// of the Minutes list has changed.
         /// </summary>
         /// <param name="sender">The source of this event.</param>
@@ -361,7 +361,7 @@ namespace C1.Phone
         }
 
         /// <summary>
-        /// Raised when the <see cref="E:System.Windows.Controls.Control.SelectionChanged"/> property 
+        /// Raised when the <see cref="E:C1.Phone.C1LoopingList.SelectionChanged"/> property 
         /// of the AM/PM list has changed.
         /// </summary>
         /// <param name="sender">The source of this event.</param>
